@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+
+namespace ZalneLio.Utils
+{
+    /// <summary>
+    /// Orders strings by the number in their trailing digits, for example "page2" before "page10".
+    /// </summary>
+    class USort : Comparer<string>
+    {
+        public override int Compare(string x, string y)
+        {
+            // Subtraction can overflow when the two numbers are far apart, such as large positive
+            // against large negative.
+            return Getnum(x) - Getnum(y);
+        }
+
+        /// <summary>
+        /// Collects the digits from the end of the string backwards. A string with no trailing
+        /// digits makes Convert.ToInt32("") throw, and so does a number too large for int.
+        /// </summary>
+        private int Getnum(string s)
+        {
+            string str = string.Empty;
+
+            for (int i = s.Length - 1; i >= 0; i--)
+            {
+                if (s[i] >= '0' && s[i] <= '9')
+                {
+                    str = s[i].ToString() + str;
+                }
+                else
+                {
+                    break;
+                }
+            }
+            return Convert.ToInt32(str);
+        }
+    }
+}

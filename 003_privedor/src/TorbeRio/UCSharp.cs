@@ -1,0 +1,14 @@
+using Net.Pkcs11Interop.HighLevelAPI;
+using Net.Pkcs11Interop.HighLevelAPI.Helpers;
+using TorbeRio;
+
+namespace TorbeRio
+{
+	/// <summary>
+	/// Empty class with no members, so it holds no state and exposes nothing.
+	/// </summary>
+	internal class UCSharp
+	{
+	}
+
+}

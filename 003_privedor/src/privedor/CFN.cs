@@ -1,0 +1,182 @@
+using System;
+using System.Text;
+using System.IO;
+using System.Reflection;
+using System.ComponentModel;
+using TorbeRio;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace PriveDor
+{
+    [Obsolete]
+    class CFn
+    {
+        /// <summary>
+        /// 动态调用相关方法
+        /// </summary>
+        /// <param name="assemblyFilePath">接口调用地址，需要包含File全路径</param>
+        /// <param name="className">类名</param>
+        /// <param name="method">调用方法名称</param>
+        /// <param name="types">参数类型</param>
+        /// <param name="paras">参数列表</param>
+        /// <returns></returns>
+        public static object CommonReflect(string assemblyFilePath,string className,string method,Type[] types = null, object[] paras = null)
+        {
+            object resultObj = null;
+
+            try
+            {
+                // LoadFrom keeps the assembly loaded for the life of the application domain. A
+                // repeated call with the same path reuses it.
+                Assembly assembly = Assembly.LoadFrom(assemblyFilePath);
+
+                // GetType returns null when className is absent, and the calls that follow then
+                // throw. A new instance is created on every call, which needs a public
+                // parameterless constructor.
+                Type type = assembly.GetType(className);
+
+                //获取方法
+                MethodInfo methodInfo = type.GetMethod(method,types);
+
+                //实例化对象
+                object obj = Activator.CreateInstance(type);
+
+                //获取结果
+                resultObj = methodInfo.Invoke(obj, paras);
+            }catch(Exception e)
+            {
+                throw e;
+            }
+
+            return resultObj;
+        }
+
+
+        public static object CommonReflect_CFCA(string assemblyFilePath, string method, Type[] types = null, object[] paras = null)
+        {
+            object resultObj = null;
+
+            try
+            {
+
+                // assemblyFilePath is a folder prefix joined without a separator, so it must end
+                // with a backslash.
+                string refDllAssem = assemblyFilePath + @"Interop.CryptoKitLib.dll";
+                
+                string className = "CryptoKitLib.CryptoAgentClass";
+                // Any failure is swallowed and null is returned, the same value as a method that
+                // returns null.
+                resultObj = CommonReflect(refDllAssem, className, method, types, paras);
+            }
+            catch
+            {
+
+            }
+
+
+            return resultObj;
+        }
+
+        /// <summary>
+        /// 格式化错误码输出
+        /// </summary>
+        public static TorbeRio.Return FormatErrorCode(Enum value, string desc = "")
+        {
+            TorbeRio.Return resultInfo = new TorbeRio.Return
+            {
+                Message = desc,
+            };
+
+            // A null value ignores desc and always yields code "0x000000".
+            if(value == null)
+            {
+                resultInfo.Code = "0x000000";
+                resultInfo.Message = "未知错误";
+
+                return resultInfo;
+            }
+
+            // A non-empty desc wins over the enum's Description attribute. Only the first custom
+            // attribute on the field is read.
+            if (string.IsNullOrEmpty(desc))
+            {
+                object[] info = value.GetType().GetField(value.ToString()).GetCustomAttributes(false);
+
+                if (info != null && info.Length > 0)
+                {
+                    DescriptionAttribute att = info[0] as DescriptionAttribute;
+
+                    resultInfo.Message = att.Description;
+                }
+                
+            }
+            
+            // Hex without padding: an underlying value of 50331734 gives "0x3000056", with no
+            // leading zero.
+            resultInfo.Code = string.Format("0x{0:X}", Convert.ToInt32(value));
+
+            return resultInfo;
+
+        }
+
+
+        /// <summary>
+        /// 尝试流程Ini配置文件
+        /// </summary>
+        public static string ReadIniValue(string section, string key, string defaultText, string iniFilePath)
+        {
+            try
+            {
+                // A missing file or any failure gives an empty string, not defaultText.
+                if (File.Exists(iniFilePath))
+                {
+
+                    int MAX_CHAR = 1024;
+                    StringBuilder temp = new StringBuilder(MAX_CHAR);
+
+                    UExterns.GetPrivateProfileString(section, key, defaultText, temp, MAX_CHAR, iniFilePath);
+                    return temp.ToString();
+                }
+            }
+            catch
+            {
+
+            }
+
+            return String.Empty;
+        }
+
+        public static string ReadUtcekaciIniValue(string section, string key)
+        {
+            //加密机
+            string iniFilePath = Environment.SystemDirectory + "\\" + "UTCEKACI";
+
+
+            return ReadIniValue(section, key, String.Empty, iniFilePath);
+        }
+
+        /// <summary>
+        /// 检查JSON返回是否正确
+        /// </summary>
+        public static bool CheckResult(string json)
+        {
+            bool isok = false;
+
+            // Only a top-level object whose Code prints as "0" counts. The JSON literal null gives
+            // false, while an array or an object without Code throws.
+            JObject result = (JObject)JsonConvert.DeserializeObject(json);
+
+            if(result != null)
+            {
+                if (result["Code"].ToString() == "0")
+                {
+                   isok = true;
+                }
+            }
+
+            return isok;
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace UtcSelfVarious.Entity
+{
+    class TEntity
+    {
+    }
+}
