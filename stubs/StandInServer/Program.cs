@@ -1,0 +1,20 @@
+// Stand-in for the vendor's web servers (update server and, later, the other endpoints the
+// product calls). Not the vendor's code: a small server bound to 127.0.0.1 on the port of its
+// setting "Urls" (appsettings.json), serving each endpoint from its data folder ("DataFolder").
+// In an .xml file the text {server} becomes this server's own address.
+using Microsoft.Extensions.FileProviders;
+
+var app = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory }).Build();
+var data = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, app.Configuration["DataFolder"] ?? "data"));
+
+// Update XML (<Update><Soft Name=..>..</Soft></Update>), e.g. /res/c/pc/install.xml.
+app.MapGet("/{**path}", async (HttpContext ctx, string path) =>
+{
+    var file = Path.GetFullPath(Path.Combine(data, path));
+    if (!file.StartsWith(data) || !File.Exists(file)) return Results.NotFound();
+    if (!file.EndsWith(".xml", StringComparison.OrdinalIgnoreCase)) return Results.File(file, "application/octet-stream");
+    var xml = (await File.ReadAllTextAsync(file)).Replace("{server}", $"{ctx.Request.Scheme}://{ctx.Request.Host}");
+    return Results.Text(xml, "text/xml");
+});
+
+app.Run();
