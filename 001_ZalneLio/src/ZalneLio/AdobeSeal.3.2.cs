@@ -32,6 +32,7 @@ using ZalneLio;
 using UTCKeyOcxLib;
 using Newtonsoft.Json.Converters;
 using Utc.Crypto;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {
@@ -765,8 +766,8 @@ namespace ZalneLio
             {
                 // The slot logout and library disposal happen once, after every file has been
                 // processed.
-                Pridevio.Utils.UTCServices.LogoutSlot();
-                Pridevio.Utils.UTCServices.DisposeLibrary();
+                Pridevio.Utils.PRIDEVIOServices.LogoutSlot();
+                Pridevio.Utils.PRIDEVIOServices.DisposeLibrary();
             }
         }
 
@@ -826,8 +827,8 @@ namespace ZalneLio
             }
             finally
             {
-                Pridevio.Utils.UTCServices.LogoutSlot();
-                Pridevio.Utils.UTCServices.DisposeLibrary();
+                Pridevio.Utils.PRIDEVIOServices.LogoutSlot();
+                Pridevio.Utils.PRIDEVIOServices.DisposeLibrary();
             }
         }
 

@@ -15,6 +15,7 @@ using UES.API;
 using Pridevio.Cores;
 using System.Net.NetworkInformation;
 using System.Management;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {

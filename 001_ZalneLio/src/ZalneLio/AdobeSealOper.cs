@@ -14,6 +14,7 @@ using System.Security.Cryptography.Xml;
 using iTextSharp.text.xml.xmp;
 using iTextSharp.text.pdf.parser;
 using Pridevio.Utils;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {

@@ -11,6 +11,7 @@ using System.Diagnostics;
 using Microsoft.Office.Interop;
 using ZalneLio.Utils;
 using System.Windows.Forms;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 
 namespace ZalneLio

@@ -1,5 +1,4 @@
 using Net.Pkcs11Interop.HighLevelAPI;
-using Net.Pkcs11Interop.HighLevelAPI.Helpers;
 using TorbeRio;
 
 namespace TorbeRio

@@ -7,6 +7,8 @@ using TorbeRio;
 using Pridevio.Cores;
 using Pridevio.Entities;
 using Pridevio.Utils;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace privedor
 {
@@ -44,7 +46,7 @@ namespace privedor
                         logger.Error(utcService.index(ckr) + ",登录失败" + e.ToString());
                         return JsonConvert.SerializeObject(ret);
                     }
-                    if (ckr == CKR.PIN_INCORRECT)
+                    if (ckr == CKR.CKR_PIN_INCORRECT)
                     {
                         // A wrong PIN is reported with the loaded key types attached to the
                         // result.
@@ -52,7 +54,7 @@ namespace privedor
                         logger.Error(JsonConvert.SerializeObject(ret));
                         return JsonConvert.SerializeObject(ret);
                     }
-                    if (ckr == CKR.OK || ckr == CKR.USER_ALREADY_LOGGED_IN)
+                    if (ckr == CKR.CKR_OK || ckr == CKR.CKR_USER_ALREADY_LOGGED_IN)
                     {
                         // The PIN is remembered here. GetPKCS10 falls back to UtcEUkey.KeyPin when
                         // its keyPin argument is empty.
@@ -593,7 +595,7 @@ namespace privedor
                 // the PIN works on the slot directly.
                 _selectedSlot = GetSlotWithoutLogin();
                 ckr = _selectedSlot.InitPin(pin);
-                if (ckr == CKR.OK)
+                if (ckr == CKR.CKR_OK)
                 {
                     ret.Code = "0";
                     ret.Message = "init success";

@@ -12,6 +12,10 @@ using Pridevio.Cores;
 using Pridevio.Entities;
 using Pridevio.Utils;
 using TorbeRio;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 namespace privedor
 {
@@ -577,32 +581,32 @@ namespace privedor
 
                                                 if ("CKA_TOKEN".Equals(key))
                                                 {
-                                                    objectAttribute = new ObjectAttribute(objectAttribute.Type, true);
+                                                    objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, true);
                                                 }
 
                                                 if ("CKA_PRIVATE".Equals(key))
                                                 {
-                                                    objectAttribute = new ObjectAttribute(objectAttribute.Type, true);
+                                                    objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, true);
                                                 }
 
                                                 if ("CKA_MODIFIABLE".Equals(key))
                                                 {
-                                                    objectAttribute = new ObjectAttribute(objectAttribute.Type, false);
+                                                    objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, false);
                                                 }
 
                                                 if ("CKA_LABEL".Equals(key))
                                                 {
-                                                    objectAttribute = new ObjectAttribute(objectAttribute.Type, valueBytes);
+                                                    objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, valueBytes);
                                                 }
 
                                                 if ("CKA_VALUE".Equals(key))
                                                 {
-                                                    objectAttribute = new ObjectAttribute(objectAttribute.Type, encryptedSeal);
+                                                    objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, encryptedSeal);
                                                 }
 
                                                 if ("CKA_APPLICATION".Equals(key))
                                                 {
-                                                    objectAttribute = new ObjectAttribute(objectAttribute.Type, "utc");
+                                                    objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, "utc");
                                                 }
 
                                                 if (!"".Equals(objValue[i]))
@@ -785,6 +789,18 @@ namespace privedor
         private static string CFCA_GetVersion()
         {
             return UTCFn.CommonReflect_CFCA("CFCA_GetVersion", getType, InstanceOB, null, null).ToString();
+        }
+
+        [Obsolete("UTCWinApiAndComR.GetLastErrorDesc")]
+        private static string GetLastErrorDesc()
+        {
+            return Pridevio.Utils.UTCWinApiAndComR.GetLastErrorDesc(getType, InstanceOB);
+        }
+
+        [Obsolete("UTCWinApiAndComR.CFCA_CheckCertificateChain")]
+        private static bool CFCA_CheckCertificateChain()
+        {
+            return Pridevio.Utils.UTCWinApiAndComR.CFCA_CheckCertificateChain(getType, InstanceOB);
         }
 
         [Obsolete("UTCWinApiAndComR.CFCA_HavePermissiontoGenerateKeyPair")]

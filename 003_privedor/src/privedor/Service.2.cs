@@ -1,4 +1,3 @@
-using Gif.Components;
 using Net.Pkcs11Admin;
 using Net.Pkcs11Interop.Common;
 using Net.Pkcs11Interop.HighLevelAPI;
@@ -12,17 +11,17 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using PriveDor.BLL;
 using Pridevio.BLL;
-using Pridevio.BLL.Models;
 using Pridevio.Cores;
-using Pridevio.Entities.Models;
-using Pridevio.Entities.Requests;
-using Pridevio.Entities.Responses;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
 using TorbeRio;
 using static TorbeRio.UTCERROR;
 using static TorbeRio.UTCPIN;
 using static TorbeRio.UTCENUM;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCRenewKey = PriveDor.BLL.PRIDEVIORenewKey;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 namespace privedor
 {
@@ -453,7 +452,7 @@ namespace privedor
                             subject2 = subject2.Replace("\r\n", "");
                             // The existing subject is carried over while startTime and endTime
                             // replace the recorded validity period.
-                            IList<ObjectAttribute> attributesKU = DoAuthStr(obj, tokenSerial, subject2, appTag2, true, true, startTime, endTime, false, "", false, "", false, "", false, "", false, "");
+                            List<ObjectAttribute> attributesKU = DoAuthStr(obj, tokenSerial, subject2, appTag2, true, true, startTime, endTime, false, "", false, "", false, "", false, "", false, "");
                             if (UTCKey.CreateObjectToKey(_selectedSlot, attributesKU))
                             {
                                 rt.Code = "0";
@@ -475,7 +474,7 @@ namespace privedor
                 // new validity period.
                 if (isThere == false)
                 {
-                    IList<ObjectAttribute> attributesKU = DoAuthStr(null, tokenSerial, "", appTag2, false, true, startTime, endTime, false, "", false, "", false, "", false, "", false, "");
+                    List<ObjectAttribute> attributesKU = DoAuthStr(null, tokenSerial, "", appTag2, false, true, startTime, endTime, false, "", false, "", false, "", false, "", false, "");
                     if (UTCKey.CreateObjectToKey(_selectedSlot, attributesKU))
                     {
                         rt.Code = "0";

@@ -8,11 +8,7 @@ using System.Security.Cryptography.X509Certificates;
 using TorbeRio;
 using Net.Pkcs11Interop;
 
-using privedor.extsrv;
-using Utc.Models;
 using Pridevio.Utils;
-using Pridevio.Utils.Util;
-using Pridevio.Utils.DB;
 using Pridevio.Entities;
 using Pridevio.Cores;
 
@@ -23,7 +19,10 @@ using System.Management;
 using Pridevio.Utils.NLog;
 
 using PriveDor.Skf.API;
-using PriveDor.Skf.SEntity;
+using static PriveDor.Skf.SEntity;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCAuth = Pridevio.Cores.PRIDEVIOAuth;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace privedor
 {
@@ -314,7 +313,7 @@ namespace privedor
                                                 {
                                                     logger.Error("网络是通的");
                                                     //检查是否能访问授权服务器
-                                                   if (GlobalVars.IsConnectUtcServer)
+                                                   if (GlobalVars.IsConnectPridevioServer)
                                                    {
                                                        logger.Error("外网进入");
                                                        UTCAuth auth = new UTCAuth();

@@ -7,7 +7,6 @@ using Net.Pkcs11Interop.Common;
 using Net.Pkcs11Interop.HighLevelAPI;
 using Net.Pkcs11Admin;
 using Pridevio.Utils.NLog;
-using Utc.Utility;
 using Newtonsoft.Json;
 using System.Net.Sockets;
 using System.Web.Script.Serialization;
@@ -19,9 +18,12 @@ using Pridevio.Utils;
 using privedor;
 using Newtonsoft.Json.Linq;
 using System.Security.Cryptography;
-using Pridevio.Utils.ExceptionHandler;
 using System.Web.SessionState;
 using Pridevio.Cores;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCAuth = Pridevio.Cores.PRIDEVIOAuth;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace privedor
 {
@@ -216,7 +218,7 @@ namespace privedor
                                                     if (GlobalVars.IsConnectNetwork)
                                                     {
                                                         logger.Error("网络是通的");
-                                                        if (GlobalVars.IsConnectUtcServer)
+                                                        if (GlobalVars.IsConnectPridevioServer)
                                                         {
                                                             logger.Error("联网了");
                                                             UTCAuth utcAuth = new UTCAuth();
@@ -329,12 +331,12 @@ namespace privedor
                 }
                 string dllName = keys[0];
                 logger.Info("dllName,dll名称：" + dllName);
-                Net.Pkcs11Interop.LowLevelAPI41.Pkcs11 pkcs11 = new Net.Pkcs11Interop.LowLevelAPI41.Pkcs11(dllName, false);
-                Net.Pkcs11Interop.HighLevelAPI.Pkcs11 pkcs112 = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11(dllName, AppType.SingleThreaded, InitType.WithFunctionList);
-                List<Slot> slots = pkcs112.GetSlotList(SlotsType.WithOrWithoutTokenPresent);
+                Net.Pkcs11Interop.LowLevelAPI41.Pkcs11Library pkcs11 = new Net.Pkcs11Interop.LowLevelAPI41.Pkcs11Library(dllName, false);
+                Net.Pkcs11Interop.HighLevelAPI.IPkcs11Library pkcs112 = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().Pkcs11LibraryFactory.LoadPkcs11Library(new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories(), dllName, AppType.SingleThreaded, InitType.WithFunctionList);
+                List<Net.Pkcs11Interop.HighLevelAPI.ISlot> slots = pkcs112.GetSlotList(SlotsType.WithOrWithoutTokenPresent);
                 int slotCount = 0;
                 CK_SLOT_INFO info = default(CK_SLOT_INFO);
-                foreach (Slot slot in slots)
+                foreach (Net.Pkcs11Interop.HighLevelAPI.ISlot slot in slots)
                 {
                     try
                     {

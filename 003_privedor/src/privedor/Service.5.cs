@@ -1,9 +1,7 @@
-using Gif.Components;
 using Net.Pkcs11Admin;
 using Net.Pkcs11Interop.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SealAdapt;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +11,8 @@ using Pridevio.Cores;
 using Pridevio.Entities;
 using Pridevio.Utils;
 using TorbeRio;
-using Pridevio.Entities.com.infostrategy.to.mdata;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace privedor
 {
@@ -687,7 +686,7 @@ namespace privedor
                             // followed by UTCKEYTAG.utckey. A serial in any other form gives a
                             // different key.
                             string publicKey = (xx != null ? p11ti.SerialNumber : "") + TorbeRio.UTCKEYTAG.utckey;
-                            byte[] decpic = TorbeRio.UTCEnDe.UTCDecryptString(ret, publicKey);
+                            byte[] decpic = TorbeRio.PRIDEVIOEnDe.UTCDecryptString(ret, publicKey);
                             // Label "12" holds a handwritten signature. An ink stream beginning
                             // with "utcink" or "zycink", in any case, is rendered through
                             // draw(100). Other content is returned as the decrypted bytes.
@@ -696,7 +695,7 @@ namespace privedor
                                 string aaa = System.Text.Encoding.Default.GetString(decpic);
                                 if (aaa.ToLower().StartsWith("utcink") || aaa.ToLower().StartsWith("zycink"))
                                 {
-                                    UTCInk utcinkData = new UTCInk();
+                                    ZalneLio.UTCInk utcinkData = new ZalneLio.UTCInk();
                                     // If StreamIn returns false, ret keeps the text read from the
                                     // object.
                                     if (utcinkData.StreamIn(aaa))
@@ -908,14 +907,14 @@ namespace privedor
             string p11tiSer = p11ti.SerialNumber;
             //印章由加密卡唯一序列号解密
             string publicKey = p11tiSer + TorbeRio.UTCKEYTAG.utckey;
-            byte[] decpic = TorbeRio.UTCEnDe.UTCDecryptString(ret, publicKey);
+            byte[] decpic = TorbeRio.PRIDEVIOEnDe.UTCDecryptString(ret, publicKey);
             //安全卡手写签名多了一个签名类型的判断
             if (ckaLabel.Equals("12"))
             {
                 string aaa = System.Text.Encoding.Default.GetString(decpic);
                 if (aaa.ToLower().StartsWith("utcink") || aaa.ToLower().StartsWith("zycink"))
                 {
-                    UTCInk utcinkData = new UTCInk();
+                    ZalneLio.UTCInk utcinkData = new ZalneLio.UTCInk();
                     if (utcinkData.StreamIn(aaa))
                     {
                         ret  = Convert.ToBase64String(utcinkData.draw(100));
@@ -950,7 +949,7 @@ namespace privedor
         public string GetAllSeal(string pin)
         {
             // Delegates to ZalneLio in NoEncSealStr mode, which handles login and cleanup.
-            ZalneLio zalneLio = new ZalneLio(Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr);
+            Pridevio.Cores.ZalneLio zalneLio = new Pridevio.Cores.ZalneLio(Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr);
             return zalneLio.GetSealImage(pin);
         }
 
@@ -961,7 +960,7 @@ namespace privedor
         /// <returns></returns>
         public string GetAllSeal(string pin,string proID)
         {
-            ZalneLio zalneLio = new ZalneLio(Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr);
+            Pridevio.Cores.ZalneLio zalneLio = new Pridevio.Cores.ZalneLio(Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr);
             return zalneLio.GetSealImage(pin,proID);
         }
 

@@ -20,15 +20,15 @@ namespace privedor
         /// <param name="KidAndUTCkey"></param>
         /// <returns></returns>
         [Obsolete]
-        public List<Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute> DoSealParm(string authStr, string KidAndUTCkey, bool isNotEmptySealParm)
+        public List<Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute> DoSealParm(string authStr, string KidAndUTCkey, bool isNotEmptySealParm)
         {
             string authStrEncry = "";
             // The plaintext is encoded with Encoding.Default before encryption, and every reader
             // decodes the decrypted bytes with Encoding.Default, so both sides must change
             // together. Callers pass the token serial number followed by UTCKEYTAG.utckey as the
             // key.
-            authStrEncry = TorbeRio.UTCEnDe.UTCEncryptString(Encoding.Default.GetBytes(authStr), KidAndUTCkey);
-            List<Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute> pattList = new List<Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute>();
+            authStrEncry = TorbeRio.PRIDEVIOEnDe.UTCEncryptString(Encoding.Default.GetBytes(authStr), KidAndUTCkey);
+            List<Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute> pattList = new List<Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute>();
             Net.Pkcs11Admin.Configuration.ClassAttributesDefinition laCad = Pkcs11Admin.Instance.Config.DataObjectAttributes;
             String key = null;
             String value = null;
@@ -44,7 +44,7 @@ namespace privedor
 
             foreach (var aDataAtt in laCad.CommonAttributes)
             {
-                Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute aDataObjAtt = Net.Pkcs11Admin.Configuration.StringUtils.GetDefaultAttribute(
+                Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute aDataObjAtt = Net.Pkcs11Admin.Configuration.StringUtils.GetDefaultAttribute(
                     aDataAtt.Value, aDataAtt.CreateDefaultValue);
                 Net.Pkcs11Admin.Configuration.StringUtils.GetAttributeNameAndValue(aDataObjAtt, out key, out value);
 
@@ -53,30 +53,30 @@ namespace privedor
                 byte[] keyParmBytes = Encoding.Default.GetBytes(keyParm[keyParmIndex].ToString());
                 if ("CKA_TOKEN".Equals(key))
                 {
-                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute(aDataObjAtt.Type, true);
+                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(aDataObjAtt.Type, true);
                 }
                 if ("CKA_PRIVATE".Equals(key))
                 {
-                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute(aDataObjAtt.Type, true);
+                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(aDataObjAtt.Type, true);
                 }
                 // The object is written with CKA_MODIFIABLE false, so later changes go through
                 // delete and re-create, as AddSealParmWithOutLogOut and
                 // UpdateSealParmWithOutLogOut do.
                 if ("CKA_MODIFIABLE".Equals(key))
                 {
-                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute(aDataObjAtt.Type, false);
+                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(aDataObjAtt.Type, false);
                 }
                 if ("CKA_LABEL".Equals(key))
                 {
-                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute(aDataObjAtt.Type, keyParmBytes);
+                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(aDataObjAtt.Type, keyParmBytes);
                 }
                 if ("CKA_VALUE".Equals(key))
                 {
-                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute(aDataObjAtt.Type, keyParmBytes);
+                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(aDataObjAtt.Type, keyParmBytes);
                 }
                 if ("CKA_APPLICATION".Equals(key))
                 {
-                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute(aDataObjAtt.Type, CkaAppLabel);
+                    aDataObjAtt = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(aDataObjAtt.Type, CkaAppLabel);
                 }
                 // An attribute whose positional keyParm entry is "" is left out of the template.
                 // Non-string entries such as the bool true never equal "" and are always kept.
@@ -104,7 +104,7 @@ namespace privedor
         public string SetLisence(string pin)
         {
             TorbeRio.Return rs = new TorbeRio.Return();
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             if (pin == null || pin.Equals(""))
             {//参数类型错误
                 rs = TorbeRio.UTCENUM.codeStr(TorbeRio.UTCENUM.DES(TorbeRio.CODECLA.E0x03000001));
@@ -169,12 +169,12 @@ namespace privedor
                             // bytes are read back with Encoding.Default to match how DoSealParm
                             // encoded them.
                             string strImportEn = System.Text.Encoding.UTF8.GetString(utcValueB);
-                            byte[] strImport = TorbeRio.UTCEnDe.UTCDecryptString(strImportEn, skey);
+                            byte[] strImport = TorbeRio.PRIDEVIOEnDe.UTCDecryptString(strImportEn, skey);
                             strImportEn = System.Text.Encoding.Default.GetString(strImport);
                             // Line breaks are stripped from the decrypted text before it goes into
                             // DoAuthStr.
                             strImportEn = strImportEn.Replace("\r\n", "");
-                            List<Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute> pattList = DoAuthStr(
+                            List<Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute> pattList = DoAuthStr(
                                 p11d, sn, strImportEn, skey,
                                 true, false, "", "", false,
                                 "", false, "", false,
@@ -205,7 +205,7 @@ namespace privedor
                 // object passed to DoAuthStr.
                 if (!isSealParmCon)
                 {
-                    List<Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute> dataAttributeList = DoAuthStr(
+                    List<Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute> dataAttributeList = DoAuthStr(
                         null, sn, "",
                         skey, false, false, "",
                         "", false, "",
@@ -250,7 +250,7 @@ namespace privedor
         /// <returns></returns>
         public string SetSealParm(string pin, string sealID, string sealType, string sealName)
         {
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             TorbeRio.Return rs = new TorbeRio.Return();
             try
             {
@@ -276,7 +276,7 @@ namespace privedor
             String strSealID = "sealID";
             String strSealType = "sealType";
             String strSealName = "sealName";
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             if (pin == null || pin.Equals(""))
             {//参数类型错误
                 rs = TorbeRio.UTCENUM.codeStr(TorbeRio.UTCENUM.DES(TorbeRio.CODECLA.E0x03000001));
@@ -331,7 +331,7 @@ namespace privedor
                     }
                 }
                 loginAndRemeberPin(pin);
-                List<Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute> p11doiAttributeList = DoSealParm(strKDFDgVal, skey, false);
+                List<Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute> p11doiAttributeList = DoSealParm(strKDFDgVal, skey, false);
                 if (Pridevio.Cores.UTCKey.CreateObjectToKey(_selectedSlot, p11doiAttributeList))
                 {//成功
                     rs.Code = "0";
@@ -358,7 +358,7 @@ namespace privedor
         public string GetSealParm(string pin)
         {
             TorbeRio.Return rs = new TorbeRio.Return();
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             try
             {
                 return GetSealParmWithOutLogOut(pin);
@@ -377,7 +377,7 @@ namespace privedor
         internal string GetSealParmWithOutLogOut(string pin)
         {
             TorbeRio.Return rs = new TorbeRio.Return();
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
 
             if (pin == null || pin.Equals(""))
             {//参数类型错误
@@ -416,7 +416,7 @@ namespace privedor
                         byte[] utcValueB = null;
                         _selectedSlot.ExportDataObject(p11d, out utcValue, out utcValueB);
                         string strImportEn = System.Text.Encoding.UTF8.GetString(utcValueB);
-                        byte[] strImport = TorbeRio.UTCEnDe.UTCDecryptString(strImportEn, skey);
+                        byte[] strImport = TorbeRio.PRIDEVIOEnDe.UTCDecryptString(strImportEn, skey);
 
                         strImportEn = System.Text.Encoding.Default.GetString(strImport);
                         p11doiCount += 1;
@@ -449,7 +449,7 @@ namespace privedor
         internal string GetSealParmWithOutLogOut(List<Pkcs11DataObjectInfo> p11doi, Pkcs11TokenInfo p11ti)
         {
             TorbeRio.Return rs = new TorbeRio.Return();
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
 
             if (p11doi == null || p11doi.Equals("") || p11ti == null || p11ti.Equals(""))
             {//参数类型错误
@@ -473,7 +473,7 @@ namespace privedor
                         byte[] utcValueB = null;
                         _selectedSlot.ExportDataObject(p11d, out utcValue, out utcValueB);
                         string strImportEn = System.Text.Encoding.UTF8.GetString(utcValueB);
-                        byte[] strImport = TorbeRio.UTCEnDe.UTCDecryptString(strImportEn, skey);
+                        byte[] strImport = TorbeRio.PRIDEVIOEnDe.UTCDecryptString(strImportEn, skey);
 
                         strImportEn = System.Text.Encoding.Default.GetString(strImport);
                         p11doiCount += 1;
@@ -507,7 +507,7 @@ namespace privedor
         public string AddSealParm(string pin, string sealID, string sealType, string sealName)
         {
             TorbeRio.Return rs = new TorbeRio.Return();
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             try
             {
                 return AddSealParmWithOutLogOut(pin, sealID, sealType, sealName);
@@ -533,7 +533,7 @@ namespace privedor
             String strSealID = "sealID";
             String strSealType = "sealType";
             String strSealName = "sealName";
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             bool isAdded = false;
             if (pin == null || pin.Equals(""))
             {//参数类型错误
@@ -578,7 +578,7 @@ namespace privedor
                             byte[] utcValueB = null;
                             _selectedSlot.ExportDataObject(p11d, out utcValue, out utcValueB);
                             string strImportEn = System.Text.Encoding.UTF8.GetString(utcValueB);
-                            byte[] strImport = TorbeRio.UTCEnDe.UTCDecryptString(strImportEn, skey);
+                            byte[] strImport = TorbeRio.PRIDEVIOEnDe.UTCDecryptString(strImportEn, skey);
                             strImportEn = System.Text.Encoding.Default.GetString(strImport);
                             JArray sealParmArray = null;
                             JArray resultArray = null;
@@ -649,7 +649,7 @@ namespace privedor
                             // whether or not an existing sealID matched.
                             if (isAdded)
                             {//添加成功
-                                List<Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute> p11doiAttributeList = DoSealParm(strImportEn, skey, true);
+                                List<Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute> p11doiAttributeList = DoSealParm(strImportEn, skey, true);
                                 if (Pridevio.Cores.UTCKey.CreateObjectToKey(_selectedSlot, p11doiAttributeList))
                                 {//成功
                                     rs.Code = "0";
@@ -701,7 +701,7 @@ namespace privedor
         public string UpdateSealParm(string pin, string sealID, string sealType, string sealName)
         {
             TorbeRio.Return rs = new TorbeRio.Return();
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             try
             {
                 return SetSealParmWithOutLogOut(pin, sealID, sealType, sealName);
@@ -723,7 +723,7 @@ namespace privedor
         internal string UpdateSealParmWithOutLogOut(string pin, string sealID, string sealType, string sealName)
         {
             TorbeRio.Return rs = new TorbeRio.Return();
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             string strSealID = "sealID";
             string strSealType = "sealType";
             string strSealName = "sealName";
@@ -768,7 +768,7 @@ namespace privedor
                             byte[] utcValueB = null;
                             _selectedSlot.ExportDataObject(p11d, out utcValue, out utcValueB);
                             string strImportEn = System.Text.Encoding.UTF8.GetString(utcValueB);
-                            byte[] strImport = TorbeRio.UTCEnDe.UTCDecryptString(strImportEn, skey);
+                            byte[] strImport = TorbeRio.PRIDEVIOEnDe.UTCDecryptString(strImportEn, skey);
                             strImportEn = System.Text.Encoding.Default.GetString(strImport);
                             int count = 0;
                             JArray sealParmArray = (JArray)JsonConvert.DeserializeObject(strImportEn);
@@ -824,7 +824,7 @@ namespace privedor
                             }
                             if (isAdded)
                             {//添加成功
-                                List<Net.Pkcs11Interop.HighLevelAPI.ObjectAttribute> p11doiAttributeList = DoSealParm(strImportEn, skey, true);
+                                List<Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute> p11doiAttributeList = DoSealParm(strImportEn, skey, true);
                                 if (Pridevio.Cores.UTCKey.CreateObjectToKey(_selectedSlot, p11doiAttributeList))
                                 {//成功
                                     rs.Code = "0";

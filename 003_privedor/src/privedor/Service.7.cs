@@ -13,8 +13,11 @@ using Newtonsoft.Json.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Pridevio.Cores;
 using Net.Pkcs11Interop.Common;
-using Utc.Utility.Enhance;
 using Net.Pkcs11Interop.HighLevelAPI;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 namespace privedor
 {

@@ -21,6 +21,10 @@ using Net.Pkcs11Admin.Configuration;
 using Net.Pkcs11Interop;
 using Net.Pkcs11Interop.Common;
 using Net.Pkcs11Interop.HighLevelAPI;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCAuth = Pridevio.Cores.PRIDEVIOAuth;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 
 namespace privedor
@@ -274,27 +278,27 @@ namespace privedor
                 byte[] labelValue = Encoding.Default.GetBytes(obj[i00].ToString());
                 if ("CKA_TOKEN".Equals(attributeTypeString))//持久
                 {
-                    attribute = new ObjectAttribute(attribute.Type, true);
+                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, true);
                 }
                 if ("CKA_PRIVATE".Equals(attributeTypeString))//私有
                 {
-                    attribute = new ObjectAttribute(attribute.Type, true);
+                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, true);
                 }
                 if ("CKA_MODIFIABLE".Equals(attributeTypeString))//修改
                 {
-                    attribute = new ObjectAttribute(attribute.Type, false);
+                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, false);
                 }
                 if ("CKA_LABEL".Equals(attributeTypeString))
                 {
-                    attribute = new ObjectAttribute(attribute.Type, labelValue);
+                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, labelValue);
                 }
                 if ("CKA_VALUE".Equals(attributeTypeString))//签章数据值
                 {
-                    attribute = new ObjectAttribute(attribute.Type, labelValue);
+                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, labelValue);
                 }
                 if ("CKA_APPLICATION".Equals(attributeTypeString))//存钥匙的注释
                 {
-                    attribute = new ObjectAttribute(attribute.Type, labelStr);
+                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, labelStr);
                 }
                 if (!"".Equals(obj[i00]))
                 {
@@ -453,27 +457,27 @@ namespace privedor
                                 byte[] labelValue = Encoding.Default.GetBytes(obj1[i00].ToString());
                                 if ("CKA_TOKEN".Equals(attributeTypeString))//持久
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, true);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, true);
                                 }
                                 if ("CKA_PRIVATE".Equals(attributeTypeString))//私有
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, true);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, true);
                                 }
                                 if ("CKA_MODIFIABLE".Equals(attributeTypeString))//修改
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, false);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, false);
                                 }
                                 if ("CKA_LABEL".Equals(attributeTypeString))
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, labelValue);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, labelValue);
                                 }
                                 if ("CKA_VALUE".Equals(attributeTypeString))//签章数据值
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, UTCAesEncryString);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, UTCAesEncryString);
                                 }
                                 if ("CKA_APPLICATION".Equals(attributeTypeString))//存钥匙的注释
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, "utc");
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, "utc");
                                 }
                                 if (!"".Equals(obj1[i00]))
                                 {
@@ -614,27 +618,27 @@ namespace privedor
                                 byte[] labelValue = Encoding.Default.GetBytes(obj1[i00].ToString());
                                 if ("CKA_TOKEN".Equals(attributeTypeString))//持久
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, true);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, true);
                                 }
                                 if ("CKA_PRIVATE".Equals(attributeTypeString))//私有
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, true);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, true);
                                 }
                                 if ("CKA_MODIFIABLE".Equals(attributeTypeString))//修改
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, false);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, false);
                                 }
                                 if ("CKA_LABEL".Equals(attributeTypeString))
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, labelValue);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, labelValue);
                                 }
                                 if ("CKA_VALUE".Equals(attributeTypeString))//签章数据值
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, UTCAesEncryUTF8);
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, UTCAesEncryUTF8);
                                 }
                                 if ("CKA_APPLICATION".Equals(attributeTypeString))//存钥匙的注释
                                 {
-                                    attribute = new ObjectAttribute(attribute.Type, "utc");
+                                    attribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(attribute.Type, "utc");
                                 }
                                 if (!"".Equals(obj1[i00]))
                                 {
@@ -714,7 +718,7 @@ namespace privedor
         {
             CKR ret = CKR.CKR_OK;
             TorbeRio.Return result = new TorbeRio.Return();
-            Pridevio.Utils.UTCServices u = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             if (authcode == null || authcode.Equals("") || pin == null || pin.Equals(""))
             {
                 result = TorbeRio.UTCENUM.codeStr(TorbeRio.UTCENUM.DES(CODECLA.E0x03000001));
@@ -823,7 +827,7 @@ namespace privedor
         [Obsolete("待废弃")]
         public string ResetPwdInternal(string pin)
         {
-            return Pridevio.Utils.UTCFn.SerializeToJson(PriveDor.BLL.UTCResetKey.InitKeyPin(pin));
+            return Pridevio.Utils.PRIDEVIOFn.SerializeToJson(PriveDor.BLL.PRIDEVIOResetKey.InitKeyPin(pin));
         }
         #endregion
         #endregion

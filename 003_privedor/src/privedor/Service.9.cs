@@ -10,15 +10,16 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Pridevio.Utils.NLog;
 using TorbeRio;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace privedor{
   internal partial class Service
   {
     public string DelSealInfo(string pin, string num)
     {
-      CKR ckr = CKR.OK;
+      CKR ckr = CKR.CKR_OK;
       TorbeRio.Return @return = new TorbeRio.Return();
-      Pridevio.Utils.UTCServices utcServices = new Pridevio.Utils.UTCServices();
+      Pridevio.Utils.PRIDEVIOServices utcServices = new Pridevio.Utils.PRIDEVIOServices();
       if (pin == null || pin.Equals("") || (num == null || num.Equals("")))
       {
         @return = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000001));
@@ -50,7 +51,7 @@ namespace privedor{
           {
             ++num1;
             ckr = Pridevio.Cores.UTCKey.DeleteObjectFormKey(Service._selectedSlot, pkcs11DataObjectInfo);
-            if (ckr == CKR.OK)
+            if (ckr == CKR.CKR_OK)
             {
               @return.Code = "0";
               @return.Result = "success";
@@ -76,7 +77,7 @@ namespace privedor{
       }
       finally
       {
-        this.LogOutFromSlot();
+        LogOutFromSlot();
         this.DisposeLibrary();
       }
       return JsonConvert.SerializeObject((object) @return);
@@ -84,9 +85,9 @@ namespace privedor{
 
     public string DelSealInfo(string pin, string num, string proID)
     {
-      CKR ckr = CKR.OK;
+      CKR ckr = CKR.CKR_OK;
       TorbeRio.Return @return = new TorbeRio.Return();
-      Pridevio.Utils.UTCServices utcServices = new Pridevio.Utils.UTCServices();
+      Pridevio.Utils.PRIDEVIOServices utcServices = new Pridevio.Utils.PRIDEVIOServices();
       if (pin == null || pin.Equals("") || (num == null || num.Equals("")))
       {
         @return = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000001));
@@ -125,7 +126,7 @@ namespace privedor{
             {
               return utcServices.HandleException(ex, out @return);
             }
-            if (ckr == CKR.OK)
+            if (ckr == CKR.CKR_OK)
             {
               @return.Code = "0";
               @return.Result = "success";
@@ -150,7 +151,7 @@ namespace privedor{
       }
       finally
       {
-        this.LogOutFromSlot();
+        LogOutFromSlot();
       }
       return JsonConvert.SerializeObject((object) @return);
     }
@@ -159,7 +160,7 @@ namespace privedor{
     {
       CKR ckr = (CKR) 1000U;
       TorbeRio.Return returnn = new TorbeRio.Return();
-      Pridevio.Utils.UTCServices utcServices = new Pridevio.Utils.UTCServices();
+      Pridevio.Utils.PRIDEVIOServices utcServices = new Pridevio.Utils.PRIDEVIOServices();
       if (dn == null || dn.Equals("") || (pin == null || pin.Equals("")))
       {
         returnn = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000001));
@@ -241,7 +242,7 @@ namespace privedor{
         {
           returnn = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000027));
           logger.Error(utcServices.index(ckr) + ",登录失败" + ex1.ToString());
-          if (ckr == CKR.USER_ALREADY_LOGGED_IN)
+          if (ckr == CKR.CKR_USER_ALREADY_LOGGED_IN)
           {
             try
             {
@@ -258,9 +259,9 @@ namespace privedor{
           {
             try
             {
-              Pridevio.Utils.UTCServices utcServices1 = new Pridevio.Utils.UTCServices();
+              Pridevio.Utils.PRIDEVIOServices utcServices1 = new Pridevio.Utils.PRIDEVIOServices();
               Service._selectedSlot = utcServices1.GetSelectedSlot(pin);
-              ckr = CKR.OK;
+              ckr = CKR.CKR_OK;
               logger.Error(ckr.ToString() + ",登录失败后在来一次：" + ex1.ToString());
             }
             catch (Exception ex2)
@@ -269,7 +270,7 @@ namespace privedor{
             }
           }
         }
-        if (ckr == CKR.USER_ALREADY_LOGGED_IN)
+        if (ckr == CKR.CKR_USER_ALREADY_LOGGED_IN)
         {
           try
           {
@@ -297,7 +298,7 @@ namespace privedor{
                 if (dn.Equals(s))
                 {
                   ckr = Service._selectedSlot.DeleteObject(pkcs11CertificateInfo);
-                  if (ckr == CKR.OK)
+                  if (ckr == CKR.CKR_OK)
                   {
                     string str = Encoding.Default.GetString(pkcs11CertificateInfo.CkaId);
                     foreach (Pkcs11KeyInfo pkcs11KeyInfo in pkcs11KeyInfoList1)
@@ -307,7 +308,7 @@ namespace privedor{
                         ckr = Service._selectedSlot.DeleteObject(pkcs11KeyInfo);
                     }
                   }
-                  if (ckr == CKR.OK)
+                  if (ckr == CKR.CKR_OK)
                   {
                     returnn.Code = "0";
                     returnn.Result = "success";
@@ -329,7 +330,7 @@ namespace privedor{
       }
       finally
       {
-        this.LogOutFromSlot();
+        LogOutFromSlot();
         this.DisposeLibrary();
       }
       return JsonConvert.SerializeObject((object) returnn);
@@ -346,7 +347,7 @@ namespace privedor{
     {
       TorbeRio.Return returnn = new TorbeRio.Return();
       certType = 1;
-      Pridevio.Utils.UTCServices utcServices = new Pridevio.Utils.UTCServices();
+      Pridevio.Utils.PRIDEVIOServices utcServices = new Pridevio.Utils.PRIDEVIOServices();
       if (UTCEnDe.readProfile("Cert", "NeedSetCert")[0].Contains("false"))
       {
         returnn.Code = "0";
@@ -399,7 +400,7 @@ namespace privedor{
       try
       {
         X509Certificate2 x509Certificate2 = new X509Certificate2(Convert.FromBase64String(certInfo));
-        if (this.GetSignerCertByDN(x509Certificate2.SubjectName.Name, false) != null)
+        if (GetSignerCertByDN(x509Certificate2.SubjectName.Name, false) != null)
         {
           returnn = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000053));
           return JsonConvert.SerializeObject((object) returnn);
@@ -409,7 +410,7 @@ namespace privedor{
         bool flag3 = false;
         try
         {
-          flag1 = this.CFCA_SetKeyAlgorithm(keyAlgorithm);
+          flag1 = CFCA_SetKeyAlgorithm(keyAlgorithm);
         }
         catch (Exception ex)
         {
@@ -419,7 +420,7 @@ namespace privedor{
             returnn = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000049));
             return JsonConvert.SerializeObject((object) returnn);
           }
-          logger.Error(ex.ToString() + this.GetLastErrorDesc());
+          logger.Error(ex.ToString() + GetLastErrorDesc());
           returnn = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000041));
           return JsonConvert.SerializeObject((object) returnn);
         }
@@ -427,11 +428,11 @@ namespace privedor{
         {
           try
           {
-            flag2 = this.CFCA_SetCSPInfo(keyLength, cspName);
+            flag2 = CFCA_SetCSPInfo(keyLength, cspName);
           }
           catch (Exception ex)
           {
-            logger.Error(ex.ToString() + this.GetLastErrorDesc());
+            logger.Error(ex.ToString() + GetLastErrorDesc());
             returnn = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000042));
             return JsonConvert.SerializeObject((object) returnn);
           }
@@ -442,11 +443,11 @@ namespace privedor{
           {
             try
             {
-              flag3 = this.CFCA_ImportSignCert(certType, certInfo, containerName);
+              flag3 = CFCA_ImportSignCert(certType, certInfo, containerName);
             }
             catch (Exception ex)
             {
-              logger.Error("单证：" + ex.ToString() + this.GetLastErrorDesc());
+              logger.Error("单证：" + ex.ToString() + GetLastErrorDesc());
               returnn = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000043));
               return JsonConvert.SerializeObject((object) returnn);
             }
@@ -458,7 +459,7 @@ namespace privedor{
           returnn.Result = "success";
           return JsonConvert.SerializeObject((object) returnn);
         }
-        logger.Error("接口返回false：" + this.GetLastErrorDesc());
+        logger.Error("接口返回false：" + GetLastErrorDesc());
         returnn = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000043));
         s = JsonConvert.SerializeObject((object) returnn);
       }
@@ -518,7 +519,7 @@ namespace privedor{
       if (sealID != "11" && sealID != "12")
         sealID = "11";
       TorbeRio.Return @return = new TorbeRio.Return();
-      Pridevio.Utils.UTCServices utcServices = new Pridevio.Utils.UTCServices();
+      Pridevio.Utils.PRIDEVIOServices utcServices = new Pridevio.Utils.PRIDEVIOServices();
       if (sealPath == null || sealID == null || (pin == null || sealPath.Equals("")) || (sealID.Equals("") || pin.Equals("")))
       {
         @return = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000001));
@@ -567,7 +568,7 @@ namespace privedor{
                 string Value1 = Encoding.Default.GetString(dataToArray);
                 if (Value1.ToLower().StartsWith("utcink") || Value1.ToLower().StartsWith("zycink"))
                 {
-                  UTCInk utcInk = new UTCInk();
+                  ZalneLio.UTCInk utcInk = new ZalneLio.UTCInk();
                   if (utcInk.StreamIn(Value1))
                     dataToArray = utcInk.draw(100);
                 }
@@ -606,7 +607,7 @@ namespace privedor{
       }
       finally
       {
-        this.LogOutFromSlot();
+        LogOutFromSlot();
         this.DisposeLibrary();
       }
       return JsonConvert.SerializeObject((object) @return);
@@ -615,7 +616,7 @@ namespace privedor{
     public string SaveSealById(string sealPath, string sealID, string pin)
     {
       TorbeRio.Return @return = new TorbeRio.Return();
-      Pridevio.Utils.UTCServices utcServices = new Pridevio.Utils.UTCServices();
+      Pridevio.Utils.PRIDEVIOServices utcServices = new Pridevio.Utils.PRIDEVIOServices();
       if (sealPath == null || sealID == null || (pin == null || sealPath.Equals("")) || (sealID.Equals("") || pin.Equals("")))
       {
         @return = UTCENUM.codeStr(UTCENUM.DES((Enum) CODECLA.E0x03000001));
@@ -662,7 +663,7 @@ namespace privedor{
               string Value1 = Encoding.Default.GetString(data);
               if (Value1.ToLower().StartsWith("utcink") || Value1.ToLower().StartsWith("zycink"))
               {
-                UTCInk utcInk = new UTCInk();
+                ZalneLio.UTCInk utcInk = new ZalneLio.UTCInk();
                 if (utcInk.StreamIn(Value1))
                   data = utcInk.draw(100);
               }
@@ -696,7 +697,7 @@ namespace privedor{
       }
       finally
       {
-        this.LogOutFromSlot();
+        LogOutFromSlot();
         this.DisposeLibrary();
       }
       return JsonConvert.SerializeObject((object) @return);

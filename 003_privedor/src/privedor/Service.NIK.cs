@@ -11,7 +11,6 @@ using Net.Pkcs11Interop.HighLevelAPI;
 using Net.Pkcs11Interop.LowLevelAPI41;
 using Net.Pkcs11Interop.LowLevelAPI80;
 using Pridevio.Cores; //计算key函数
-using Utc;//枚举接口
 using Pridevio.Entities;//模型
 using Pridevio.Utils;//数据转换
 using TorbeRio; //枚举接口
@@ -21,7 +20,10 @@ using NLog;
 using System.IO;
 using Pridevio.Utils.NLog;
 using System.Drawing;
-using Net.Pkcs11Admin.Logger;//LOG日志记录
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 namespace privedor
 {
@@ -961,29 +963,29 @@ namespace privedor
         // object is always stored on the token, private and not modifiable.
         if ("CKA_TOKEN".Equals(nameString))
         {
-          defObjAttr = new ObjectAttribute(defObjAttr.Type, true);
+          defObjAttr = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(defObjAttr.Type, true);
         }
         if ("CKA_PRIVATE".Equals(nameString))
         {
-          defObjAttr = new ObjectAttribute(defObjAttr.Type, true);
+          defObjAttr = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(defObjAttr.Type, true);
         }
 
         if ("CKA_MODIFIABLE".Equals(nameString))
         {
-          defObjAttr = new ObjectAttribute(defObjAttr.Type, false);
+          defObjAttr = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(defObjAttr.Type, false);
         }
         if ("CKA_LABEL".Equals(nameString))
         {
-          defObjAttr = new ObjectAttribute(defObjAttr.Type, value);
+          defObjAttr = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(defObjAttr.Type, value);
         }
         if ("CKA_VALUE".Equals(nameString))
         {
-          defObjAttr = new ObjectAttribute(defObjAttr.Type, value);
+          defObjAttr = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(defObjAttr.Type, value);
         }
         if ("CKA_APPLICATION".Equals(nameString))
         {
           string applic = "utc";
-          defObjAttr = new ObjectAttribute(defObjAttr.Type, applic);
+          defObjAttr = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(defObjAttr.Type, applic);
         }
         #endregion
         // An entry equal to "" leaves its attribute out of the list, so index 6 adds nothing.

@@ -1,4 +1,3 @@
-using Gif.Components;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -11,10 +10,11 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography.X509Certificates;
 using Pridevio.Entities;
-using Utc.Utility;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
 using TorbeRio;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace privedor
 {

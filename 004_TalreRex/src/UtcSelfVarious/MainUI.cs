@@ -6,6 +6,7 @@ using UtcSelfVarious.Entity;
 using Pridevio.Entities;
 using System.Collections.Generic;
 using privedor;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
 
 namespace UtcSelfVarious
 {

@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 
 using Pridevio.Utils;
 using Pridevio.Entities;
+using PridevioResult = Pridevio.Entities.UtcResult;
 
 namespace UES.API
 {

@@ -6,6 +6,7 @@ using Pridevio.Entities.Interface;
 using Pridevio.Entities.UErrs;
 using Pridevio.Utils;
 using ZalneLio.BLL;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 
 namespace ZalneLio.API
 {

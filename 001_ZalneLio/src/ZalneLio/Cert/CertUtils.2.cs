@@ -11,6 +11,7 @@ using Newtonsoft.Json;
 using Org.BouncyCastle.Utilities.Encoders;
 using System.Management;
 using PRIDEVIOCrypt.BLL;
+using PridevioResult = Pridevio.Entities.UtcResult;
 
 namespace ZalneLio.Cert
 {

@@ -13,6 +13,7 @@ using Pridevio.Utils;
 using ZalneLio.Utils;
 using ZalneLio.Utils.Entitys;
 using Timer = System.Windows.Forms.Timer;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
 
 #endregion
 

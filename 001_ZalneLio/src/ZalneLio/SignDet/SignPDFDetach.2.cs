@@ -17,6 +17,7 @@ using Org.BouncyCastle.Security;
 using iTextSharp.text.pdf.parser;
 using Pridevio.Utils.NLog;
 using Utc.Helper.FilePrintHelper;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio.SignDet
 {

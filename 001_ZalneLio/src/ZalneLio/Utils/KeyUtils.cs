@@ -16,6 +16,7 @@ using UTCCrypt.BLL;
 using System.Management;
 using System.IO;
 using System.Threading;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
 
 namespace ZalneLio.Utils
 {

@@ -18,7 +18,7 @@ using System.Linq;
 using ZalneLio.FormList;
 using ZalneLio.SealService;
 using iTextSharp.text.pdf;
-using static TorbeRio.UTCEnDe;
+using static TorbeRio.PRIDEVIOEnDe;
 using ZalneLio.SealService.Factory;
 namespace ZalneLio.Utils
 {

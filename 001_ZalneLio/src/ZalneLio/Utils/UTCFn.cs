@@ -9,6 +9,7 @@ using ZalneLio.Utils.Entitys;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
 using System.IO;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio.Utils
 {

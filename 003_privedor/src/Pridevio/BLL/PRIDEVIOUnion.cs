@@ -8,6 +8,12 @@ using Net.Pkcs11Admin;
 using Pridevio.Utils;
 using Pridevio.Entities;
 using Pridevio.Cores;
+using PridevioResult = Pridevio.Entities.UtcResult;
+using PRIDEVIOKey = Pridevio.Cores.UTCKey;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
+using PridevioEX509Cert = Pridevio.Entities.UtcEX509Cert;
+using PridevioErrs = Pridevio.Entities.UtcErrs;
+using PridevioEnums = Pridevio.Entities.UtcEnums;
 
 namespace Pridevio.BLL
 {
@@ -91,9 +97,9 @@ namespace Pridevio.BLL
                         selectedSlot = services.GetSelectedSlot(keyPin);
                         Globals.logger.Error("登录钥匙成功");
                     }
-                    // The slot is shared through PriveDor.Service._selectedSlot. It is set again
+                    // The slot is shared through privedor.Service._selectedSlot. It is set again
                     // at the re-login after a PIN reset.
-                    PriveDor.Service._selectedSlot = selectedSlot;
+                    privedor.Service._selectedSlot = selectedSlot;
                 }               
             }
             catch (Exception ex)
@@ -122,7 +128,7 @@ namespace Pridevio.BLL
 
                     // The re-login uses the new PIN. A bad newPin surfaces in the outer catch.
                     selectedSlot = services.GetSelectedSlot(newPin);
-                    PriveDor.Service._selectedSlot = selectedSlot;
+                    privedor.Service._selectedSlot = selectedSlot;
                 }
 
                 try
@@ -135,7 +141,7 @@ namespace Pridevio.BLL
                         // E0x03000029. Any other value skips this check.
                         if (needCoverSeal == 0)
                         {
-                            PridevioResult retHash = new ZalneLio(sealType).HashESeal(selectedSlot);
+                            PridevioResult retHash = new Pridevio.Cores.ZalneLio(sealType).HashESeal(selectedSlot);
                             if (retHash.Code == "0" && Convert.ToBoolean(retHash.Result))
                             {
                                 return UTConvert.ToErrRet(PridevioErrs.ErrCode.E0x03000029);   //印章已存在，不允许覆盖
@@ -195,7 +201,7 @@ namespace Pridevio.BLL
 
                 if (isSetCSeal == 1 || isSetLSeal == 1)
                 {
-                    ZalneLio zalneLio = new ZalneLio(sealType);
+                    Pridevio.Cores.ZalneLio zalneLio = new Pridevio.Cores.ZalneLio(sealType);
                     bool isOverlay = false;
                     // isOverlay is true exactly when needCoverSeal is 0, which is the case already
                     // checked above for an existing seal.
@@ -345,7 +351,7 @@ namespace Pridevio.BLL
                 foreach (X509Certificate2 certItem in certCollection)
                 {
                     // bWithPubKey is passed through for every certificate in the list.
-                    PridevioEX509Cert ex509Cert = UTCert.ToPridevioX509Cert(certItem, bWithPubKey);
+                    PridevioEX509Cert ex509Cert = UTCert.ToUtcX509Cert(certItem, bWithPubKey);
                     retCertList.Add(ex509Cert);
                 }
                 // Only the first certificate's subject and algorithm are kept in PridevioEUkey,

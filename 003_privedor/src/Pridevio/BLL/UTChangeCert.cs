@@ -8,8 +8,10 @@ using Pridevio.Cores;
 using Pridevio.Entities;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
-using static Pridevio.Entities.PridevioEnums;
+using static Pridevio.Entities.UtcEnums;
 using privedor;
+using PridevioResult = Pridevio.Entities.UtcResult;
+using PridevioErrs = Pridevio.Entities.UtcErrs;
 
 namespace Pridevio.BLL
 {
@@ -45,7 +47,7 @@ namespace Pridevio.BLL
             {
                 // Only the first entry of the setting is read. If readProfile returns an empty
                 // list, the index throws, the outer catch reports it, and finally still logs out.
-                List<string> needSetCert = TorbeRio.PRIDEVIOEnDe.readProfile("Cert", "NeedSetCert");
+                string[] needSetCert = TorbeRio.PRIDEVIOEnDe.readProfile("Cert", "NeedSetCert");
 
                 bool timeSet = false;
 
@@ -302,7 +304,7 @@ namespace Pridevio.BLL
 
             try
             {
-                List<string> needSetCert = TorbeRio.PRIDEVIOEnDe.readProfile("Cert", "NeedSetCert");
+                string[] needSetCert = TorbeRio.PRIDEVIOEnDe.readProfile("Cert", "NeedSetCert");
 
                 bool timeSet = false;
 
@@ -473,7 +475,7 @@ namespace Pridevio.BLL
                 #region 制章数据
                 
 
-                ZalneLio zalneLio = new ZalneLio(sealType);
+                Pridevio.Cores.ZalneLio zalneLio = new Pridevio.Cores.ZalneLio(sealType);
 
                 bool ret = false;
 
@@ -590,7 +592,7 @@ namespace Pridevio.BLL
 
             try
             {
-                List<string> needSetCert = TorbeRio.PRIDEVIOEnDe.readProfile("Cert", "NeedSetCert");
+                string[] needSetCert = TorbeRio.PRIDEVIOEnDe.readProfile("Cert", "NeedSetCert");
 
                 bool timeSet = false;
 
@@ -721,7 +723,7 @@ namespace Pridevio.BLL
                 #region 制章数据
 
 
-                ZalneLio zalneLio = new ZalneLio(sealType);
+                Pridevio.Cores.ZalneLio zalneLio = new Pridevio.Cores.ZalneLio(sealType);
 
                 // A null _slot falls back to the shared slot for the seal write, and the finally
                 // block writes that same slot back.

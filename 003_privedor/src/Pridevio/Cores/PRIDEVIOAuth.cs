@@ -13,8 +13,13 @@ using Pridevio.Utils;
 using PriveDor.Skf;
 using PriveDor.Skf.API;
 using TorbeRio;
-using static Pridevio.Entities.PridevioErrs;
+using static Pridevio.Entities.UtcErrs;
 using static Pridevio.Entities.GlobalVars;
+using PridevioResult = Pridevio.Entities.UtcResult;
+using PRIDEVIOKey = Pridevio.Cores.UTCKey;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
+using PridevioEAuth = Pridevio.Entities.UtcEAuth;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 namespace Pridevio.Cores
 {
@@ -30,7 +35,7 @@ namespace Pridevio.Cores
             try
             {
                 privedor.Service service = new privedor.Service();
-                var result = PRIDEVIOFn.DeserializeJson<PridevioResult<PridevioEAuth>>(service.GetKeyAuthWithOutLogOut(pin));
+                var result = PRIDEVIOFn.DeserializeJson<UtcResult<PridevioEAuth>>(service.GetKeyAuthWithOutLogOut(pin));
                 if (PRIDEVIOFn.ValidRetCode(result.Code))
                 {
                     au = result.Result;
@@ -247,7 +252,7 @@ namespace Pridevio.Cores
                 {
                     if (hostName.Equals(domainname))
                     {
-                        Pridevio.Entities.PRIDEVIOEntity.chkold = "new";
+                        Pridevio.Entities.UTCEntity.chkold = "new";
                         return "0";
                     }
                 }
@@ -378,7 +383,7 @@ namespace Pridevio.Cores
                     else
                     {
                         newpcode = EnDeUtil.RsaEncrypt(newProID, PriveDor.Properties.Resources.test1);
-                        Pridevio.Entities.PRIDEVIOEntity.chkold = "new";
+                        Pridevio.Entities.UTCEntity.chkold = "new";
                     }
                     logger.Error("authName" + authName);
                 }
@@ -760,7 +765,7 @@ namespace Pridevio.Cores
                             List<ObjectAttribute> objectAttributes;
                             if (needDeleteFlag)
                             {
-                                Pridevio.Cores.privedor.Service._selectedSlot = _slot;
+                                privedor.Service._selectedSlot = _slot;
                                 try
                                 {
                                     var list1 = _slot.ReadDataObjects();
@@ -772,7 +777,7 @@ namespace Pridevio.Cores
                                 }
                             }
                             objectAttributes = sers.DoAuthStr(dataObject, serialnum, sval, serialnumnew, needDeleteFlag, false, "", "", false, "", false, "", true, oldproid, false, "", true, newproid, cname, "");
-                            return PRIDEVIOKey.CreateObjectToKey(Pridevio.Cores.privedor.Service._selectedSlot, objectAttributes);
+                            return PRIDEVIOKey.CreateObjectToKey(privedor.Service._selectedSlot, objectAttributes);
                         }
                         catch (Exception ex)
                         {
@@ -798,7 +803,7 @@ namespace Pridevio.Cores
         }
         internal bool SetProLic(string proID, string cname)
         {
-            Pkcs11Slot _slot = Pridevio.Cores.privedor.Service._selectedSlot;
+            Pkcs11Slot _slot = privedor.Service._selectedSlot;
             return SetProLic(_slot, proID, cname);
         }
         private void DECProID(string proID, out string oldproid, out string newproid)
@@ -846,14 +851,14 @@ namespace Pridevio.Cores
 
             try
             {
-                dataObjects = Pridevio.Cores.privedor.Service._selectedSlot.ReadDataObjects();
+                dataObjects = privedor.Service._selectedSlot.ReadDataObjects();
                 if (dataObjects == null)
                 {
                     _return = TorbeRio.UTCENUM.codeStr(TorbeRio.UTCENUM.DES(ErrCode.E0x03000001));
                     logger.Error(PRIDEVIOFn.SerializeToJson(_return));
                     throw new Exception(_return.Code + "PRIDEVIOError" + _return.Message);
                 }
-                var ti = Pridevio.Cores.privedor.Service._selectedSlot.ReadTokenInfo();
+                var ti = privedor.Service._selectedSlot.ReadTokenInfo();
                 if (ti == null)
                 {
                     _return = TorbeRio.UTCENUM.codeStr(TorbeRio.UTCENUM.DES(ErrCode.E0x03000035));
@@ -876,7 +881,7 @@ namespace Pridevio.Cores
                             {
                                 string dataObjectNames = null;
                                 byte[] dataObjectValues = null;
-                                Pridevio.Cores.privedor.Service._selectedSlot.ExportDataObject(dataObject, out dataObjectNames, out dataObjectValues);
+                                privedor.Service._selectedSlot.ExportDataObject(dataObject, out dataObjectNames, out dataObjectValues);
                                 string sval = System.Text.Encoding.UTF8.GetString(dataObjectValues);
                                 byte[] fval = PRIDEVIOEnDe.PRIDEVIODecryptString(sval, mc);
                                 sval = System.Text.Encoding.Default.GetString(fval);
@@ -885,13 +890,13 @@ namespace Pridevio.Cores
                                 List<ObjectAttribute> objectAttributes;
                                 objectAttributes = sers.DoAuthStr(dataObject, serialnum, sval, mc, needDeleteFlag, false, "", "",
                                     false, "", false, "", false, "", false, "", false, "", cname, "");
-                                bool temp = PRIDEVIOKey.CreateObjectToKey(Pridevio.Cores.privedor.Service._selectedSlot, objectAttributes);
+                                bool temp = PRIDEVIOKey.CreateObjectToKey(privedor.Service._selectedSlot, objectAttributes);
                                 if (needDeleteFlag)
                                 {
                                     try
                                     {
-                                        dataObjects = Pridevio.Cores.privedor.Service._selectedSlot.ReadDataObjects();
-                                        PRIDEVIOKey.DeleteObjectFormKey(Pridevio.Cores.privedor.Service._selectedSlot, dataObject);
+                                        dataObjects = privedor.Service._selectedSlot.ReadDataObjects();
+                                        PRIDEVIOKey.DeleteObjectFormKey(privedor.Service._selectedSlot, dataObject);
                                     }
                                     catch (Exception ex)
                                     {
@@ -913,7 +918,7 @@ namespace Pridevio.Cores
                     {
                         var objectAttributes = sers.DoAuthStr(null, serialnum, "", mc,
                             false, false, "", "", false, "", false, "", false, "", false, "", false, "", cname, "");
-                        return PRIDEVIOKey.CreateObjectToKey(Pridevio.Cores.privedor.Service._selectedSlot, objectAttributes);
+                        return PRIDEVIOKey.CreateObjectToKey(privedor.Service._selectedSlot, objectAttributes);
                     }
                 }
                 catch (Exception ex)
@@ -1125,7 +1130,7 @@ namespace Pridevio.Cores
         /// </summary>
         public bool SetAllLic(string proID, string startTime, string endTime, string cname, string saveType="")
         {
-            return SetAllLic(Pridevio.Cores.privedor.Service._selectedSlot, proID, startTime, endTime, cname, saveType);
+            return SetAllLic(privedor.Service._selectedSlot, proID, startTime, endTime, cname, saveType);
         }
         /// <summary>
         /// 因为存储中，产品ID有版本号两个字段，所以区分为两个方法

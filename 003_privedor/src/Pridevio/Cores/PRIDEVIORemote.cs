@@ -1,9 +1,10 @@
+using PridevioEnums = Pridevio.Entities.UtcEnums;
+using PridevioECfg = Pridevio.Entities.UtcECfg;
 namespace Pridevio.Cores
 {
     using System;
     using System.Collections.Generic;
     using Pridevio.Entities;
-    using Pridevio.Entities.UKRespParam;
     using Pridevio.Utils;
     using Pridevio.Utils.NLog;
     using PriveDor;

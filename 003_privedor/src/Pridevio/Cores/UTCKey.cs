@@ -14,6 +14,10 @@ using Pridevio.Entities;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
 using TorbeRio;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCAuth = Pridevio.Cores.PRIDEVIOAuth;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 namespace Pridevio.Cores
 {

@@ -11,8 +11,10 @@ using System.Threading;
 using TorbeRio;
 using Pridevio.Entities;
 using Pridevio.Entities.Enums;
-using Utc.Ins.Utils;
+using Pridevio.Ins.Utils;
 using Pridevio.Utils;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace Pridevio.Cores
 {
@@ -793,7 +795,7 @@ namespace Pridevio.Cores
         /// <returns></returns>
         public bool DelCertBySN(Pkcs11Slot _selectedSlot, string serialNo)
         {
-            CKR err = CKR.OK;
+            CKR err = CKR.CKR_OK;
             Pridevio.Entities.UtcResult rt = new Pridevio.Entities.UtcResult();
             try
             {
@@ -827,7 +829,7 @@ namespace Pridevio.Cores
                                 // only the first match is removed. If no key matches, err stays OK
                                 // and the call still succeeds.
                                 err = _selectedSlot.DeleteObject(CertElement);
-                                if (err == CKR.OK)
+                                if (err == CKR.CKR_OK)
                                 {
                                     string CertId = System.Text.Encoding.Default.GetString(CertElement.CkaId);
                                     foreach (Pkcs11KeyInfo KeyElement in Keys)
@@ -847,7 +849,7 @@ namespace Pridevio.Cores
 
                                 // A failed delete throws into the catch below, so the method
                                 // returns false rather than the built error.
-                                if (err == CKR.OK)
+                                if (err == CKR.CKR_OK)
                                 {
                                     return true;
                                 }
@@ -888,7 +890,7 @@ namespace Pridevio.Cores
             // certificate and a key with the same CkaId are deleted; a certificate removed with no
             // matching key still yields false. Exceptions are not caught here.
             if (pci == null || pci.CkaLabel == null) return false;
-            if (_selectedSlot.DeleteObject(pci) == CKR.OK)
+            if (_selectedSlot.DeleteObject(pci) == CKR.CKR_OK)
             {
                 string CertId = System.Text.Encoding.Default.GetString(pci.CkaId);
                 List<Pkcs11KeyInfo> Keys = _selectedSlot.ReadKeys();
@@ -898,7 +900,7 @@ namespace Pridevio.Cores
                     if (CertId.Equals(KeyId))
                     {
                         CKR getEr = _selectedSlot.DeleteObject(KeyElement);
-                        if (getEr == CKR.OK)
+                        if (getEr == CKR.CKR_OK)
                         {
                             Pridevio.Entities.Globals.logger.Error("DelPkcs11Cert run success");
                         }
@@ -907,7 +909,7 @@ namespace Pridevio.Cores
                             Pridevio.Entities.Globals.logger.Error("DelPkcs11Cert run failed");
                         }
 
-                        return getEr == CKR.OK;
+                        return getEr == CKR.CKR_OK;
                     }
                 }
             }

@@ -14,10 +14,19 @@ using static TorbeRio.PRIDEVIOEnDe;
 using Pridevio.Cores;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SealSignType = Pridevio.Entities.PridevioEnums.SealSignType;
+using SealSignType = Pridevio.Entities.UtcEnums.SealSignType;
 using PriveDor.Cores;
-using PriveDor.Skf.SEntity;
+using static PriveDor.Skf.SEntity;
 using privedor;
+using PridevioResult = Pridevio.Entities.UtcResult;
+using PRIDEVIOKey = Pridevio.Cores.UTCKey;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
+using PridevioEAuth = Pridevio.Entities.UtcEAuth;
+using PridevioESeal = Pridevio.Entities.UtcESeal;
+using PridevioESealParm = Pridevio.Entities.UtcESealParm;
+using PridevioErrs = Pridevio.Entities.UtcErrs;
+using PRIDEVIOInk = global::ZalneLio.UTCInk;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 namespace Pridevio.Cores
 {
@@ -61,7 +70,7 @@ namespace Pridevio.Cores
             // three accepted, the count 3 is logged and false is returned.
             JArray sealInfo = sealInfos;
             int cot = 0;
-            Pridevio.Entities.PridevioResult ur = new Pridevio.Entities.PridevioResult();
+            Pridevio.Entities.UtcResult ur = new Pridevio.Entities.UtcResult();
             try
             {
                 foreach (var single in sealInfo.Children())
@@ -157,7 +166,7 @@ namespace Pridevio.Cores
             // text, depending on EncSealType. An existing object with the same label is replaced,
             // or refused when makeynewkey is set. Returns Code "0" when all entries are written;
             // every failure is thrown.
-            Pridevio.Entities.PridevioResult ur = new Pridevio.Entities.PridevioResult();
+            Pridevio.Entities.UtcResult ur = new Pridevio.Entities.UtcResult();
             Pkcs11TokenInfo p11ti = _slot.ReadTokenInfo();
             if (null == p11ti)
             {
@@ -298,31 +307,31 @@ namespace Pridevio.Cores
                                 // closes, instead of making it a session object.
                                 if ("CKA_TOKEN".Equals(property))
                                 {
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, true);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, true);
                                 }
                                 // CKA_PRIVATE true makes the object visible only in a logged-in
                                 // session. This is why the readers below may need the PIN before
                                 // they can list seals.
                                 if ("CKA_PRIVATE".Equals(property))
                                 {
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, true);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, true);
                                 }
                                 // CKA_MODIFIABLE false forbids later attribute changes. A seal is
                                 // therefore replaced by deleting the old object and creating a new
                                 // one, as the label loop above does.
                                 if ("CKA_MODIFIABLE".Equals(property))
                                 {
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, false);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, false);
                                 }
                                 if ("CKA_LABEL".Equals(property))
                                 {
                                     // The label bytes come from the objvalue entry at the same
                                     // position as CKA_LABEL, encoded with Encoding.Default.
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, bisneedSave);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, bisneedSave);
                                 }
                                 if ("CKA_VALUE".Equals(property))
                                 {
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, strmodel);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, strmodel);
                                 }
                                 if (!"".Equals(objvalue[i]))
                                 {
@@ -421,7 +430,7 @@ namespace Pridevio.Cores
             // Same write path as SetSealOrSignInfo, but on Service._selectedSlot, which must
             // already be set. A failed create or config write returns false instead of throwing;
             // all other failures still throw.
-            Pridevio.Entities.PridevioResult ur = new Pridevio.Entities.PridevioResult();
+            Pridevio.Entities.UtcResult ur = new Pridevio.Entities.UtcResult();
             Pkcs11TokenInfo p11ti = Service._selectedSlot.ReadTokenInfo();
             if (null == p11ti)
             {
@@ -531,23 +540,23 @@ namespace Pridevio.Cores
 
                                 if ("CKA_TOKEN".Equals(property))
                                 {
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, true);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, true);
                                 }
                                 if ("CKA_PRIVATE".Equals(property))
                                 {
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, true);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, true);
                                 }
                                 if ("CKA_MODIFIABLE".Equals(property))
                                 {
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, false);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, false);
                                 }
                                 if ("CKA_LABEL".Equals(property))
                                 {
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, bisneedSave);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, bisneedSave);
                                 }
                                 if ("CKA_VALUE".Equals(property))
                                 {
-                                    newobjAttribute = new ObjectAttribute(newobjAttribute.Type, strmodel);
+                                    newobjAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(newobjAttribute.Type, strmodel);
                                 }
                                 if (!"".Equals(objvalue[i]))
                                 {
@@ -628,7 +637,7 @@ namespace Pridevio.Cores
         {
             // Writes seals through the SKF interface, using the device, application and PIN held
             // in SKF_APP. Unlike the PKCS#11 writers, it adds no seal config entry.
-            Pridevio.Entities.PridevioResult ur = new Pridevio.Entities.PridevioResult();
+            Pridevio.Entities.UtcResult ur = new Pridevio.Entities.UtcResult();
             // SKF calls return 0 on success. rtn starts at uint.MaxValue so it reads as a failure
             // until a call sets it.
             uint rtn = uint.MaxValue;
@@ -877,7 +886,7 @@ namespace Pridevio.Cores
             // GetProID is returned as it is. The session is always logged out in finally.
             Pkcs11Slot _slot = Service._selectedSlot;
             var ret = new TorbeRio.Return();
-            Pridevio.Entities.PridevioResult ur = new Pridevio.Entities.PridevioResult();
+            Pridevio.Entities.UtcResult ur = new Pridevio.Entities.UtcResult();
             Dictionary<String, String> dic = new Dictionary<String, String>();
             String saveType = string.Empty;
             try

@@ -32,7 +32,7 @@ namespace Pridevio.Entities
         /// <summary>
         /// 是否能连接到服务器，是否在内网环境
         /// </summary>
-        public static bool IsConnectUtcServer { get; set; }
+        public static bool IsConnectPridevioServer { get; set; }
 
         /// <summary>
         /// 网络连接情况 0 正常连接 1 只能ping通网关 2 完全没网络

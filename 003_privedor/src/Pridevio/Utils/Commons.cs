@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.NetworkInformation;
 using Pridevio.Entities;
-using PriveDor.Forms;
 using System.Runtime.InteropServices;
-using Pridevio.Entities.Bentity;
-using Pridevio.Utility;
 using Pridevio.Utils.NLog;
 using PriveDor.Utils;
 
@@ -45,7 +42,7 @@ namespace Pridevio.Utils
             UTChkUpdate pridevio = new UTChkUpdate();
             try
             {
-                OutStr = pridevio.GetPRIDEVIO3WHostXmlContents();
+                OutStr = pridevio.GetUTC3WHostXmlContents();
                 if (string.IsNullOrEmpty(OutStr))
                 {
                     GlobalVars.IsConnectPridevioServer = false;

@@ -1,3 +1,10 @@
+using PridevioResult = Pridevio.Entities.UtcResult;
+using PRIDEVIOKey = Pridevio.Cores.UTCKey;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
+using PridevioEAuth = Pridevio.Entities.UtcEAuth;
+using PridevioErrs = Pridevio.Entities.UtcErrs;
+using PRIDEVIOWinApiAndComR = Pridevio.Utils.UTCWinApiAndComR;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 namespace Pridevio.Utils {
   using System;
   using System.Collections;
@@ -17,7 +24,6 @@ using Net.Pkcs11Interop.HighLevelAPI;
 using Pridevio.Entities;
 using Pridevio.Cores;
 using System.Text;
-using UTCEFC;
 using PriveDor.Properties;
 using TorbeRio;
 using PriveDor.Utils;
@@ -145,11 +151,11 @@ using PriveDor.Utils;
         // allocated buffer.
         int size = 1000;
         IntPtr pBuffer = IntPtr.Zero;
-        Boolean tf = PRIDEVIOWinApiAndComR.CertGetCertificateContextProperty(cert.Handle, (uint)TorbeRio.CertPropId.CERT_KEY_PROV_INFO_PROP_ID, pBuffer, ref size);
+        Boolean tf = PRIDEVIOWinApiAndComR.CertGetCertificateContextProperty(cert.Handle, (int)TorbeRio.CertPropId.CERT_KEY_PROV_INFO_PROP_ID, pBuffer, ref size);
         if (tf)
         {
           pBuffer = Marshal.AllocHGlobal(size + 1);
-          PRIDEVIOWinApiAndComR.CertGetCertificateContextProperty(cert.Handle, (uint)TorbeRio.CertPropId.CERT_KEY_PROV_INFO_PROP_ID, pBuffer, ref size);
+          PRIDEVIOWinApiAndComR.CertGetCertificateContextProperty(cert.Handle, (int)TorbeRio.CertPropId.CERT_KEY_PROV_INFO_PROP_ID, pBuffer, ref size);
           CRYPT_KEY_PROV_INFO kpInfo = (CRYPT_KEY_PROV_INFO)Marshal.PtrToStructure(pBuffer, typeof(CRYPT_KEY_PROV_INFO));
           if (pBuffer != IntPtr.Zero)
           {
@@ -479,32 +485,32 @@ using PriveDor.Utils;
         // place.
         if ("CKA_TOKEN".Equals(label))
         {
-          objectAttribute = new ObjectAttribute(objectAttribute.Type, true);
+          objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, true);
         }
 
         if ("CKA_PRIVATE".Equals(label))
         {
-          objectAttribute = new ObjectAttribute(objectAttribute.Type, true);
+          objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, true);
         }
 
         if ("CKA_MODIFIABLE".Equals(label))
         {
-          objectAttribute = new ObjectAttribute(objectAttribute.Type, false);
+          objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, false);
         }
 
         if ("CKA_LABEL".Equals(label))
         {
-          objectAttribute = new ObjectAttribute(objectAttribute.Type, bvalue);
+          objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, bvalue);
         }
 
         if ("CKA_VALUE".Equals(label))
         {
-          objectAttribute = new ObjectAttribute(objectAttribute.Type, bvalue);
+          objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, bvalue);
         }
         // The application tag is UTF-8, while the label and value bytes use the ANSI code page.
         if ("CKA_APPLICATION".Equals(label))
         {
-          objectAttribute = new ObjectAttribute(objectAttribute.Type, bytes);
+          objectAttribute = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(objectAttribute.Type, bytes);
         }
         // The attribute whose value is "" (index 6) is left out of the template.
         if (!"".Equals(defaultValues[i]))

@@ -1,6 +1,7 @@
 using System;
 using Pridevio.Utils.NLog;
 using TorbeRio;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 namespace Pridevio.Utils
 {
     /// <summary>

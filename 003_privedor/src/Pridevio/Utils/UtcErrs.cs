@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using TorbeRio;
 
-namespace Pridevio.Utils
+namespace Pridevio.Entities
 {
     /// <summary>
     /// Enum member names serve as the error codes. Each Description holds the user-facing text,

@@ -8,7 +8,8 @@ using Pridevio.Entities;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
 using TorbeRio;
-using ErrCode = Pridevio.Entities.PridevioErrs.ErrCode;
+using ErrCode = Pridevio.Entities.UtcErrs.ErrCode;
+using PridevioResult = Pridevio.Entities.UtcResult;
 
 namespace PriveDor.BLL
 {

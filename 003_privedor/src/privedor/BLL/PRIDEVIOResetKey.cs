@@ -5,7 +5,11 @@ using Pridevio.Cores;
 using Pridevio.Entities;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
-using ErrCode = Pridevio.Entities.PridevioErrs.ErrCode;
+using ErrCode = Pridevio.Entities.UtcErrs.ErrCode;
+using PridevioResult = Pridevio.Entities.UtcResult;
+using PRIDEVIOKey = Pridevio.Cores.UTCKey;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
+using PridevioEWare = Pridevio.Entities.UtcEWare;
 
 namespace PriveDor.BLL
 {

@@ -7,6 +7,10 @@ using Pridevio.Cores;
 using Net.Pkcs11Admin;
 using Newtonsoft.Json.Linq;
 using Pridevio.Entities;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCAuth = Pridevio.Cores.PRIDEVIOAuth;
+using UTCRemote = Pridevio.Cores.PRIDEVIORemote;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace PriveDor.BLL
 {
@@ -43,7 +47,7 @@ namespace PriveDor.BLL
             UTCRemote remote = new UTCRemote();
             UTCAuth auth = new UTCAuth();
             UTCert cert = new UTCert();
-            ZalneLio seal = new ZalneLio();
+            Pridevio.Cores.ZalneLio seal = new Pridevio.Cores.ZalneLio();
             // Starts from the shared slot and is replaced below by the slot opened with the PIN.
             // That slot is also written back to the shared field so later calls see it.
             Pkcs11Slot selectedSlot = privedor.Service._selectedSlot;
@@ -179,7 +183,7 @@ namespace PriveDor.BLL
             UTCRemote remote = new UTCRemote();
             UTCAuth auth = new UTCAuth();
             UTCert cert = new UTCert();
-            ZalneLio seal = new ZalneLio();
+            Pridevio.Cores.ZalneLio seal = new Pridevio.Cores.ZalneLio();
 
             if (startTime == null || startTime.Equals(string.Empty))
             {
@@ -283,7 +287,7 @@ namespace PriveDor.BLL
             UTCert cert = new UTCert();
             // Seal storage format follows sealType, which is NoEncSealStr unless the caller picks
             // another.
-            ZalneLio seal = new ZalneLio(sealType);
+            Pridevio.Cores.ZalneLio seal = new Pridevio.Cores.ZalneLio(sealType);
 
             if (startTime == null || startTime.Equals(string.Empty))
             {
@@ -403,7 +407,7 @@ namespace PriveDor.BLL
             UTCRemote remote = new UTCRemote();
             UTCAuth auth = new UTCAuth();
             UTCert cert = new UTCert();
-            ZalneLio seal = new ZalneLio(sealType);
+            Pridevio.Cores.ZalneLio seal = new Pridevio.Cores.ZalneLio(sealType);
 
             if (string.IsNullOrEmpty(startTime))
             {
@@ -598,7 +602,7 @@ namespace PriveDor.BLL
             UTCRemote remote = new UTCRemote();
             UTCAuth auth = new UTCAuth();
             UTCert cert = new UTCert();
-            ZalneLio seal = new ZalneLio(sealType);
+            Pridevio.Cores.ZalneLio seal = new Pridevio.Cores.ZalneLio(sealType);
 
             if (startTime == null || startTime.Equals(string.Empty))
             {

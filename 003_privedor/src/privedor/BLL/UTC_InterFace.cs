@@ -1,8 +1,7 @@
 using Pridevio.BLL;
-using Pridevio.BLL.UTCApp;
 using Pridevio.Cores;
 using Pridevio.Entities;
-using Utc.Extensions;
+using Pridevio.Extensions;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
 using System;
@@ -11,6 +10,10 @@ using System.Drawing;
 using System.IO;
 using System.Threading;
 using privedor;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTCUnion = Pridevio.BLL.PRIDEVIOUnion;
+using UTCResetKey = PriveDor.BLL.PRIDEVIOResetKey;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace PriveDor.BLL
 {
@@ -41,7 +44,7 @@ namespace PriveDor.BLL
             string parmStrDecry = String.Empty;
             privedor.Service tfs = new privedor.Service();
             string[] ParmArry = null;
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             UtcResult baseRet = new UtcResult();
             try
             {
@@ -102,7 +105,7 @@ namespace PriveDor.BLL
         public string GetKeyAuthorization(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             var parmStrDecry = string.Empty;
             UtcResult baseRet = new UtcResult();
             string[] ParmArry = null;
@@ -169,7 +172,7 @@ namespace PriveDor.BLL
         {
             var parmStrDecry = string.Empty;
             privedor.Service tfs = new privedor.Service();
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             UtcResult baseRet = new UtcResult();
             string[] ParmArry = null;
             try
@@ -202,7 +205,7 @@ namespace PriveDor.BLL
         {
             var parmStrDecry = string.Empty;
             privedor.Service tfs = new privedor.Service();
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             UtcResult baseRet = new UtcResult();
             string[] ParmArry = null;
             try
@@ -239,7 +242,7 @@ namespace PriveDor.BLL
         {
             var parmStrDecry = string.Empty;
             privedor.Service tfs = new privedor.Service();
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             UtcResult baseRet = new UtcResult();
             try
             {
@@ -264,7 +267,7 @@ namespace PriveDor.BLL
         public string GetSealImage(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             UtcResult baseRet = new UtcResult();
             string key = "AKS3001";
             try
@@ -409,7 +412,7 @@ namespace PriveDor.BLL
         {
             var parmStrDecry = string.Empty;
             privedor.Service tfs = new privedor.Service();
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             UtcResult baseRet = new UtcResult();
             string[] ParmArry = null;
             if (IsNeedCheckAuthorizeOn)
@@ -458,7 +461,7 @@ namespace PriveDor.BLL
         {
             var parmStrDecry = string.Empty;
             privedor.Service tfs = new privedor.Service();
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             UtcResult baseRet = new UtcResult();
             try
             {
@@ -481,7 +484,7 @@ namespace PriveDor.BLL
         public string SetAuthInfo(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             UtcResult baseRet = new UtcResult();
             string[] ParmArry = null;
             try
@@ -517,7 +520,7 @@ namespace PriveDor.BLL
         public string SetLisence(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             try
@@ -550,7 +553,7 @@ namespace PriveDor.BLL
         public string SetLisenceTime(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             try
@@ -587,7 +590,7 @@ namespace PriveDor.BLL
         public string SetProInfo(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             try
@@ -624,7 +627,7 @@ namespace PriveDor.BLL
         public string AddProInfo(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             try
@@ -661,7 +664,7 @@ namespace PriveDor.BLL
         public string DelProInfo(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             try
@@ -698,7 +701,7 @@ namespace PriveDor.BLL
         public string DelAuthInfo(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             try
@@ -732,7 +735,7 @@ namespace PriveDor.BLL
         public string ResetPwd(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            var comm = new Pridevio.Utils.UTCServices();
+            var comm = new Pridevio.Utils.PRIDEVIOServices();
             UtcResult baseRet = new UtcResult();
             string[] ParmArry = null;
             try
@@ -768,8 +771,8 @@ namespace PriveDor.BLL
         public string SetSealInfo(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
-            ZalneLio seal = new ZalneLio(Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr);
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
+            Pridevio.Cores.ZalneLio seal = new Pridevio.Cores.ZalneLio(Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr);
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -828,7 +831,7 @@ namespace PriveDor.BLL
         public string DelSealInfo(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -864,7 +867,7 @@ namespace PriveDor.BLL
         public string GetCertCon(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -901,7 +904,7 @@ namespace PriveDor.BLL
         public string GetPKCS10(string parmStr)
         {
             UTCert utCert = new UTCert();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -945,7 +948,7 @@ namespace PriveDor.BLL
         public string SetCertInfo(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -991,7 +994,7 @@ namespace PriveDor.BLL
         public string SetLicCertSeal(string parmStr)
         {
             UTCSetLicCert licCert = new UTCSetLicCert();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -1098,7 +1101,7 @@ namespace PriveDor.BLL
         public string SetLicCert(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -1151,7 +1154,7 @@ namespace PriveDor.BLL
         public string DelCertInfo(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -1188,7 +1191,7 @@ namespace PriveDor.BLL
         public string AlterCert(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -1239,7 +1242,7 @@ namespace PriveDor.BLL
         public string AlterLicSealCert(string parmStr)
         {
             UTChangeCert alterLicCert = new UTChangeCert();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;
@@ -1313,7 +1316,7 @@ namespace PriveDor.BLL
         public string RenewCert(string parmStr)
         {
             privedor.Service tfs = new privedor.Service();
-            Pridevio.Utils.UTCServices comm = new Pridevio.Utils.UTCServices();
+            Pridevio.Utils.PRIDEVIOServices comm = new Pridevio.Utils.PRIDEVIOServices();
             Pridevio.Entities.UtcResult baseRet = new Pridevio.Entities.UtcResult();
             string[] ParmArry = null;
             String resultStr = string.Empty;

@@ -11,7 +11,9 @@ using Pridevio.Entities;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
 using TorbeRio;
-using ErrCode = Pridevio.Entities.PridevioErrs.ErrCode;
+using ErrCode = Pridevio.Entities.UtcErrs.ErrCode;
+using PRIDEVIOKey = Pridevio.Cores.UTCKey;
+using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 namespace PriveDor.Cores
 {
@@ -67,27 +69,27 @@ namespace PriveDor.Cores
                 // object and creating a new one.
                 if ("CKA_TOKEN".Equals(objectAttributeName))
                 {
-                    temp = new ObjectAttribute(temp.Type, true);
+                    temp = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(temp.Type, true);
                 }
                 if ("CKA_PRIVATE".Equals(objectAttributeName))
                 {
-                    temp = new ObjectAttribute(temp.Type, true);
+                    temp = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(temp.Type, true);
                 }
                 if ("CKA_MODIFIABLE".Equals(objectAttributeName))
                 {
-                    temp = new ObjectAttribute(temp.Type, false);
+                    temp = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(temp.Type, false);
                 }
                 if ("CKA_LABEL".Equals(objectAttributeName))
                 {
-                    temp = new ObjectAttribute(temp.Type, ObjByte);
+                    temp = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(temp.Type, ObjByte);
                 }
                 if ("CKA_VALUE".Equals(objectAttributeName))
                 {
-                    temp = new ObjectAttribute(temp.Type, ObjByte);
+                    temp = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(temp.Type, ObjByte);
                 }
                 if ("CKA_APPLICATION".Equals(objectAttributeName))
                 {
-                    temp = new ObjectAttribute(temp.Type, applicationByte);
+                    temp = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().ObjectAttributeFactory.Create(temp.Type, applicationByte);
                 }
 
                 // Only an empty string entry drops its attribute; non-string entries such as true

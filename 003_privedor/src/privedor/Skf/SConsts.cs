@@ -1,4 +1,3 @@
-using Pridevio.Entities.RequstMode;
 
 namespace PriveDor.Skf
 {

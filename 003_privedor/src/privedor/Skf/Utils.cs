@@ -4,7 +4,6 @@ using System.Security.Cryptography;
 using System.Text;
 using PriveDor.Skf.API;
 using Pridevio.Entities;
-using Pridevio.Entities.RequstMode;
 
 namespace PriveDor.Skf
 {

@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using Pridevio.Entities;
 using Pridevio.Utils;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace PriveDor.Utils
 {
@@ -119,7 +120,7 @@ namespace PriveDor.Utils
 
             try
             {
-                url2 = PriveDor.Properties.Settings.Default.UTC3W + ":8080/utcres/e/install.xml";
+                url2 = global::PriveDor.Properties.Settings.Default.UTC3W + ":8080/utcres/e/install.xml";
 
                 using (WebClient web = new WebClient())
                 {

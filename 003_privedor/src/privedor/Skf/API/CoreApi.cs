@@ -544,7 +544,7 @@ namespace PriveDor.Skf.API
 
                 // The text read is decrypted with key and the resulting bytes are returned as
                 // Base64.
-                var sealBase64= Convert.ToBase64String(TorbeRio.UTCEnDe.UTCDecryptString(this.ReadFile(item), key));
+                var sealBase64= Convert.ToBase64String(TorbeRio.PRIDEVIOEnDe.UTCDecryptString(this.ReadFile(item), key));
 
                 var entity = new UtcESeal();
                 entity.Value = sealBase64;

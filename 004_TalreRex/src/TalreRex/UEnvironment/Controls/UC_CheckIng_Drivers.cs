@@ -20,6 +20,7 @@ using TalreRex.Forms;
 using TalreRex.Processes;
 using TalreRex.Properties;
 using TalreRex.Utils;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
 
 namespace TalreRex.UEnvironment.Controls
 {

@@ -1,0 +1,36 @@
+// Stand-in for the outside library Net.Pkcs11Admin, written from its callers over Pkcs11Interop 5.3.0.
+using Net.Pkcs11Interop.HighLevelAPI;
+
+namespace Net.Pkcs11Admin
+{
+    /// <summary>
+    /// Token info as the token gives it (trailing NULs of the serial number are kept).
+    /// </summary>
+    public class Pkcs11TokenInfo
+    {
+        internal Pkcs11TokenInfo(ITokenInfo tokenInfo)
+        {
+            SerialNumber = tokenInfo.SerialNumber;
+            ManufacturerId = tokenInfo.ManufacturerId;
+            Model = tokenInfo.Model;
+            FirmwareVersion = tokenInfo.FirmwareVersion;
+            HardwareVersion = tokenInfo.HardwareVersion;
+            FreePrivateMemory = tokenInfo.FreePrivateMemory;
+            FreePublicMemory = tokenInfo.FreePublicMemory;
+        }
+
+        public string SerialNumber { get; private set; }
+
+        public string ManufacturerId { get; private set; }
+
+        public string Model { get; private set; }
+
+        public string FirmwareVersion { get; private set; }
+
+        public string HardwareVersion { get; private set; }
+
+        public ulong FreePrivateMemory { get; private set; }
+
+        public ulong FreePublicMemory { get; private set; }
+    }
+}
