@@ -1,9 +1,12 @@
 #!/bin/bash
 # Starts the stand-ins that the programs and the tests use (see README, "Stand-ins"):
+#  - the stand-in USB key (stubs/key/make-key.sh), made fresh;
 #  - StandInServer: the vendor's web servers, on 127.0.0.1 at the port of its appsettings.json.
+# Then: . stubs/env.sh  (the environment that points the programs at the stand-in key)
 # Safe to run again: what already runs is left as it is.
 set -e
 cd "$(dirname "$0")"
+bash key/make-key.sh
 url=$(sed -n 's/.*"Urls": *"\([^"]*\)".*/\1/p' StandInServer/appsettings.json)
 if ! curl -s -o /dev/null "$url/"; then
   dotnet build StandInServer/StandInServer.csproj -v q -nologo

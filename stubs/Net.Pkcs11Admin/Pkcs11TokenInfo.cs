@@ -15,8 +15,15 @@ namespace Net.Pkcs11Admin
             Model = tokenInfo.Model;
             FirmwareVersion = tokenInfo.FirmwareVersion;
             HardwareVersion = tokenInfo.HardwareVersion;
-            FreePrivateMemory = tokenInfo.FreePrivateMemory;
-            FreePublicMemory = tokenInfo.FreePublicMemory;
+            FreePrivateMemory = Memory(tokenInfo.FreePrivateMemory);
+            FreePublicMemory = Memory(tokenInfo.FreePublicMemory);
+        }
+
+        // CK_UNAVAILABLE_INFORMATION is all ones in a CK_ULONG; the callers were written for the
+        // 4-byte CK_ULONG of Windows, so an unavailable size comes back as that value.
+        private static ulong Memory(ulong size)
+        {
+            return size == ulong.MaxValue ? uint.MaxValue : size;
         }
 
         public string SerialNumber { get; private set; }

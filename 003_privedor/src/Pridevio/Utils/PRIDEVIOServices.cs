@@ -623,7 +623,7 @@ using PriveDor.Utils;
       var dllName = keys[0];
       if (!string.IsNullOrEmpty(dllName))
       {
-        var fullDllPath = Environment.SystemDirectory + @"\" + dllName;
+        var fullDllPath = Path.Combine(Environment.SystemDirectory, dllName);
         // The library is loaded only if the DLL exists in the system directory; otherwise the
         // previous library, possibly null, is returned. The constructor is given the bare name,
         // not the full path.

@@ -1160,14 +1160,14 @@ namespace PriveDor.BLL
             String resultStr = string.Empty;
             try
             {
-                // Both dn and pin are required; Service.DelCertInfo takes them as pin, dn.
+                // Both dn and pin are required.
                 ParmArry = new string[] { "dn", "pin" };
                 System.Collections.Generic.Dictionary<string, string> pMap = UTConvert.DeserializeStrToDictionary<string, string>(parmStr);
                 if (UTCFn.checkParams(pMap,ParmArry))
                 {
                     var pin = pMap["pin"].ToString();
                     var dn = pMap["dn"].ToString();
-                    return tfs.DelCertInfo(pin, dn);
+                    return tfs.DelCertInfo(dn, pin);
                 }
                 else
                 {

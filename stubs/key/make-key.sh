@@ -1,0 +1,65 @@
+#!/bin/bash
+# Makes the stand-in for the USB key (a device these machines don't have), fresh each run:
+#  - a SoftHSM2 token "ePass3000" (user PIN 12345678, SO PIN "rockey", the SO PIN the code uses for
+#    VID_096E/PID_0401) holding a test RSA key pair and its certificate (CKA_ID 01);
+#  - the same certificate and private key in Mono's CurrentUser\My store, which stands in for the
+#    key's Windows CSP and so is emptied first (with the key pairs Mono keeps for it);
+#  - the vendor INI UTCEKACI and the USB device list "usbdevices" that the WMI stand-in answers from;
+#  - the native stand-ins (kernel32 INI reading, ngp11v211 PIN tries) and the CryptoKit stand-in,
+#    installed where the code loads it (HKCU\SOFTWARE\Braderex\ESealDaemon InstallPath).
+# Usage: bash stubs/key/make-key.sh   (then: . stubs/env.sh)
+set -e
+here="$(cd "$(dirname "$0")" && pwd)"; stubs="$(dirname "$here")"
+. "$stubs/env.sh"
+d="$UTCEKACI_DIR"; pin=12345678; sopin=rockey; label=ePass3000
+mkdir -p "$d"
+rm -rf "$HOME/.config/.mono/certs/My" "$HOME/.config/.mono/keypairs"
+rm -rf "$d/tokens" && mkdir -p "$d/tokens"
+printf 'directories.tokendir = %s/tokens\nobjectstore.backend = file\nlog.level = ERROR\n' "$d" > "$SOFTHSM2_CONF"
+softhsm2-util --init-token --free --label "$label" --pin $pin --so-pin $sopin >/dev/null
+
+# Test key pair and certificate (a seal holder of the sample company).
+openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -keyout "$d/key.pem" -out "$d/cert.pem" \
+  -subj "/C=CN/O=示例公司/OU=测试部门/CN=示例公司测试章" -utf8 \
+  -addext "keyUsage=critical,digitalSignature,nonRepudiation" 2>/dev/null
+openssl pkcs8 -topk8 -nocrypt -in "$d/key.pem" -out "$d/key.p8"
+openssl x509 -in "$d/cert.pem" -outform der -out "$d/cert.der"
+softhsm2-util --import "$d/key.p8" --token "$label" --label "$label" --id 01 --pin $pin >/dev/null
+pkcs11-tool --module "$PKCS11_MODULE" --token-label "$label" --login --pin $pin \
+  --write-object "$d/cert.der" --type cert --id 01 --label "$label" >/dev/null
+openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 \
+  -in "$d/cert.pem" -inkey "$d/key.pem" -passout pass:$pin -out "$d/key.pfx"
+certmgr -add -c My "$d/cert.der" >/dev/null
+certmgr -importKey -c -p $pin My "$d/key.pfx" >/dev/null
+
+# The key on the USB bus, its vendor PKCS#11 DLL (named as the code knows it) and the vendor INI.
+ln -sf "$PKCS11_MODULE" "$d/ngp11v211.dll"
+echo 'USB\VID_096E&PID_0401\5&1A2B3C4D&0&1|ePass3000|FT ePass3000 USB Key|usbccgp|OK|{36fc9e60-c465-11cf-8056-444553540000}' > "$d/usbdevices"
+cat > "$d/UTCEKACI" <<INI
+[UTCHOST]
+hostName=http://127.0.0.1:18080
+[EKeyDriver]
+vids=096E
+pids=0401
+[VID_096E]
+DLL_0401=$d/ngp11v211.dll
+CSP_0401=FT3000 CSP
+[PRIDEVIOAllEKey]
+cnt=1
+1={"1"}{"FT3000"}{"飞天ePass3000"}{"$d/ngp11v211.dll"}{"VID_096E"}{"FT3000 CSP"}{"PID_0401"}
+[Cert]
+NeedSetCert=true
+[UserSet]
+UsingCert=1
+[NSCfg]
+ZOUS=示例公司
+[PinCount]
+max=10
+INI
+
+# Native stand-ins and the CryptoKit stand-in where the code loads it.
+bash "$stubs/native/build.sh" "$d"
+dotnet build "$stubs/CryptoKitLib/CryptoKitLib.csproj" -v q -nologo -o "$d/install/CryptoKit.CertEnrollment.Pro" >/dev/null
+reg="$HOME/.mono/registry/CurrentUser/software/braderex/esealdaemon"; mkdir -p "$reg"
+printf '<values>\n<value name="InstallPath"\ntype="string">%s</value>\n</values>' "$d/install" > "$reg/values.xml"
+echo "stand-in key: $d (token $label, user PIN $pin)"

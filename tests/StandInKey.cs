@@ -1,0 +1,41 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using PriveDor.BLL;
+
+namespace Security.Tests
+{
+    // A fresh stand-in key (stubs/key/make-key.sh), made once a test run before the process first
+    // loads the PKCS#11 module, and calls through the library's JSON surface as the example program
+    // makes them. Needs the environment of stubs/env.sh.
+    class StandInKey
+    {
+        public const string Pin = "12345678";
+        readonly UTC_InterFace Iface = new UTC_InterFace();
+
+        static readonly Lazy<bool> Made = new Lazy<bool>(Make);
+
+        public StandInKey()
+        {
+            bool made = Made.Value;
+            Pridevio.Entities.UtcEUkey.Ware = Pridevio.Cores.UTCKey.GetUsbEWare();
+        }
+
+        static bool Make()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs", "key", "make-key.sh"))) dir = Path.GetDirectoryName(dir);
+            var make = Process.Start(new ProcessStartInfo("bash", "stubs/key/make-key.sh") { WorkingDirectory = dir, UseShellExecute = false });
+            make.WaitForExit();
+            if (make.ExitCode != 0) throw new InvalidOperationException("make-key.sh failed");
+            return true;
+        }
+
+        public JObject Call(string method, object request)
+        {
+            string json = request as string ?? Newtonsoft.Json.JsonConvert.SerializeObject(request);
+            return JObject.Parse((string)typeof(UTC_InterFace).GetMethod(method).Invoke(Iface, new object[] { json }));
+        }
+    }
+}
