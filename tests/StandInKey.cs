@@ -22,11 +22,19 @@ namespace Security.Tests
             Pridevio.Entities.UtcEUkey.Ware = Pridevio.Cores.UTCKey.GetUsbEWare();
         }
 
+        public static string RepoRoot
+        {
+            get
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!File.Exists(Path.Combine(dir, "stubs", "key", "make-key.sh"))) dir = Path.GetDirectoryName(dir);
+                return dir;
+            }
+        }
+
         static bool Make()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "stubs", "key", "make-key.sh"))) dir = Path.GetDirectoryName(dir);
-            var make = Process.Start(new ProcessStartInfo("bash", "stubs/key/make-key.sh") { WorkingDirectory = dir, UseShellExecute = false });
+            var make = Process.Start(new ProcessStartInfo("bash", "stubs/key/make-key.sh") { WorkingDirectory = RepoRoot, UseShellExecute = false });
             make.WaitForExit();
             if (make.ExitCode != 0) throw new InvalidOperationException("make-key.sh failed");
             return true;

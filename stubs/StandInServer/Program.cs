@@ -1,7 +1,7 @@
-// Stand-in for the vendor's web servers (update server and, later, the other endpoints the
-// product calls). Not the vendor's code: a small server bound to 127.0.0.1 on the port of its
-// setting "Urls" (appsettings.json), serving each endpoint from its data folder ("DataFolder").
-// In an .xml file the text {server} becomes this server's own address.
+// Stand-in for the vendor's web servers (the update server, the key self-service endpoints in
+// SelfVarious.cs). Not the vendor's code: a small server bound to 127.0.0.1 on the port of its
+// setting "Urls" (appsettings.json), serving each endpoint from its data folder ("DataFolder",
+// relative to the program). In an .xml file the text {server} becomes this server's own address.
 using Microsoft.Extensions.FileProviders;
 
 var app = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory }).Build();
@@ -16,5 +16,7 @@ app.MapGet("/{**path}", async (HttpContext ctx, string path) =>
     var xml = (await File.ReadAllTextAsync(file)).Replace("{server}", $"{ctx.Request.Scheme}://{ctx.Request.Host}");
     return Results.Text(xml, "text/xml");
 });
+
+SelfVarious.Map(app, data);
 
 app.Run();

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Pridevio.Entities;
-using Pridevio.Entities.Interface;
-using Pridevio.Entities.UErrs;
+using static Pridevio.Entities.UErrs;
 using Pridevio.Utils;
-using ZalneLio.BLL;
 using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 
 namespace ZalneLio.API
@@ -23,6 +21,11 @@ namespace ZalneLio.API
         /// 授权調用标识指示。
         /// </summary>
         static bool bInvoked = false;
+
+        /// <summary>
+        /// 调用许可码，由调用方在创建接口对象前设置。
+        /// </summary>
+        public static string license = string.Empty;
 
 
         /// <summary>

@@ -19,7 +19,10 @@ namespace Pridevio.Entities
             UKey = 2,
             P11,
             SKF,
-            签名数字证书
+            /// <summary>
+            /// 自助服务导入的印章、签字图片：未加密，写入时加密（同 NoEncSealStr）
+            /// </summary>
+            签名数字证书 = NoEncSealStr
         }
 
         /// <summary>

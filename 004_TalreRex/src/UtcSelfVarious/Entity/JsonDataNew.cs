@@ -1,6 +1,6 @@
 namespace UtcSelfVarious.Entity
 {
- public   class JsonDataNew<T>
+ public   class JsonData<T>
     {
         /// <summary>
         /// 返回状态(status)

@@ -146,7 +146,7 @@ namespace UtcSelfVarious.Utils
             string newdn, string cspName,int keyLength,
             string keyAlgorithm, string hashAlg,string keyPin = "")
         {
-            string ret = new UTCert().GetPKCS10(certType, newdn, cspName, keyLength, keyAlgorithm, hashAlg, keyPin);
+            TorbeRio.Return ret = new UTCert().GetPKCS10(certType, newdn, cspName, keyLength, keyAlgorithm, hashAlg, keyPin);
             return UTConvert.ToFormatRet(ret);
         }
 
@@ -187,8 +187,8 @@ namespace UtcSelfVarious.Utils
             rd.Add("ordsn", onumber);              //取自本服务的订单号
             param.Add("recordData", rd);
             param.Add("sealType", sealType);
-            PriveDor.API.API.license = UConsts.CODE_LICIV;
-            PriveDor.API.API api = new PriveDor.API.AdaptAPI();
+            ZalneLio.API.Api.license = UConsts.CODE_LICIV;
+            ZalneLio.API.Api api = new PriveDor.API.AdaptAPI();
             string jsonStr = api.Invoked("SynthManager", JsonUtil.Serialize(param));
 
             UtcResult result = JsonUtil.Deserialize<UtcResult>(jsonStr);

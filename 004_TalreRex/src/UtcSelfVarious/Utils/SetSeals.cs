@@ -13,9 +13,9 @@ namespace UtcSelfVarious.Utils
     {
         internal static string Err2Mess(string msg)
         {
-            if (msg.Contains("UTCError"))
+            if (msg.Contains("PRIDEVIOError"))
             {
-                return StringOperator.split(msg, "UTCError", false)[1];
+                return StringOperator.split(msg, "PRIDEVIOError", false)[1];
             }
             else
             {
@@ -25,7 +25,7 @@ namespace UtcSelfVarious.Utils
         internal static String ImportSeals(TVarious tv , int time)
         {
             List<Dictionary<string, string>> sealInfos = new List<Dictionary<string, string>>();
-            ZalneLio sealCore = new Pridevio.Cores.ZalneLio(SealSignType.签名数字证书);
+            Pridevio.Cores.ZalneLio sealCore = new Pridevio.Cores.ZalneLio(SealSignType.签名数字证书);
 
             string sealImg64 = tv.sealImg64;
             string signImg64 = tv.signImg64;
