@@ -16,7 +16,6 @@ using UTCMRL;
 using System.Collections;
 using ZalneLio.Utils;
 using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {

@@ -22,8 +22,6 @@ using UTCCrypt.service;
 using UTCCrypt.component;
 using System.Linq;
 using Org.BouncyCastle.Asn1.Esf;
-using UTCServices = Pridevio.Utils.PRIDEVIOServices;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {

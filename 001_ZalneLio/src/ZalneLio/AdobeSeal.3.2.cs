@@ -32,7 +32,6 @@ using ZalneLio;
 using UTCKeyOcxLib;
 using Newtonsoft.Json.Converters;
 using Utc.Crypto;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {
@@ -766,8 +765,8 @@ namespace ZalneLio
             {
                 // The slot logout and library disposal happen once, after every file has been
                 // processed.
-                Pridevio.Utils.PRIDEVIOServices.LogoutSlot();
-                Pridevio.Utils.PRIDEVIOServices.DisposeLibrary();
+                Pridevio.Utils.UTCServices.LogoutSlot();
+                Pridevio.Utils.UTCServices.DisposeLibrary();
             }
         }
 
@@ -827,8 +826,8 @@ namespace ZalneLio
             }
             finally
             {
-                Pridevio.Utils.PRIDEVIOServices.LogoutSlot();
-                Pridevio.Utils.PRIDEVIOServices.DisposeLibrary();
+                Pridevio.Utils.UTCServices.LogoutSlot();
+                Pridevio.Utils.UTCServices.DisposeLibrary();
             }
         }
 

@@ -123,7 +123,7 @@ namespace ZalneLio
                 // The token must be logged in before signing, since the private key stays on the
                 // hardware key. A failed login returns here, but the finally block below still
                 // logs out and unloads the library.
-                TorbeRio.Return pinret = Pridevio.Cores.UTCKey.LoginKey(pinCode);
+                TorbeRio.Return pinret = Pridevio.Cores.PRIDEVIOKey.LoginKey(pinCode);
                 if (pinret.Code != "0")
                 {
                     return Pridevio.Utils.JsonUtil.Serialize(pinret);

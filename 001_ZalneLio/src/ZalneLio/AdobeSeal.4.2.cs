@@ -19,7 +19,6 @@ using Pridevio.Entities;
 using Utc.Extensions;
 using Pridevio.Utils;
 using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {

@@ -33,7 +33,6 @@ using Org.BouncyCastle.Utilities.IO;
 using Org.BouncyCastle.X509.Store;
 using Org.BouncyCastle.Security.Certificates;
 using IX = System.Drawing.Imaging;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {

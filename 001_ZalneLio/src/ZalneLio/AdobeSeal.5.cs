@@ -16,7 +16,6 @@ using UTCCrypt;
 using Image = iTextSharp.text.Image;
 using Rectangle = iTextSharp.text.Rectangle;
 using Font = System.Drawing.Font;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 namespace ZalneLio
 {
     public partial class AdobeSeal

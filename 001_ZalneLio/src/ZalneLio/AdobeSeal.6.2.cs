@@ -14,7 +14,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Pridevio.Entities;
 using ZalneLioWcfService;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 namespace ZalneLio
 {
     public partial class AdobeSeal

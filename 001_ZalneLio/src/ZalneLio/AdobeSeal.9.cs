@@ -15,7 +15,6 @@ using UES.API;
 using Pridevio.Cores;
 using System.Net.NetworkInformation;
 using System.Management;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {

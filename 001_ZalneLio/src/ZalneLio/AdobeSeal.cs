@@ -21,7 +21,6 @@ using System.Text;
 using ZalneLio.Cert;
 using Pridevio.Utils;
 using Pridevio.Cores;
-using PRIDEVIOKey = Pridevio.Cores.UTCKey;
 namespace ZalneLio
 {
     public partial class AdobeSeal

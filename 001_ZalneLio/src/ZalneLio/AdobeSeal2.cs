@@ -26,7 +26,6 @@ using PRIDEVIOLog;
 using UTCMD5;
 using PRIDEVIOCrypt.Crypt;
 using Pridevio.Cores;
-using PRIDEVIOKey = Pridevio.Cores.UTCKey;
 
 namespace ZalneLio
 {
@@ -1039,7 +1038,7 @@ namespace ZalneLio
             {
                 // 增加登录代码
 
-                TorbeRio.Return result = Pridevio.Cores.UTCKey.LoginKey(pinCode);
+                TorbeRio.Return result = Pridevio.Cores.PRIDEVIOKey.LoginKey(pinCode);
                 // This overload logs in through PRIDEVIOKey. On failure it returns that call's own
                 // serialized result rather than a bare code.
                 if (result.Code != "0")

@@ -14,7 +14,6 @@ using System.Security.Cryptography.Xml;
 using iTextSharp.text.xml.xmp;
 using iTextSharp.text.pdf.parser;
 using Pridevio.Utils;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {

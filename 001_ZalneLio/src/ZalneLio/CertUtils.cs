@@ -3,8 +3,6 @@ using System.Security.Cryptography.X509Certificates;
 using Pridevio.Entities;
 using Pridevio.Cores;
 using TorbeRio;
-using PRIDEVIOKey = Pridevio.Cores.UTCKey;
-using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 
 namespace ZalneLio
 {

@@ -11,7 +11,6 @@ using System.Diagnostics;
 using Microsoft.Office.Interop;
 using ZalneLio.Utils;
 using System.Windows.Forms;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 
 namespace ZalneLio

@@ -15,7 +15,6 @@ using TalreRex.Forms;
 using TalreRex.Utils.FireWall;
 using TalreRex.Controls;
 using TalreRex.Entities;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace TalreRex
 {

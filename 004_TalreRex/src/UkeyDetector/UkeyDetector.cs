@@ -17,8 +17,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.IO;
 using Ecp.Core.Base;
 using System.Security;
-using PridevioEUkey = Pridevio.Entities.UtcEUkey;
-using PridevioEWare = Pridevio.Entities.UtcEWare;
 
 namespace UkeyDetector
 {
@@ -587,7 +585,7 @@ namespace UkeyDetector
                     {
                         // 获取指定ID的插槽信息
                         var retVal2 = p11LL.C_GetSlotInfo((uint)item.SlotId, ref pkcs11SlotInfo);
-                        if (retVal2 == CKR.CKR_OK)
+                        if (retVal2 == CKR.OK)
                         {
                             // Lowest flag bit set means a token is present in the slot (PKCS#11
                             // CKF_TOKEN_PRESENT). The first such slot is used. If none has it,
@@ -631,7 +629,7 @@ namespace UkeyDetector
                 iR = (CKR)E_GetAuxFunctionList(ref pAuxFuncList);
                 C_Initialize(0);
 
-                if (iR == CKR.CKR_OK)
+                if (iR == CKR.OK)
                 {
                     // Entry 7 of the auxiliary table is called through the GETPININFO signature.
                     GETPININFO getPin = new GETPININFO(Marshal.GetDelegateForFunctionPointer(pAuxFuncList->pFunc7, typeof(GETPININFO)) as GETPININFO);
@@ -643,7 +641,7 @@ namespace UkeyDetector
                     iR = (CKR)C_GetSlotList(1, 0, ref readCnt);
 
                     iR = (CKR)getPin.Invoke(slotId, ref aux_PIN_INFO);
-                    if (iR == CKR.CKR_OK)
+                    if (iR == CKR.OK)
                     {
                         Globals.logger.Error("登陆失败，密码剩余次数" + aux_PIN_INFO.bUserPinCurCounter.ToString());
 
@@ -719,7 +717,7 @@ namespace UkeyDetector
 
                     try
                     {
-                        CKR ckr = CKR.CKR_OK;
+                        CKR ckr = CKR.OK;
 
                         // Any open login is ended first, so Login is not refused because a user is
                         // already logged in.
@@ -730,11 +728,11 @@ namespace UkeyDetector
 
                         ckr = slot.Login(CKU.CKU_USER, OldPin);
 
-                        if (ckr == CKR.CKR_OK)
+                        if (ckr == CKR.OK)
                         {
                             ckr = slot.ChangePin(OldPin, NewPin);
 
-                            if (ckr == CKR.CKR_OK)
+                            if (ckr == CKR.OK)
                             {
                                 returnkeyinfo[indexkey].Value[7] = NewPin;
                                 return true;
@@ -925,7 +923,7 @@ namespace UkeyDetector
                                     tokeninfo.CurrentSlot = slot;
                                     tokeninfo.LoginCKR = ckr;
 
-                                    if (ckr == CKR.CKR_OK)
+                                    if (ckr == CKR.OK)
                                     {
                                         if (ifwritelog)
                                         {

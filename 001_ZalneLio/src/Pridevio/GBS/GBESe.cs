@@ -9,7 +9,6 @@ using Org.BouncyCastle.Asn1;
 using Pridevio.GBS.Ses.V4;
 using Pridevio.Security;
 using Org.BouncyCastle.X509;
-using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 
 namespace Pridevio.GBS
 {
@@ -40,7 +39,7 @@ namespace Pridevio.GBS
                     signerCert = Convert.FromBase64String(ret.Result.ToString());
 
                     //获取所有图片
-                    var util = new Cores.ZalneLio(Pridevio.Entities.UtcEnums.SealSignType.SKF);
+                    var util = new Cores.ZalneLio(Entities.PridevioEnums.SealSignType.SKF);
                     ret = util.GetSealImageUni(keyPin, "", false);
                     logger.Error("GetSealImageUni" + ret.Code);
                     if (ret.Code == "0")

@@ -9,7 +9,6 @@ using Org.BouncyCastle.Asn1;
 using System.Security.Cryptography.X509Certificates;
 using Org.BouncyCastle.Crypto.Parameters;
 using Pridevio.Utils.NLog;
-using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 
 namespace Pridevio.GBS
 {

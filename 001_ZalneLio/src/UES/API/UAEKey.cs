@@ -9,7 +9,6 @@ using ZalneLio;
 using ZalneLio.Model;
 using ZalneLio.Business;
 using ZalneLio.Utils;
-using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 
 namespace UES.API
 {
@@ -98,7 +97,7 @@ namespace UES.API
             {
                 return FnInvokeFail();
             }
-            var x509Cert = Pridevio.Cores.UTCert.ToUtcX509Cert(Pridevio.Cores.UTCert.GetX509CertByPkcs(), true);
+            var x509Cert = Pridevio.Cores.UTCert.ToPridevioX509Cert(Pridevio.Cores.UTCert.GetX509CertByPkcs(), true);
             if (x509Cert != null)
             {
                 // Stores the DN and algorithm in static PridevioEUkey fields as a side effect, for

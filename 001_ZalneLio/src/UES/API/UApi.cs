@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 
 using Pridevio.Utils;
 using Pridevio.Entities;
-using PridevioResult = Pridevio.Entities.UtcResult;
 
 namespace UES.API
 {

@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using Org.BouncyCastle.Utilities.Encoders;
 using System.Management;
 using PRIDEVIOCrypt.BLL;
-using PridevioResult = Pridevio.Entities.UtcResult;
 
 namespace ZalneLio.Cert
 {

@@ -13,7 +13,6 @@ using Pridevio.Utils;
 using ZalneLio.Utils;
 using ZalneLio.Utils.Entitys;
 using Timer = System.Windows.Forms.Timer;
-using UTCServices = Pridevio.Utils.PRIDEVIOServices;
 
 #endregion
 

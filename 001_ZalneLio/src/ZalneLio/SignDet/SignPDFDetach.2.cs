@@ -17,7 +17,6 @@ using Org.BouncyCastle.Security;
 using iTextSharp.text.pdf.parser;
 using Pridevio.Utils.NLog;
 using Utc.Helper.FilePrintHelper;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio.SignDet
 {

@@ -12,7 +12,6 @@ using iTextSharp.text.pdf.security;
 using ZalneLio.Utils;
 using Pridevio.Utils;
 using UTCEnDe = UTCCrypt.UTCCrypt;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio.SignDet
 {

@@ -13,11 +13,6 @@ using Pridevio.BLL;
 using Net.Pkcs11Admin;
 using Pridevio.Security;
 using ZalneLio.FormList;
-using PridevioResult = Pridevio.Entities.UtcResult;
-using PRIDEVIOKey = Pridevio.Cores.UTCKey;
-using PridevioEUkey = Pridevio.Entities.UtcEUkey;
-using PridevioEX509Cert = Pridevio.Entities.UtcEX509Cert;
-using PridevioEnums = Pridevio.Entities.UtcEnums;
 
 namespace ZalneLio.Utils
 {

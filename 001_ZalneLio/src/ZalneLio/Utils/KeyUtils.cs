@@ -16,7 +16,6 @@ using UTCCrypt.BLL;
 using System.Management;
 using System.IO;
 using System.Threading;
-using UTCServices = Pridevio.Utils.PRIDEVIOServices;
 
 namespace ZalneLio.Utils
 {

@@ -14,7 +14,6 @@ using System.Windows.Forms;
 using ZalneLio.FormList;
 using ZalneLio.TaskList;
 using ZalneLio.SignDet;
-using PRIDEVIOEntity = Pridevio.Entities.UTCEntity;
 
 namespace ZalneLio.Utils
 {

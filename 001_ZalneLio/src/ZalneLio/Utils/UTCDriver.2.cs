@@ -118,7 +118,7 @@ namespace ZalneLio.Utils
             {
                 // The host comes from the UTCHOST INI entry. A missing value makes readProfile
                 // return null and the indexing throw.
-                string url = TorbeRio.PRIDEVIOEnDe.readProfile("UTCHOST", "hostName")[0] + "/utcbpc/daemon/getKeyDriverDownloadUrl";
+                string url = TorbeRio.UTCEnDe.readProfile("UTCHOST", "hostName")[0] + "/utcbpc/daemon/getKeyDriverDownloadUrl";
                 resp = JsonConvert.DeserializeObject<EResp<PnDevice>>(wc.DownloadString(url));
             }
             if (resp != null && resp.Code == 0)

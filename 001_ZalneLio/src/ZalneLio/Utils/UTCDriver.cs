@@ -131,7 +131,7 @@ namespace ZalneLio.Utils
 
             using (WebClient wc = new WebClient())
             {
-                var lnks = TorbeRio.PRIDEVIOEnDe.readProfile("UTCHOST", "hostName")[0];
+                var lnks = TorbeRio.UTCEnDe.readProfile("UTCHOST", "hostName")[0];
                 var wcUrl = lnks + "/utcbpc/daemon/getKeyDriverDownloadUrl";
                 // Network and JSON errors from DownloadString and DeserializeObject are not caught
                 // here and reach the caller.

@@ -18,7 +18,7 @@ using System.Linq;
 using ZalneLio.FormList;
 using ZalneLio.SealService;
 using iTextSharp.text.pdf;
-using static TorbeRio.PRIDEVIOEnDe;
+using static TorbeRio.UTCEnDe;
 using ZalneLio.SealService.Factory;
 namespace ZalneLio.Utils
 {

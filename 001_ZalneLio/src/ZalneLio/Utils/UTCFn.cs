@@ -9,7 +9,6 @@ using ZalneLio.Utils.Entitys;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
 using System.IO;
-using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio.Utils
 {

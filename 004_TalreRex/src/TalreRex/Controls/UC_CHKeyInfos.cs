@@ -11,8 +11,6 @@ using TalreRex.Utils;
 using Microsoft.Win32;
 using PRIDEVIOEntities;
 using Net.Pkcs11Interop.Common;
-using PRIDEVIOKey = Pridevio.Cores.UTCKey;
-using PridevioEUkey = Pridevio.Entities.UtcEUkey;
  
 
 namespace TalreRex.Controls

@@ -17,8 +17,6 @@ using Net.Pkcs11Interop.Common;
 using System.Net.Sockets;
 using System.Management;
 using System.Threading;
-using UTCServices = Pridevio.Utils.PRIDEVIOServices;
-using UTCAuth = Pridevio.Cores.PRIDEVIOAuth;
 
 namespace TalreRex.Utils
 {
@@ -458,7 +456,7 @@ namespace TalreRex.Utils
                 return null;
             }
 
-            slot = new Pridevio.Utils.PRIDEVIOServices().GetSelectedSlot(UC_KeyInfo.KeyPin);
+            slot = new Pridevio.Utils.UTCServices().GetSelectedSlot(UC_KeyInfo.KeyPin);
             UC_KeyInfo.slot = slot;
             return slot;
         }
@@ -559,7 +557,7 @@ namespace TalreRex.Utils
                 try
                 {
                     UtcEAuth _outResult = new UtcEAuth();
-                    UtcResult _Result = Pridevio.Cores.PRIDEVIOAuth.GetProID_Skf(out _outResult);
+                    UtcResult _Result = Pridevio.Cores.UTCAuth.GetProID_Skf(out _outResult);
                     if (!string.IsNullOrEmpty(_Result.Code) && _Result.Code.Equals("0"))
                     {
                         res1 = "OK";
@@ -597,7 +595,7 @@ namespace TalreRex.Utils
                             slot = utc.GetSelectedSlot(UC_KeyInfo.KeyPin);
                             privedor.Service._selectedSlot = slot;
                             UtcEAuth _outResult = new UtcEAuth();
-                            UtcResult _Result = Pridevio.Cores.PRIDEVIOAuth.GetProIDNoLogOut(privedor.Service._selectedSlot, out _outResult);
+                            UtcResult _Result = Pridevio.Cores.UTCAuth.GetProIDNoLogOut(privedor.Service._selectedSlot, out _outResult);
                             if (!string.IsNullOrEmpty(_Result.Code) && _Result.Code.Equals("0"))
                             {
                                 res1 = "OK";
@@ -635,7 +633,7 @@ namespace TalreRex.Utils
                         UtcEAuth _outResult = new UtcEAuth();
                         if (slot != null)
                         {
-                            UtcResult _Result = Pridevio.Cores.PRIDEVIOAuth.GetProIDNoLogOut(slot, out _outResult);
+                            UtcResult _Result = Pridevio.Cores.UTCAuth.GetProIDNoLogOut(slot, out _outResult);
                             if (!string.IsNullOrEmpty(_Result.Code) && _Result.Code.Equals("0"))
                             {
                                 res1 = "OK";

@@ -20,7 +20,6 @@ using TalreRex.Forms;
 using TalreRex.Processes;
 using TalreRex.Properties;
 using TalreRex.Utils;
-using UTCServices = Pridevio.Utils.PRIDEVIOServices;
 
 namespace TalreRex.UEnvironment.Controls
 {
