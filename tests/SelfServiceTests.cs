@@ -24,6 +24,9 @@ namespace Security.Tests
             var config = new System.Xml.XmlDocument();
             config.Load(Path.Combine(StandInKey.RepoRoot, "004_TalreRex", "src", "UtcSelfVarious", "App.config"));
             UtcSelfVarious.Properties.Settings.Default.url = config.SelectSingleNode("//setting[@name='url']/value").InnerText;
+            // NordaRio's update check, run earlier in this process, leaves its responses from the
+            // same server open; the self-service calls must not wait for those connections.
+            System.Net.ServicePointManager.FindServicePoint(new System.Uri(UtcSelfVarious.Properties.Settings.Default.url)).ConnectionLimit = 64;
         }
 
         string Text(string box) => ((TextBox)typeof(MainUI).GetField(box, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ui)).Text;
