@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Reflection;
 using PriveDor.BLL;
 
 namespace KeyService
@@ -7,6 +9,9 @@ namespace KeyService
     // Usage: mono KeyService.exe <method> ['<JSON request>']     one call, e.g. ChkKeyPin '{"pin":"12345678"}'
     //        mono KeyService.exe < calls.txt                     one call a line: <method> <JSON request>,
     //                                                            all in one process (the key stays logged in)
+    //        mono KeyService.exe <class> <method> [arg ...]      a public method of a named library class, e.g.
+    //                                                            ZalneLio.AdobeSeal DoPdfStdSealByKeyAtPos a.pdf 12345678 "" 1 100 100
+    //                                                            (arguments converted to the parameter types)
     static class Program
     {
         static int Main(string[] args)
@@ -14,6 +19,10 @@ namespace KeyService
             UTC_InterFace iface = new UTC_InterFace();
             // The key found on the USB bus, as the host programs record it when the key is plugged in.
             Pridevio.Entities.UtcEUkey.Ware = Pridevio.Cores.UTCKey.GetUsbEWare();
+            if (args.Length > 1 && args[0].Contains("."))
+            {
+                return CallClass(args[0], args[1], args.Skip(2).ToArray());
+            }
             if (args.Length > 0)
             {
                 return Call(iface, args[0], args.Length > 1 ? args[1] : "{}");
@@ -37,6 +46,23 @@ namespace KeyService
                 return 2;
             }
             Console.WriteLine(method.Invoke(iface, new object[] { json }));
+            return 0;
+        }
+    
+        static int CallClass(string className, string name, string[] args)
+        {
+            Type type = typeof(UTC_InterFace).Assembly.GetType(className);
+            MethodInfo method = type?.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+                .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length
+                    && m.GetParameters().All(p => p.ParameterType.IsPrimitive || p.ParameterType == typeof(string)));
+            if (method == null)
+            {
+                Console.Error.WriteLine("no such method: " + className + "." + name + " with " + args.Length + " arguments");
+                return 2;
+            }
+            object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray();
+            object result = method.Invoke(method.IsStatic ? null : Activator.CreateInstance(type, true), values);
+            Console.WriteLine(result is string || result == null ? result : Newtonsoft.Json.JsonConvert.SerializeObject(result));
             return 0;
         }
     }

@@ -18,5 +18,6 @@ app.MapGet("/{**path}", async (HttpContext ctx, string path) =>
 });
 
 SelfVarious.Map(app, data);
+Sign111.Map(app, data);
 
 app.Run();

@@ -4,9 +4,12 @@
 #    VID_096E/PID_0401) holding a test RSA key pair and its certificate (CKA_ID 01);
 #  - the same certificate and private key in Mono's CurrentUser\My store, which stands in for the
 #    key's Windows CSP and so is emptied first (with the key pairs Mono keeps for it);
+#  - the same again as the PFX file "$ProgramFiles/PRIDEVIO ESeal System/test.pfx";
 #  - the vendor INI UTCEKACI and the USB device list "usbdevices" that the WMI stand-in answers from;
 #  - the native stand-ins (kernel32 INI reading, ngp11v211 PIN tries) and the CryptoKit stand-in,
-#    installed where the code loads it (HKCU\SOFTWARE\Braderex\ESealDaemon InstallPath).
+#    installed where the code loads it (HKCU\SOFTWARE\Braderex\ESealDaemon InstallPath);
+#  - the SM2 key of the SKF stand-in (stubs/SKF) in $UTCEKACI_DIR/sm2: key pair, self-signed SM2/SM3
+#    certificate and the same user PIN.
 # Usage: bash stubs/key/make-key.sh   (then: . stubs/env.sh)
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"; stubs="$(dirname "$here")"
@@ -29,8 +32,12 @@ pkcs11-tool --module "$PKCS11_MODULE" --token-label "$label" --login --pin $pin 
   --write-object "$d/cert.der" --type cert --id 01 --label "$label" >/dev/null
 openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 \
   -in "$d/cert.pem" -inkey "$d/key.pem" -passout pass:$pin -out "$d/key.pfx"
-certmgr -add -c My "$d/cert.der" >/dev/null
+cp "$d/cert.der" "$d/cert.cer" && certmgr -add -c My "$d/cert.cer" >/dev/null
 certmgr -importKey -c -p $pin My "$d/key.pfx" >/dev/null
+# The same as the test.pfx that GetPdfStdSealDataByPfx reads from %ProgramFiles% (password as the code has it).
+mkdir -p "$ProgramFiles/PRIDEVIO ESeal System"
+openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 \
+  -in "$d/cert.pem" -inkey "$d/key.pem" -passout 'pass:<PFX_PASSWORD>' -out "$ProgramFiles/PRIDEVIO ESeal System/test.pfx"
 
 # The key on the USB bus, its vendor PKCS#11 DLL (named as the code knows it) and the vendor INI.
 ln -sf "$PKCS11_MODULE" "$d/ngp11v211.dll"
@@ -56,6 +63,14 @@ ZOUS=示例公司
 [PinCount]
 max=10
 INI
+
+# The SM2 key of the SKF stand-in.
+mkdir -p "$d/sm2"
+openssl ecparam -name SM2 -genkey -noout -out "$d/sm2/sm2.key"
+openssl req -x509 -new -key "$d/sm2/sm2.key" -sm3 -sigopt "distid:1234567812345678" -days 3650 \
+  -subj "/C=CN/O=示例公司/OU=测试部门/CN=示例公司SM2测试章" -utf8 \
+  -addext "keyUsage=critical,digitalSignature,nonRepudiation" -outform der -out "$d/sm2/sm2.cer"
+echo $pin > "$d/sm2/pin"
 
 # Native stand-ins and the CryptoKit stand-in where the code loads it.
 bash "$stubs/native/build.sh" "$d"

@@ -11,11 +11,10 @@ using System.Security.Cryptography;
 using Pridevio.Utils;
 using privedor;
 using Pridevio.Entities;
-using Utc.Utility;
-using UTCMRL;
 using System.Collections;
 using ZalneLio.Utils;
 using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {
@@ -655,7 +654,7 @@ namespace ZalneLio
                         utcPdfSignatureAppearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
 
                         if (!isSmCert)
-                            UTCPdfSignatureAppearance.UTCSignDetachedQifeng(utcPdfSignatureAppearance, signature, chain, null, null, null, 0, CryptoStandard.CMS, null, pdfReader, sealsList, y);
+                            UTCPdfSignatureAppearance.UTCSignDetachedQifeng(utcPdfSignatureAppearance, signature, chain, null, null, null, 0, CryptoStandard.Cms, null, pdfReader, sealsList, y);
                     }
                 }
                 pdfBytes = fout.ToArray();
@@ -688,7 +687,7 @@ namespace ZalneLio
             {
                 ByteBuffer baos = new ByteBuffer();
                 stamper = new PdfStamper(reader, baos, pdfVersion, append);
-                utcappearance = new UTCPdfSignatureAppearance(stamper.stamper);
+                utcappearance = new UTCPdfSignatureAppearance(stamper);
                 utcappearance.Sigout = baos;
             }
             else
@@ -699,18 +698,16 @@ namespace ZalneLio
                 }
                 FileStream fout = new FileStream(tempFile, FileMode.Create, FileAccess.Write);
                 stamper = new PdfStamper(reader, fout, pdfVersion, append);
-                utcappearance = new UTCPdfSignatureAppearance(stamper.stamper);
+                utcappearance = new UTCPdfSignatureAppearance(stamper);
                 utcappearance.SetTempFile(tempFile);
             }
             utcappearance.Originalout = os;
             utcappearance.SetStamper(stamper);
-            stamper.hasSignature = true;
             PdfDictionary catalog = reader.Catalog;
-            PdfDictionary acroForm = (PdfDictionary)PdfReader.GetPdfObject(catalog.Get(PdfName.ACROFORM), catalog);
+            PdfDictionary acroForm = (PdfDictionary)PdfReader.GetPdfObject(catalog.Get(PdfName.Acroform), catalog);
             if (acroForm != null)
             {
-                acroForm.Remove(PdfName.NEEDAPPEARANCES);
-                stamper.stamper.MarkUsed(acroForm);
+                acroForm.Remove(PdfName.Needappearances);
             }
             appearanceW = utcappearance;
             return stamper;

@@ -1,4 +1,3 @@
-using Acrotrust;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.security;
@@ -19,22 +18,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using UTCCommon;
 using TorbeRio;
-using TorbeRio.OTP;
-using UTCStamp;
-using TorbeRioPdf;
 using Pridevio.Cores;
 using Pridevio.Entities;
-using Pridevio.Entities.Api.Seal;
 using Pridevio.Utils;
 using ZalneLio;
-using UTCKeyOcxLib;
 using Newtonsoft.Json.Converters;
-using Utc.Crypto;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace ZalneLio
 {
+    using ZalneLio = Pridevio.Cores.ZalneLio;
     /// <summary>
     /// Adobe认可的行业规范的盖章
     /// </summary>
@@ -250,7 +245,7 @@ namespace ZalneLio
                 Org.BouncyCastle.X509.X509CertificateParser cp = new Org.BouncyCastle.X509.X509CertificateParser();
                 Org.BouncyCastle.X509.X509Certificate[] chain = { cp.ReadCertificate(cert.RawData) };
                 os = new FileStream(tmpPath, FileMode.Create);
-                IExternalSignature externalSignature = new X509Certificate2Signature(cert, DigestAlgorithms.SHA256);
+                IExternalSignature externalSignature = new X509Certificate2Signature(cert, DigestAlgorithms.Sha256);
                 pdfreader = new PdfReader(dest_file);
                 UTCPdfSignatureAppearance appearance = null;
                 // The stamper and appearance are built on the temp stream. Everything below
@@ -572,7 +567,7 @@ namespace ZalneLio
             {
                 // Login happens before any signing, and a failed login returns its own result
                 // JSON.
-                Return rrr = UTCKey.LoginKey(pinCode);
+                TorbeRio.Return rrr = UTCKey.LoginKey(pinCode);
                 if (rrr.Code != "0")
                 {
                     return JsonUtil.Serialize(rrr);
@@ -580,7 +575,7 @@ namespace ZalneLio
                 Org.BouncyCastle.X509.X509CertificateParser cp = new Org.BouncyCastle.X509.X509CertificateParser();
                 Org.BouncyCastle.X509.X509Certificate[] chain = { cp.ReadCertificate(cert.RawData) };
                 os = new FileStream(tmpPath, FileMode.Create);
-                IExternalSignature externalSignature = new X509Certificate2Signature(cert, DigestAlgorithms.SHA256);
+                IExternalSignature externalSignature = new X509Certificate2Signature(cert, DigestAlgorithms.Sha256);
                 pdfreader = new PdfReader(dest_file);
 
                 UTCPdfSignatureAppearance appearance = null;
@@ -765,8 +760,8 @@ namespace ZalneLio
             {
                 // The slot logout and library disposal happen once, after every file has been
                 // processed.
-                Pridevio.Utils.UTCServices.LogoutSlot();
-                Pridevio.Utils.UTCServices.DisposeLibrary();
+                Pridevio.Utils.PRIDEVIOServices.LogoutSlot();
+                Pridevio.Utils.PRIDEVIOServices.DisposeLibrary();
             }
         }
 
@@ -826,8 +821,8 @@ namespace ZalneLio
             }
             finally
             {
-                Pridevio.Utils.UTCServices.LogoutSlot();
-                Pridevio.Utils.UTCServices.DisposeLibrary();
+                Pridevio.Utils.PRIDEVIOServices.LogoutSlot();
+                Pridevio.Utils.PRIDEVIOServices.DisposeLibrary();
             }
         }
 

@@ -16,12 +16,14 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Pridevio.Entities;
-using Utc.Extensions;
 using Pridevio.Utils;
 using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
+using Pridevio.Extensions;
 
 namespace ZalneLio
 {
+    using ZalneLio = Pridevio.Cores.ZalneLio;
     /**
       * Description: PDF文件盖章，支持指定位置、骑缝章和关键字定位等多种方式
       */
@@ -91,7 +93,7 @@ namespace ZalneLio
                         service = new privedor.Service();
                         string strtmp = service.loginAndRemeberPin(pinCode);
                         if (!strtmp.Equals("0"))
-                            return Pridevio.Utils.UTCFn.DeserializeJson<Return>(strtmp);
+                            return Pridevio.Utils.PRIDEVIOFn.DeserializeJson<Return>(strtmp);
                     }
                 }
                 var parser = new X509CertificateParser();
@@ -436,7 +438,7 @@ namespace ZalneLio
                 PdfSignatureAppearance appearance = stamper.SignatureAppearance;
                 appearance.Reason = "";
                 appearance.Location = "";
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
                 // 构造印章对象
                 iTextSharp.text.Image sealImage = iTextSharp.text.Image.GetInstance(imgpath);
                 Rectangle pagesize = reader.GetPageSizeWithRotation(page);
@@ -470,8 +472,8 @@ namespace ZalneLio
                 y = y + pagesize.Bottom;
                 appearance.SetVisibleSignature(new Rectangle(x, y, x + sealImage.Width * sealScale, y + sealImage.Height * sealScale), page, appearance.GetNewSigName());
                 appearance.SignatureGraphic = sealImage;
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
-                MakeSignature.SignDetached(appearance, pks, chainPie, null, null, null, 0, CryptoStandard.CMS);
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
+                MakeSignature.SignDetached(appearance, pks, chainPie, null, null, null, 0, CryptoStandard.Cms);
                 UTCEnDe.ChangeFile(destFile, reSourceFile);
             }
             catch (Exception e)
@@ -765,23 +767,23 @@ namespace ZalneLio
                 PdfSignatureAppearance appearance = stamper.SignatureAppearance;
                 appearance.Reason = "";
                 appearance.Location = "";
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
                 // 构造印章对象
                 iTextSharp.text.Image sealImage = iTextSharp.text.Image.GetInstance(tempfile);
                 Rectangle pagesize = reader.GetPageSizeWithRotation(page);
                 appearance.SetVisibleSignature(SetPageRectangle(x, y, pagesize, sealImage, true), page, appearance.GetNewSigName());
                 appearance.SignatureGraphic = sealImage;
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
                 if (isSM2)
                 {
                     UTCMakeSignature.SignDetachedSM2(appearance, pinCode,
                         cert.SubjectName.Name, chainPie, null, null, null,
-                               0, CryptoStandard.CMS);
+                               0, CryptoStandard.Cms);
                 }
                 else
                 {
-                    IExternalSignature pks = new X509Certificate2Signature(cert, DigestAlgorithms.SHA1);
-                    MakeSignature.SignDetached(appearance, pks, chainPie, null, null, null, 0, CryptoStandard.CMS);
+                    IExternalSignature pks = new X509Certificate2Signature(cert, DigestAlgorithms.Sha1);
+                    MakeSignature.SignDetached(appearance, pks, chainPie, null, null, null, 0, CryptoStandard.Cms);
                 }
 
                 UTCEnDe.ChangeFile(destFile, sourceFile);

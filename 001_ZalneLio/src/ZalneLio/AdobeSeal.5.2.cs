@@ -10,7 +10,6 @@ using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
 using iTextSharp.text.pdf.security;
-using Utc.Adapter;
 using privedor;
 using UTCCrypt;
 using ZalneLio.Utils;
@@ -33,6 +32,7 @@ using Org.BouncyCastle.Utilities.IO;
 using Org.BouncyCastle.X509.Store;
 using Org.BouncyCastle.Security.Certificates;
 using IX = System.Drawing.Imaging;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {
@@ -204,7 +204,7 @@ namespace ZalneLio
                 //签章属性-基础设置
                 appearance.Reason = "";
                 appearance.Location = "";
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
 
                 Image signature_tupian = Image.GetInstance(sealPath);
 
@@ -256,11 +256,11 @@ namespace ZalneLio
                     appearance.GetNewSigName());
 
                 appearance.SignatureGraphic = signature_tupian;
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
 
                 //Do动作即签名 PdfSigner.Sign()
                 MakeSignature.SignDetached(appearance, externalSignature, chain, null,
-                    null, null, 0, CryptoStandard.CMS);
+                    null, null, 0, CryptoStandard.Cms);
 
 
                 //文件替换
@@ -451,7 +451,7 @@ namespace ZalneLio
                 //签章属性-基础设置
                 appearance.Reason = "";
                 appearance.Location = "";
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
 
                 Image signature_tupian = Image.GetInstance(sealPath);
 
@@ -463,11 +463,11 @@ namespace ZalneLio
 
 
                 appearance.SignatureGraphic = signature_tupian;
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
 
                 //SM2签名
                 UTCMakeSignature.SignDetachedSM2(appearance, pinCode, certificate2.SubjectName.Name, chain, null, 
-                    null, null, 0, CryptoStandard.CMS);
+                    null, null, 0, CryptoStandard.Cms);
 
                 //文件替换
                 UTCEnDe.ChangeFile(dest, src);
@@ -704,7 +704,7 @@ namespace ZalneLio
                     //签章属性-基础设置
                     appearance.Reason = "";
                     appearance.Location = "";
-                    appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                    appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
 
                 Image signature_tupian = Image.GetInstance(File.ReadAllBytes(sttemppic));
                 Rectangle rectangle = reader.GetPageSizeWithRotation(page);
@@ -769,11 +769,11 @@ namespace ZalneLio
 
 
                     appearance.SignatureGraphic = signature_tupian;
-                    appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                    appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
 
                     //Do动作即签名 PdfSigner.Sign()
                     MakeSignature.SignDetached(appearance, externalSignature, chain, null,
-                        null, null, 0, CryptoStandard.CMS);
+                        null, null, 0, CryptoStandard.Cms);
 
 
                     //文件替换

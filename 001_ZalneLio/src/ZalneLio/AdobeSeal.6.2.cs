@@ -13,7 +13,7 @@ using ZalneLio.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Pridevio.Entities;
-using ZalneLioWcfService;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 namespace ZalneLio
 {
     public partial class AdobeSeal
@@ -248,7 +248,7 @@ namespace ZalneLio
                     sap.Location = "";
                     // DESCRIPTION is a placeholder mode here. GRAPHIC is set once the image is
                     // attached below.
-                    sap.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                    sap.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
                     image = iTextSharp.text.Image.GetInstance(imgpath);
                     // The size accounts for page rotation, so x and y follow the page as
                     // displayed. The other overloads use the unrotated size of page 1 instead.
@@ -296,7 +296,7 @@ namespace ZalneLio
                 sap.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, x + image.Width * sealScale, y + image.Height * sealScale), page, sap.GetNewSigName());
                
                 sap.SignatureGraphic = image;
-                sap.SignatureRenderingMode = iTextSharp.text.pdf.PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                sap.SignatureRenderingMode = iTextSharp.text.pdf.UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
                 sap.SignDate = DateTime.Now;
                 try
                 {
@@ -304,7 +304,7 @@ namespace ZalneLio
                 {
                     // Failures from SignDetached are only logged here and never rethrown. The code
                     // then goes on to replace the source file and returns "200".
-                    MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                    MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.Cms);
                     Globals.logger.Error("文件临时签署成功");
 
                 }
@@ -461,7 +461,7 @@ namespace ZalneLio
                 sap = pdfStamper.SignatureAppearance;
                 sap.Reason = "";
                 sap.Location = "";
-                sap.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                sap.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
                 image = iTextSharp.text.Image.GetInstance(imgpath);
                 pageSize = pdfReader.GetPageSize(1);
                 page_width = pageSize.Width;
@@ -494,9 +494,9 @@ namespace ZalneLio
                 y += pageSize.Bottom;
                 sap.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, x + image.Width * sealScale, y + image.Height * sealScale), page, sap.GetNewSigName());
                 sap.SignatureGraphic = image;
-                sap.SignatureRenderingMode = iTextSharp.text.pdf.PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                sap.SignatureRenderingMode = iTextSharp.text.pdf.UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
                 sap.SignDate = DateTime.Now;
-                MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 // Here the file is replaced before the stamper is closed, which is the opposite
                 // order from the token overload. It relies on SignDetached having already finished
@@ -608,7 +608,7 @@ namespace ZalneLio
                 sap = pdfStamper.SignatureAppearance;
                 sap.Reason = "";
                 sap.Location = "";
-                sap.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                sap.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
                 image = iTextSharp.text.Image.GetInstance(imgpath);
                 pageSize = pdfReader.GetPageSize(1);
                 page_width = pageSize.Width;
@@ -644,9 +644,9 @@ namespace ZalneLio
                 // 200-point image gives a 160-point box offset by 20.
                 sap.SetVisibleSignature(new iTextSharp.text.Rectangle(x + image.Width * 1 / 10, y + image.Height * 1 / 10, x + image.Width * 1 / 10 + image.Width * 80 / 100, y + image.Height * 1 / 10 + image.Height * 80 / 100), page, sap.GetNewSigName());
                 sap.SignatureGraphic = image;
-                sap.SignatureRenderingMode = iTextSharp.text.pdf.PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                sap.SignatureRenderingMode = iTextSharp.text.pdf.UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
                 sap.SignDate = DateTime.Now;
-                MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
 
                 UTCEnDe.ChangeFile(tempFileName, sourcefile);
@@ -785,7 +785,7 @@ namespace ZalneLio
                 sap = pdfStamper.SignatureAppearance;
                 sap.Reason = "";
                 sap.Location = "";
-                sap.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                sap.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
 
 
                 // The original image is kept for its size. A copy of the file and an empty output
@@ -846,9 +846,9 @@ namespace ZalneLio
                 // image units.
                 sap.SetVisibleSignature(new iTextSharp.text.Rectangle(x + image.Width * 1 / 40, y + image.Height * 1 / 40, x  + image.Width * 95 / 100, y + image.Height * 95 / 100), page, sap.GetNewSigName());
                 sap.SignatureGraphic = image;
-                sap.SignatureRenderingMode = iTextSharp.text.pdf.PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                sap.SignatureRenderingMode = iTextSharp.text.pdf.UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
                 sap.SignDate = DateTime.Now;
-                MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 UTCEnDe.ChangeFile(tempFileName, sourcefile);
                 pdfStamper.Close();
@@ -1023,7 +1023,7 @@ namespace ZalneLio
                 PdfSignatureAppearance sap = PdfStamper.CreateSignature(reader, fs2, '\0', null, true).SignatureAppearance;
                 sap.Reason = "";
                 sap.Location = "";
-                sap.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                sap.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
               
 
                 iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(imgdata);
@@ -1058,9 +1058,9 @@ namespace ZalneLio
                 y += pageSize.Bottom;
                 sap.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, x + image.Width * sealScale, y + image.Height * sealScale), page, sap.GetNewSigName());
                 sap.SignatureGraphic = image;
-                sap.SignatureRenderingMode = iTextSharp.text.pdf.PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                sap.SignatureRenderingMode = iTextSharp.text.pdf.UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
 
-                MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
 
                 UTCEnDe.ChangeFile(tempFileName, fileNameTemp);
@@ -1120,7 +1120,7 @@ namespace ZalneLio
 
 
                 AcroFields fields = pdfSigner.AcroFields;
-                List<string> names = fields.GetSignatureNames();
+                List<string> names = new List<string>(fields.GetSignatureNames());
 
 
                 DateTime dtDoc;

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using Pridevio.Entities;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {
@@ -32,7 +33,7 @@ namespace ZalneLio
                 // the new revision, not erased from history.
                 PdfStamper stamper = new PdfStamper(pdfReader, pdfCopy, '\0', true);
                 AcroFields autoFields = stamper.AcroFields;
-                List<string> sealNames = autoFields.GetSignatureNames();
+                List<string> sealNames = new List<string>(autoFields.GetSignatureNames());
                 // Each name is cleared and then removed; code ends up holding the result of the
                 // last name only, so an earlier failure can be masked by a later success. With no
                 // signatures the loop never runs and the empty code is returned.
@@ -85,7 +86,7 @@ namespace ZalneLio
                 FileStream pdfCopy = new FileStream(temppath, FileMode.Create);
                 PdfStamper stamper = new PdfStamper(pdfReader, pdfCopy, '\0', true);
                 AcroFields afs = stamper.AcroFields;
-                List<string> sealNames = afs.GetSignatureNames();
+                List<string> sealNames = new List<string>(afs.GetSignatureNames());
                 foreach (string name in sealNames)
                 {
                     // The page argument is fixed at 2 and does not depend on name, so every pass
@@ -130,16 +131,16 @@ namespace ZalneLio
         {
             // These keys make the dictionary a form field or a widget annotation; removing them
             // detaches it from the AcroForm.
-            dic.Remove(PdfName.FT);
+            dic.Remove(PdfName.Ft);
             dic.Remove(PdfName.T);
             dic.Remove(PdfName.F);
             dic.Remove(PdfName.TYPE);
-            dic.Remove(PdfName.SUBTYPE);
+            dic.Remove(PdfName.Subtype);
             dic.Remove(PdfName.P);
-            dic.Remove(PdfName.DR);
-            dic.Remove(PdfName.FIELDS);
-            dic.Remove(PdfName.DA);
-            dic.Remove(PdfName.SIGFLAGS);
+            dic.Remove(PdfName.Dr);
+            dic.Remove(PdfName.Fields);
+            dic.Remove(PdfName.Da);
+            dic.Remove(PdfName.Sigflags);
             // Flag value 4 is the PDF annotation Print flag, so whatever remains is still shown
             // and printed.
             dic.Put(PdfName.F, new PdfNumber(4));
@@ -406,7 +407,7 @@ namespace ZalneLio
                 PdfReader pdfReader = new PdfReader(filepath);
                 // Only signature fields are listed; other form fields are skipped. Any failure
                 // gives null rather than an empty list, so callers must check for null.
-                List<string> list = pdfReader.AcroFields.GetSignatureNames();
+                List<string> list = new List<string>(pdfReader.AcroFields.GetSignatureNames());
                 pdfReader.Close();
                 return list;
             }
@@ -427,7 +428,7 @@ namespace ZalneLio
                 PdfReader pdfReader = new PdfReader(filepath);
                 // A field can have several widgets, so one entry is produced per widget position,
                 // each with its own page.
-                IList<AcroFields.FieldPosition> listFieldPosition = pdfReader.AcroFields.GetFieldPositions(sealname);
+                IList<FieldPosition> listFieldPosition = pdfReader.AcroFields.FieldPositions(sealname);
                 IList<Dictionary<string, float>> listDicFieldPosition = new List<Dictionary<string, float>>();
 
                 foreach (var wz in listFieldPosition)
@@ -483,7 +484,7 @@ namespace ZalneLio
                 AcroFields acroFields = pdfReader.AcroFields;
                 foreach (string sealName in acroFields.GetSignatureNames())
                 {
-                    foreach (AcroFields.FieldPosition wz in acroFields.GetFieldPositions(sealName))
+                    foreach (FieldPosition wz in acroFields.FieldPositions(sealName))
                     {
                         // Selection coordinates are fractions of the page size. For example, on a
                         // page 600 wide and 800 high, a seal at left 300, bottom 200, size 60 x 40
@@ -704,7 +705,7 @@ namespace ZalneLio
         /// <param name="filepath">文件路径</param>
         /// <param name="sealname">印章名称</param>
         /// <returns>电子印章明细</returns>
-        public PdfPKCS7 SealDetailsAndVerify(string filepath, string sealname)
+        public PdfPkcs7 SealDetailsAndVerify(string filepath, string sealname)
         {
             if (filepath != null)
             {
@@ -717,7 +718,7 @@ namespace ZalneLio
                     {
                         // VerifySignature parses the PKCS#7 and its certificates but does not
                         // check the digest; callers must call Verify on the result.
-                        PdfPKCS7 checkResult = acroFields.VerifySignature(sealname);
+                        PdfPkcs7 checkResult = acroFields.VerifySignature(sealname);
                         if (checkResult != null)
                             return checkResult;
                        
@@ -742,7 +743,7 @@ namespace ZalneLio
                 }
             }
             else
-                throw new Exception("PdfPKCS7 is null");
+                throw new Exception("PdfPkcs7 is null");
         }
 
         public string VerifyAdobeSignature(string pdfFile)
@@ -756,12 +757,12 @@ namespace ZalneLio
                     AcroFields af = reader.AcroFields;
                     // af and afs refer to the same AcroFields object.
                     AcroFields afs = reader.AcroFields;
-                    List<string> names = afs.GetSignatureNames();
+                    List<string> names = new List<string>(afs.GetSignatureNames());
                     foreach (string name in names)
                     {
                         if (afs != null)
                         {
-                            PdfPKCS7 pkcs7 = afs.VerifySignature(name);
+                            PdfPkcs7 pkcs7 = afs.VerifySignature(name);
                             if (pkcs7 != null)
                             {
                                 returns += "signatureName:" + name + ",";
@@ -813,7 +814,7 @@ namespace ZalneLio
                     AcroFields acroFields = pdfReader.AcroFields;
                     if (acroFields != null)
                     {
-                        PdfString pdfStringCert = acroFields.GetSignatureDictionary(sealname).GetAsString(PdfName.CONTENTS);
+                        PdfString pdfStringCert = acroFields.GetSignatureDictionary(sealname).GetAsString(PdfName.Contents);
                         // The raw /Contents bytes are read as a certificate for the type check.
                         // For RSA seals this depends on the X509Certificate2 constructor accepting
                         // the PKCS#7 blob.
@@ -843,7 +844,7 @@ namespace ZalneLio
                         else
                         {
                             //签章是RSA算法时
-                            PdfPKCS7 checkResult = acroFields.VerifySignature(sealname);
+                            PdfPkcs7 checkResult = acroFields.VerifySignature(sealname);
                             // Return codes: "0" verified, "-1" failed, "-3" no PKCS#7 could be
                             // read, "-2" no AcroFields.
                             if (checkResult != null)
@@ -873,7 +874,7 @@ namespace ZalneLio
                 }
             }
             else
-                throw new Exception("PdfPKCS7 is null");
+                throw new Exception("PdfPkcs7 is null");
         }
 
         /// <summary>
@@ -899,7 +900,7 @@ namespace ZalneLio
                         foreach (var sealname in sealnamelist)
                         {
                             PdfDictionary dicSealName = acroFields.GetSignatureDictionary(sealname);
-                            PdfString pdfStringCert = dicSealName.GetAsString(PdfName.CONTENTS);
+                            PdfString pdfStringCert = dicSealName.GetAsString(PdfName.Contents);
                             // M is read with GetAsString, which gives null when it is an indirect
                             // reference, and the later ToString would then throw.
                             PdfString pdfSealTime = dicSealName.GetAsString(PdfName.M);
@@ -934,7 +935,7 @@ namespace ZalneLio
                             {
                                 JObject item = new JObject();
                                 //签章是RSA算法时
-                                PdfPKCS7 checkResult = acroFields.VerifySignature(sealname);
+                                PdfPkcs7 checkResult = acroFields.VerifySignature(sealname);
                                 // An RSA seal whose PKCS#7 cannot be read is left out of the array
                                 // without any marker, while a failed SM2 check still adds an entry
                                 // with "False".
@@ -967,7 +968,7 @@ namespace ZalneLio
                 }
             }
             else
-                throw new Exception("PdfPKCS7 is null");
+                throw new Exception("PdfPkcs7 is null");
         }
 
 
@@ -990,7 +991,7 @@ namespace ZalneLio
                     {
 
                         PdfDictionary dicSealName = acroFields.GetSignatureDictionary(sealname);
-                        PdfString pdfStringCert = dicSealName.GetAsString(PdfName.CONTENTS);
+                        PdfString pdfStringCert = dicSealName.GetAsString(PdfName.Contents);
                         PdfString pdfSealTime = dicSealName.GetAsString(PdfName.M);
                         System.Security.Cryptography.X509Certificates.X509Certificate2 pdfCert = new System.Security.Cryptography.X509Certificates.X509Certificate2(pdfStringCert.GetOriginalBytes());
                         string strCert = pdfCert.SubjectName.Name;
@@ -1026,7 +1027,7 @@ namespace ZalneLio
                         {
                             JObject item = new JObject();
                             //签章是RSA算法时
-                            PdfPKCS7 checkResult = acroFields.VerifySignature(sealname);
+                            PdfPkcs7 checkResult = acroFields.VerifySignature(sealname);
                             if (checkResult != null)
                             {
                                 result = checkResult.Verify();
@@ -1060,7 +1061,7 @@ namespace ZalneLio
                 }
             }
             else
-                throw new Exception("PdfPKCS7 is null");
+                throw new Exception("PdfPkcs7 is null");
         }
         #endregion
     }

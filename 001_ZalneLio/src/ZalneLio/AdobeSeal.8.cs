@@ -9,26 +9,16 @@ using System.Windows.Forms;
 using iTextSharp.text.pdf.security;
 using Org.BouncyCastle.X509;
 using System.Security.Cryptography.X509Certificates;
-using SelectPdf;
 using ZalneLio.Utils;
-using ZalneLio.SealGraph;
-using Pridevio.Entities.Results;
-using PRIDEVIOTimeFillBlank;
 using Pridevio.Cores;
 using TorbeRio;
-using ZalneLio.Signatures;
-using ZalneLio.SignPlugs;
 using Pridevio.Entities;
-using Pridevio.BaseOutput;
 using Pridevio.Utils;
 using System.Security.Cryptography;
-using ZalneLio.Sign.entity;
-using ZalneLio.errorhelper;
-using ZalneLio.photo;
-using ZalneLio.SKF;
 
 namespace ZalneLio
 {
+    using ZalneLio = Pridevio.Cores.ZalneLio;
     /// <summary>
     /// Adobe方式的证书印章接口定义
     /// </summary>
@@ -68,7 +58,7 @@ namespace ZalneLio
                     var stamper = pdfReader.AcroFields;
                     acroFields = pdfReader.AcroFields;
 
-                    List<String> names = acroFields.GetSignatureNames();
+                    List<String> names = new List<String>(acroFields.GetSignatureNames());
                     int n = 0;
                     int invalidnum = 0;
                     int validnum = 0;
@@ -77,7 +67,7 @@ namespace ZalneLio
                         if (acroFields != null)
                         {
                             PdfDictionary sigDict = acroFields.GetSignatureDictionary(name);
-                            PdfString contents = sigDict.GetAsString(PdfName.CONTENTS);
+                            PdfString contents = sigDict.GetAsString(PdfName.Contents);
                             X509Certificate2 cert = new X509Certificate2(contents.GetOriginalBytes());
                             string dn = cert.SubjectName.Name;
                             string certType = CertUtils.GetCertType(cert);
@@ -85,7 +75,7 @@ namespace ZalneLio
                             if (certType.Contains("SM2"))
                             {
                                 string[] sss = PRIDEVIOEnDe.split(contents.ToString(), "UTCSIG", true);
-                                string verifyResult = new PRIDEVIOCrypt.PRIDEVIOCrypt().VerifyMsg(sss[1]);
+                                string verifyResult = new UTCCrypt.UTCCrypt().VerifyMsg(sss[1]);
                                 if (((Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(verifyResult))["Code"].ToString().Contains("0"))
                                 {
                                     valid = true;
@@ -101,8 +91,8 @@ namespace ZalneLio
                                 n++;
                                 continue;
                             }
-                            string location = sigDict.GetAsString(PdfName.LOCATION).ToString();
-                            string reason = sigDict.GetAsString(PdfName.REASON).ToString();
+                            string location = sigDict.GetAsString(PdfName.Location).ToString();
+                            string reason = sigDict.GetAsString(PdfName.Reason).ToString();
                             string signDate = sigDict.GetAsString(PdfName.M).ToString();
                             dictionary = new Dictionary<string, string>();
                             dictionary.Add("result", valid.ToString());
@@ -168,7 +158,7 @@ namespace ZalneLio
                     pdfReader = new PdfReader(pdfFile);
                     acroFields = pdfReader.AcroFields;
 
-                    List<String> names = acroFields.GetSignatureNames();
+                    List<String> names = new List<String>(acroFields.GetSignatureNames());
                     if (names.Count <= 0)
                     {
                         return UReturn.ErrJsonResult(CODECLA.E0x05000004);
@@ -181,7 +171,7 @@ namespace ZalneLio
                     {
                         if (acroFields != null)
                         {
-                            PdfPKCS7 pkcs7 = acroFields.VerifySignature(name);
+                            PdfPkcs7 pkcs7 = acroFields.VerifySignature(name);
                             if (pkcs7 != null)
                             {
                                 allsignum++;
@@ -285,7 +275,7 @@ namespace ZalneLio
                     IDictionary<string, AcroFields.Item> fielddic = acroFields.Fields;
                     AcroFields.Item ite = null;
                     fielddic.TryGetValue("Signature2", out ite);
-                    List<String> names = acroFields.GetSignatureNames();
+                    List<String> names = new List<String>(acroFields.GetSignatureNames());
                     if (names.Count <= 0)
                     {
                         re = UTCENUM.codeStr(UTCENUM.DES(CODECLA.E0x05000004));
@@ -307,7 +297,7 @@ namespace ZalneLio
                     bool allvalid = true;
                     if (acroFields != null)
                     {
-                        PdfPKCS7 pkcs7 = acroFields.VerifySignature(cur);
+                        PdfPkcs7 pkcs7 = acroFields.VerifySignature(cur);
                         if (pkcs7 != null)
                         {
                             allsignum++;
@@ -414,7 +404,7 @@ namespace ZalneLio
                     {
 
                         PdfDictionary sigDict = stamper.GetSignatureDictionary(sealname);
-                        PdfString contents = sigDict.GetAsString(PdfName.CONTENTS);
+                        PdfString contents = sigDict.GetAsString(PdfName.Contents);
                         byte[] buffer = contents.GetOriginalBytes();
 
                         X509Certificate2 cert;

@@ -1,4 +1,4 @@
-using iTextSharp.text.pdf.parser;
+using iTextSharp.text.pdf;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +15,7 @@ using UES.API;
 using Pridevio.Cores;
 using System.Net.NetworkInformation;
 using System.Management;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {
@@ -55,7 +56,7 @@ namespace ZalneLio
            
             ICollection<byte[]> crlList = null;
             string hashAlgorithm = null;
-            iTextSharp.text.pdf.security.PdfPKCS7 pks = null;
+            PdfPkcs7 pks = null;
 
             byte[] sh = null;
             byte[] bsig = null;
@@ -122,8 +123,8 @@ namespace ZalneLio
                     chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(cert.RawData) };
                     hashAlgorithm = "SHA1";
 
-                    pks = new iTextSharp.text.pdf.security.PdfPKCS7(null, chain, hashAlgorithm, false);
-                    sh = pks.getAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                    pks = new PdfPkcs7(null, chain, null, hashAlgorithm, false);
+                    sh = pks.GetAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                     bsig = CertUtils.SignHashBySM2(sh, pwd);
 
@@ -167,7 +168,7 @@ namespace ZalneLio
                     }
                     string hashEncryptionAlgorithm = "RSA";
                     pks.SetExternalDigest(bsig, null, hashEncryptionAlgorithm);
-                    Iresult = pks.GetEncodedPKCS7(fileAbsDigest, null, Convert.FromBase64String(sm2sign), crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                    Iresult = pks.GetEncodedPkcs7(fileAbsDigest, null, Convert.FromBase64String(sm2sign), crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
                     if (fileAbs.Contains("||"))
                     {
                         fileAbsAdobe = keyID + "||" + Convert.ToBase64String(Iresult) + "||"+sm2sign;
@@ -204,10 +205,10 @@ namespace ZalneLio
                     external = new iTextSharp.text.pdf.security.X509Certificate2Signature(cert, "SHA-1");
                     hashAlgorithm = external.GetHashAlgorithm();
 
-                    pks = new iTextSharp.text.pdf.security.PdfPKCS7(null, chain, hashAlgorithm, false);
+                    pks = new PdfPkcs7(null, chain, null, hashAlgorithm, false);
 
                     //得到签名属性集字节集合
-                    sh = pks.getAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                    sh = pks.GetAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                     //数字签名，避免反复插拔UKEY
                     TorbeRio.Return r = Pridevio.Cores.UTCKey.LoginKey(pwd);
@@ -218,7 +219,7 @@ namespace ZalneLio
                     bsig = external.Sign(sh);
                     string hashEncryptionAlgorithm = external.GetEncryptionAlgorithm();
                     pks.SetExternalDigest(bsig, null, hashEncryptionAlgorithm);
-                    Iresult = pks.GetEncodedPKCS7(fileAbsDigest, null, null, crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                    Iresult = pks.GetEncodedPkcs7(fileAbsDigest, null, null, crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                     if (fileAbs.Contains("||"))
                     {
@@ -298,7 +299,7 @@ namespace ZalneLio
             
             ICollection<byte[]> crlList = null;
             string hashAlgorithm = null;
-            iTextSharp.text.pdf.security.PdfPKCS7 pks = null;
+            PdfPkcs7 pks = null;
 
             X509Certificate2 cert1 = null;
             byte[] sh = null;
@@ -349,11 +350,11 @@ namespace ZalneLio
                 external = new iTextSharp.text.pdf.security.X509Certificate2Signature(cert1, "SHA-1");
                 hashAlgorithm = external.GetHashAlgorithm();
 
-                pks = new iTextSharp.text.pdf.security.PdfPKCS7(null, chain, hashAlgorithm, false);
-                Org.BouncyCastle.Security.IDigest msgDigest = Org.BouncyCastle.Security.DigestUtilities.GetDigest(hashAlgorithm);
+                pks = new PdfPkcs7(null, chain, null, hashAlgorithm, false);
+                Org.BouncyCastle.Crypto.IDigest msgDigest = Org.BouncyCastle.Security.DigestUtilities.GetDigest(hashAlgorithm);
 
                 //得到签名属性集字节集合
-                sh = pks.getAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                sh = pks.GetAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 //数字签名，避免反复插拔UKEY
                 local = new Service();
@@ -376,7 +377,7 @@ namespace ZalneLio
 
                 string hashEncryptionAlgorithm = external.GetEncryptionAlgorithm();
                 pks.SetExternalDigest(bsig, null, hashEncryptionAlgorithm);
-                Iresult = pks.GetEncodedPKCS7(fileAbsDigest, null, null, crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                Iresult = pks.GetEncodedPkcs7(fileAbsDigest, null, null, crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 if (fileAbs.Contains("||"))
                 {
@@ -445,7 +446,7 @@ namespace ZalneLio
 
             ICollection<byte[]> crlList = null;
             string hashAlgorithm = null;
-            iTextSharp.text.pdf.security.PdfPKCS7 pks = null;
+            PdfPkcs7 pks = null;
 
             byte[] sh = null;
             byte[] bsig = null;
@@ -495,15 +496,15 @@ namespace ZalneLio
                 external = new iTextSharp.text.pdf.security.X509Certificate2Signature(cert, "SHA-1");
                 hashAlgorithm = external.GetHashAlgorithm();
 
-                pks = new iTextSharp.text.pdf.security.PdfPKCS7(null, chain, hashAlgorithm, false);
-                Org.BouncyCastle.Security.IDigest msgDigest = Org.BouncyCastle.Security.DigestUtilities.GetDigest(hashAlgorithm);
+                pks = new PdfPkcs7(null, chain, null, hashAlgorithm, false);
+                Org.BouncyCastle.Crypto.IDigest msgDigest = Org.BouncyCastle.Security.DigestUtilities.GetDigest(hashAlgorithm);
 
                 //得到签名属性集字节集合
-                sh = pks.getAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                sh = pks.GetAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
                 bsig = external.Sign(sh);
                 string hashEncryptionAlgorithm = external.GetEncryptionAlgorithm();
                 pks.SetExternalDigest(bsig, null, hashEncryptionAlgorithm);
-                Iresult = pks.GetEncodedPKCS7(fileAbsDigest, null, null, crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                Iresult = pks.GetEncodedPkcs7(fileAbsDigest, null, null, crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 if (fileAbs.Contains("||"))
                 {
@@ -575,7 +576,7 @@ namespace ZalneLio
 
             ICollection<byte[]> crlList = null;
             string hashAlgorithm = null;
-            iTextSharp.text.pdf.security.PdfPKCS7 pks = null;
+            PdfPkcs7 pks = null;
 
             byte[] sh = null;
             byte[] bsig = null;
@@ -625,15 +626,15 @@ namespace ZalneLio
                 external = new iTextSharp.text.pdf.security.X509Certificate2Signature(cert, "SHA-1");
                 hashAlgorithm = external.GetHashAlgorithm();
 
-                pks = new iTextSharp.text.pdf.security.PdfPKCS7(null, chain, hashAlgorithm, false);
-                Org.BouncyCastle.Security.IDigest msgDigest = Org.BouncyCastle.Security.DigestUtilities.GetDigest(hashAlgorithm);
+                pks = new PdfPkcs7(null, chain, null, hashAlgorithm, false);
+                Org.BouncyCastle.Crypto.IDigest msgDigest = Org.BouncyCastle.Security.DigestUtilities.GetDigest(hashAlgorithm);
 
                 //得到签名属性集字节集合
-                sh = pks.getAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                sh = pks.GetAuthenticatedAttributeBytes(fileAbsDigest, sh, crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
                 bsig = external.Sign(sh);
                 string hashEncryptionAlgorithm = external.GetEncryptionAlgorithm();
                 pks.SetExternalDigest(bsig, null, hashEncryptionAlgorithm);
-                Iresult = pks.GetEncodedPKCS7(fileAbsDigest, null, null, crlList, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                Iresult = pks.GetEncodedPkcs7(fileAbsDigest, null, null, crlList, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 if (fileAbs.Contains("||"))
                 {
@@ -704,7 +705,7 @@ namespace ZalneLio
                 iTextSharp.text.pdf.PdfSignatureAppearance p7signatureAppearance = iTextSharp.text.pdf.PdfStamper.CreateSignature(reader, output, '\0', null, true).SignatureAppearance;
                 p7signatureAppearance.Reason = "";
                 p7signatureAppearance.Location = "";
-                p7signatureAppearance.SignatureRenderingMode = iTextSharp.text.pdf.PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                p7signatureAppearance.SignatureRenderingMode = iTextSharp.text.pdf.UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
                 iTextSharp.text.Image img = iTextSharp.text.Image.GetInstance(imgpath);
 
                 iTextSharp.text.Rectangle pageSize = reader.GetPageSizeWithRotation(page);
@@ -741,10 +742,10 @@ namespace ZalneLio
 
                 p7signatureAppearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, x + img.Width * sealScale, y + img.Height * sealScale), page, p7signatureAppearance.GetNewSigName());
                 p7signatureAppearance.SignatureGraphic = img;
-                p7signatureAppearance.SignatureRenderingMode = iTextSharp.text.pdf.PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                p7signatureAppearance.SignatureRenderingMode = iTextSharp.text.pdf.UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
 
                 iTextSharp.text.pdf.security.MakeSignature.SignDetached(p7signatureAppearance, external, chain, null, null, null, 1,
-                    iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                    iTextSharp.text.pdf.security.CryptoStandard.Cms);
                 UTCEnDe.ChangeFile(outPath, inputPath);
             }
             catch (Exception e)
@@ -835,7 +836,7 @@ namespace ZalneLio
 
                
                 iTextSharp.text.pdf.security.MakeSignature.SignDetached(p7signatureAppearance, external, chain, null, null, null, 0,
-                    iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                    iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 //自定义签名容器
                 iTextSharp.text.pdf.security.MakeSignature.SignExternalContainer(p7signatureAppearance, p, 8192);

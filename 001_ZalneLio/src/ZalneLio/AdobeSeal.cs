@@ -1,5 +1,4 @@
 using iTextSharp.text;
-using iTextSharp.text.io;
 using iTextSharp.text.pdf;
 using iTextSharp.text.pdf.security;
 using Org.BouncyCastle.Crypto;
@@ -15,12 +14,12 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 using Org.BouncyCastle.X509;
 using System.Collections;
-using PRIDEVIOCrypt;
 using ZalneLio.Utils;
 using System.Text;
 using ZalneLio.Cert;
 using Pridevio.Utils;
 using Pridevio.Cores;
+using Globals = Pridevio.Entities.Globals;
 namespace ZalneLio
 {
     public partial class AdobeSeal
@@ -32,7 +31,14 @@ namespace ZalneLio
 
         private static float sealScale1 = 0.75f;
 
-        public static PRIDEVIOPdfSignatureAppearance utcappearance = null;
+        private static float sealScaleInit = 0.75f;
+
+        /// <summary>Whether a seal image passes through UTCEnDe.transportPic before it is stamped.</summary>
+        public bool bTransportPic = true;
+
+        private privedor.Service uas = null;
+
+        public static UTCPdfSignatureAppearance utcappearance = null;
 
         public const string PINCODE = "января.мая";
 
@@ -44,7 +50,7 @@ namespace ZalneLio
         {
             try
             {
-                StreamUtil.AddToResourceSearch(
+                BaseFont.AddToResourceSearch(
                     System.Reflection.Assembly.Load(ZalneLio.Properties.Resources.iTextAsian));
             }
             catch (System.Exception ex)
@@ -68,11 +74,11 @@ namespace ZalneLio
         /// <summary>
         /// 获取时间戳选项
         /// </summary>
-        public ITSAClient GetTimeStampDetails()
+        public ITsaClient GetTimeStampDetails()
         {
             try
             {
-                return new iTextSharp.text.pdf.security.TSAClientBouncyCastle(PriveDor.PriveDor.Default.CFCA_TimeStamp);
+                return new TsaClientBouncyCastle(PriveDor.PriveDor.Default.CFCA_TimeStamp);
             }
             catch (System.Exception ex)
             {
@@ -87,6 +93,11 @@ namespace ZalneLio
             return seanInfo;
         }
 
+
+        internal static string HandleException(Exception ex)
+        {
+            return HandleException(ex, new Return());
+        }
 
         internal static string HandleException(Exception ex, Return ret)
         {
@@ -238,15 +249,15 @@ namespace ZalneLio
                 chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(cert.RawData) };
                 externalSignature = new iTextSharp.text.pdf.security.X509Certificate2Signature(cert, "SHA-1");
                 hashAlgorithm = externalSignature.GetHashAlgorithm();
-                PdfPKCS7 sgn = new iTextSharp.text.pdf.security.PdfPKCS7(null, chain, hashAlgorithm, false);
+                PdfPkcs7 sgn = new PdfPkcs7(null, chain, null, hashAlgorithm, false);
                 Org.BouncyCastle.Security.DigestUtilities.GetDigest(hashAlgorithm);
 
-                authenticatedAttributeBytes = sgn.getAuthenticatedAttributeBytes(
-                    hash, s1, crlBytes, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                authenticatedAttributeBytes = sgn.GetAuthenticatedAttributeBytes(
+                    hash, s1, crlBytes, iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 ext = externalSignature.Sign(authenticatedAttributeBytes);
                 sgn.SetExternalDigest(ext, null, externalSignature.GetEncryptionAlgorithm());
-                result = sgn.GetEncodedPKCS7(hash, null, s1, crlBytes, iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                result = sgn.GetEncodedPkcs7(hash, null, s1, crlBytes, iTextSharp.text.pdf.security.CryptoStandard.Cms);
             }
             catch (System.Exception ex)
             {
@@ -281,7 +292,7 @@ namespace ZalneLio
             Org.BouncyCastle.X509.X509Certificate[] chain = null;
             System.Collections.Generic.ICollection<byte[]> crlBytes = null;
             string hashAlgorithm = null;
-            iTextSharp.text.pdf.security.PdfPKCS7 sgn = null;
+            PdfPkcs7 sgn = null;
             byte[] s1 = null;
             byte[] authenticatedAttributeBytes = null;
             byte[] hash = null;
@@ -325,25 +336,25 @@ namespace ZalneLio
                 chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(cert.RawData) };
 
                 hashAlgorithm = "SHA1";
-                sgn = new PdfPKCS7(null, chain, hashAlgorithm, false);
+                sgn = new PdfPkcs7(null, chain, null, hashAlgorithm, false);
 
-                authenticatedAttributeBytes = sgn.getAuthenticatedAttributeBytes
+                authenticatedAttributeBytes = sgn.GetAuthenticatedAttributeBytes
                     (hash, s1, crlBytes,
-                    iTextSharp.text.pdf.security.CryptoStandard.CMS);
-                var sign = CertUtils.SignMsgBySm2(authenticatedAttributeBytes, pwd);
-                PRIDEVIOCrypt.PRIDEVIOCrypt crypt = new PRIDEVIOCrypt.PRIDEVIOCrypt();
+                    iTextSharp.text.pdf.security.CryptoStandard.Cms);
+                var sign = Cert.CertUtils.SignMsgBySm2(authenticatedAttributeBytes, pwd);
+                UTCCrypt.UTCCrypt crypt = new UTCCrypt.UTCCrypt();
 
                 if (string.IsNullOrEmpty(keyDn))
                 {
                     keyDn = cert.SubjectName.Name;
                 }
-                var iret = PRIDEVIOKey.LoginKey(pwd);
+                var iret = UTCKey.LoginKey(pwd);
                 if (iret.Code != "0")
                 {
                     return JsonUtil.Serialize(iret);
                 }
 
-                var keyret = crypt.SignMsg(keyDn, keyDn, PRIDEVIOCrypt.PRIDEVIOCrypt.SHA1);
+                var keyret = crypt.SignMsg(keyDn, keyDn, UTCCrypt.UTCCrypt.SHA1);
                 var retresult = JsonUtil.Deserialize<Return>(keyret);
                 if (retresult.Code != "0")
                 {
@@ -353,9 +364,9 @@ namespace ZalneLio
                 base64str = retresult.Result.ToString();
                 var hashAlgorithm1 = "RSA";
                 sgn.SetExternalDigest(sign, null, hashAlgorithm1);
-                secondSInfo = sgn.GetEncodedPKCS7(hash, null,
+                secondSInfo = sgn.GetEncodedPkcs7(hash, null,
                     System.Convert.FromBase64String(base64str), crlBytes,
-                    iTextSharp.text.pdf.security.CryptoStandard.CMS);
+                    iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 if (fileAbs.Contains("||"))
                 {
@@ -404,6 +415,7 @@ namespace ZalneLio
             }
         }
 
+#if AdobeSeal_9_HOLDS_THESE // copy A of the members that AdobeSeal.9.cs holds
         public string GetPdfStdSealDataByKey(string fileAbs, string pwd, string keyDn)
         {
             Globals.logger.Error("签章数据：" + fileAbs + "||dn:" + keyDn);
@@ -860,6 +872,7 @@ namespace ZalneLio
             }
             return JsonConvert.SerializeObject(ret);
         }
+#endif
     }
 
 }

@@ -28,15 +28,15 @@ namespace ZalneLio {
             }
 
             public void ModifySigningDictionary(PdfDictionary signDic){
-                signDic.Put(PdfName.FILTER, PdfName.ADOBE_PPKMS);
-                signDic.Put(PdfName.SUBFILTER, PdfName.ADBE_PKCS7_DETACHED);
+                signDic.Put(PdfName.Filter, PdfName.AdobePpkms);
+                signDic.Put(PdfName.Subfilter, PdfName.AdbePkcs7Detached);
                 PdfStamper stamper = appearance.Stamper;
                 PdfReader reader = stamper.Reader;
 
                 PdfDictionary d1 = new PdfDictionary();
                 PdfDictionary d2 = new PdfDictionary();
                 d1.Put(PdfName.N, appearance.GetAppearance().IndirectReference);
-                d2.Put(PdfName.AP, d1);
+                d2.Put(PdfName.Ap, d1);
                 PdfLiteral iref = new PdfLiteral((stamper.Writer.PdfIndirectReference.Number + 1 + (2 * (reader.NumberOfPages - 1))) + " 0 R");
 
                 for (int page = 1; page <= reader.NumberOfPages; page++) {
@@ -44,10 +44,10 @@ namespace ZalneLio {
                     //设置印章属性
                     appearance.Reason = "";
                     appearance.Location = "";
-                    appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
+                    appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
                     appearance.SetVisibleSignature(new iTextSharp.text.Rectangle(x, y, x + sealImg.Width, y + sealImg.Height), page, appearance.GetNewSigName());
                     appearance.SignatureGraphic = sealImg;
-                    appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                    appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
 
 
                     System.Console.WriteLine(field);
@@ -58,14 +58,14 @@ namespace ZalneLio {
 
             public byte[] Sign(Stream data){
                 string hashAlgorithm = externalSignature.GetHashAlgorithm();
-                PdfPKCS7 sgn = new PdfPKCS7(null, chain, hashAlgorithm, false);
+                PdfPkcs7 sgn = new PdfPkcs7(null, chain, null, hashAlgorithm, false);
                 Org.BouncyCastle.Security.DigestUtilities.GetDigest(hashAlgorithm);
                 byte[] hash = DigestAlgorithms.Digest(data, hashAlgorithm);
-                byte[] sh = sgn.getAuthenticatedAttributeBytes(hash, null, null, CryptoStandard.CMS);
+                byte[] sh = sgn.GetAuthenticatedAttributeBytes(hash, null, null, CryptoStandard.Cms);
                 byte[] extSignature = externalSignature.Sign(sh);
                 sgn.SetExternalDigest(extSignature, null, externalSignature.GetEncryptionAlgorithm());
 
-                return sgn.GetEncodedPKCS7(hash, null, null, null, CryptoStandard.CMS);
+                return sgn.GetEncodedPkcs7(hash, null, null, null, CryptoStandard.Cms);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Security.Cryptography.X509Certificates;
 using Pridevio.Entities;
 using Pridevio.Cores;
 using TorbeRio;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 
 namespace ZalneLio
 {
@@ -208,7 +209,7 @@ namespace ZalneLio
         internal static bool AreCfcaCsp(string csp = "")
         {
             if (csp == "") { csp = GetCspName(); }
-            return csp.Equals(UTCKEYTAG.cfcaCsp);
+            return csp.Equals(TorbeRio.UTCKEYTAG.cfcaCsp);
         }
 
         ///<summary> 获取证书的CSP名称 </summary>
@@ -219,7 +220,7 @@ namespace ZalneLio
             {
                 return PridevioEUkey.KeyCsp;
             }
-            return PRIDEVIOKey.GetKeyCspName();
+            return UTCKey.GetKeyCspName();
         }
         #endregion
 

@@ -28,7 +28,7 @@ namespace ZalneLio
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static string DES(Enum value)
+        public static string DES(this Enum value)
         {
             if (value == null)
             {

@@ -2,11 +2,10 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using ZalneLio.Utils;
+using Pridevio.Entities;
 using System.Security.Cryptography;
 using Org.BouncyCastle.Crypto.Digests;
 using Org.BouncyCastle.Utilities.Encoders;
-using ZalneLio.GMCrypto;
 using System.Security.Cryptography.X509Certificates;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Math;
@@ -616,7 +615,7 @@ namespace ZalneLio
             c.Add(new Asn1Encodable[] { DerNull.Instance });
             // The digest algorithm listed here must match the one in the signer info further down,
             // which uses the same oIDCa.
-            a.Add(new Asn1Encodable[] { new DerSet(new DerSequence(c)) });
+            a.Add(new Asn1Encodable[] { new DerSet((Asn1Encodable)new DerSequence(c)) });
             d.Add(new Asn1Encodable[] { new DerObjectIdentifier(oIDca) });
             // The content info carries only its type and no content, so the signed data is not
             // inside the envelope.
@@ -674,7 +673,7 @@ namespace ZalneLio
             try
             {
                 using (ms = new System.IO.MemoryStream())
-                using (a1 = new Asn1OutputStream(ms))
+                using (a1 = Asn1OutputStream.Create(ms))
                 {
                      // The signature value is DER SEQUENCE { r, s }, wrapped in the OCTET STRING
                      // of the signer info.
@@ -692,7 +691,7 @@ namespace ZalneLio
             }
 
             m.Add(new Asn1Encodable[] { new DerOctetString(sNResult) });
-            a.Add(new Asn1Encodable[] { new DerSet(new DerSequence(m)) });
+            a.Add(new Asn1Encodable[] { new DerSet((Asn1Encodable)new DerSequence(m)) });
             v.Add(new Asn1Encodable[] { new DerTaggedObject(0, new DerSequence(a))});        
             
             byte[] bss = null;
@@ -701,7 +700,7 @@ namespace ZalneLio
             try
             {
                 using (ms2 = new System.IO.MemoryStream())
-                using (a2 = new Asn1OutputStream(ms2))
+                using (a2 = Asn1OutputStream.Create(ms2))
                 {
                     a2.WriteObject(new DerSequence(v));
                     if (ms2 != null)
@@ -761,7 +760,7 @@ namespace ZalneLio
                 try
                 {
                     using (ms = new System.IO.MemoryStream())
-                    using (a1 = new Asn1OutputStream(ms))            
+                    using (a1 = Asn1OutputStream.Create(ms))            
                     {
                         a1.WriteObject(new DerSequence(m1));
                         if (ms != null)

@@ -27,7 +27,7 @@ namespace ZalneLio {
         /// <summary>
         /// Shared static device list and counter, visible to every thread in the process.
         /// </summary>
-        public static List<Pridevio.Entities.PnDevice> usbdev { get; set; }
+        public static List<Utils.Entitys.PnDevice> usbdev { get; set; }
         public static int keyDealCount { get; set; }
     }
 

@@ -931,6 +931,7 @@ namespace privedor
             }
             try
             {
+                em.id = ckaLabel;
                 em.value = ret;
                 return em;
             }

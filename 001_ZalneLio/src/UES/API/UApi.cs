@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 
 using Pridevio.Utils;
 using Pridevio.Entities;
+using PridevioResult = Pridevio.Entities.UtcResult;
 
 namespace UES.API
 {
@@ -81,7 +82,7 @@ namespace UES.API
                 {
                     return false;
                 }
-                if (!ApiUtil.CheckInvokeFnCode(fnName))
+                if (!ApiUtil.CheckInvokeFn(fnName))
                 {
                     invokErrMsg = string.Format("Invoke Funtion:{0}, Not Authorize For {1}", fnName, assGuid);
                     Globals.logger.Error("CheckInvokeFn:" + invokErrMsg);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 
-using Pridevio.Crypto;
 using Pridevio.Utils;
 
 using iTextSharp.text;
@@ -33,7 +32,7 @@ namespace UES.PDF
                     {
                         return "-2";
                     }
-                    PdfPKCS7 pkcs7 = acroFields.VerifySignature(signatureName);
+                    PdfPkcs7 pkcs7 = acroFields.VerifySignature(signatureName);
                     if (pkcs7 == null)
                     {
                         return "-3";
@@ -79,12 +78,12 @@ namespace UES.PDF
                         return "-2";
                     }
                     var sigs = new List<Dictionary<string, string>>();
-                    List<string> names = acroFields.GetSignatureNames();
+                    List<string> names = new List<string>(acroFields.GetSignatureNames());
                     if (names != null || names.Count >  0)
                     {
                         foreach (var name in names)
                         {
-                            PdfPKCS7 pkcs7 = acroFields.VerifySignature(name);
+                            PdfPkcs7 pkcs7 = acroFields.VerifySignature(name);
                             if (pkcs7 != null)
                             {
                                 var verify = pkcs7.Verify();
@@ -112,7 +111,7 @@ namespace UES.PDF
         }
 
         //验证印章数据
-        private Dictionary<string, string> VerifyMoreData(PdfPKCS7 pvs, bool verifyVal)
+        private Dictionary<string, string> VerifyMoreData(PdfPkcs7 pvs, bool verifyVal)
         {
             // verify is "T" or "F". aftertime joins NotBefore and NotAfter with "--", each in the
             // current culture's date format. cert is the Base64 of the DER certificate.

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Text;
 using Pridevio.Utils;
 using Pridevio.Entities;
-using Pridevio.Errors;
 using Pridevio.Extensions;
-using Pridevio.Crypt;
 using System.Windows.Forms;
 
 

@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using privedor;
 using Pridevio.Entities;
 using Pridevio.Utils;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace ZalneLio.Cert
 {

@@ -203,7 +203,7 @@ namespace ZalneLio.SKFSig
             Asn1EncodableVector algIdVector = new Asn1EncodableVector(new Asn1Encodable[0]);
             algIdVector.Add(new Asn1Encodable[] { new DerObjectIdentifier(szSM3AlgId) });
             algIdVector.Add(new Asn1Encodable[] { DerNull.Instance });
-            encryptSignedDataSetVector.Add(new Asn1Encodable[] { new DerSet(new DerSequence(algIdVector)) });//杂凑算法标识symmetricAlgIdentifier
+            encryptSignedDataSetVector.Add(new Asn1Encodable[] { new DerSet((Asn1Encodable)new DerSequence(algIdVector)) });//杂凑算法标识symmetricAlgIdentifier
 
             Asn1EncodableVector algMsgVector = new Asn1EncodableVector(new Asn1Encodable[0]);
             algMsgVector.Add(new Asn1Encodable[] { new DerObjectIdentifier(szSM3RealAlgId) });
@@ -255,7 +255,7 @@ namespace ZalneLio.SKFSig
             {
                 using (bOut = new MemoryStream())
                 {
-                    using (dOut = new Asn1OutputStream(bOut))
+                    using (dOut = Asn1OutputStream.Create(bOut))
                     {
                         // Encodes the signature as a DER SEQUENCE of two INTEGERs, r then s.
                         dOut.WriteObject(new DerSequence(rsVec));
@@ -274,7 +274,7 @@ namespace ZalneLio.SKFSig
 
             signerInfo.Add(new Asn1Encodable[] { new DerOctetString(signdata) });//签名值encryptedDigest 
 
-            encryptSignedDataSetVector.Add(new Asn1Encodable[] { new DerSet(new DerSequence(signerInfo)) });
+            encryptSignedDataSetVector.Add(new Asn1Encodable[] { new DerSet((Asn1Encodable)new DerSequence(signerInfo)) });
 
             //外层是CMS，没有附加
             cmsEvpSignVector.Add(new Asn1Encodable[] { new DerTaggedObject(0, new DerSequence(encryptSignedDataSetVector)) });
@@ -287,7 +287,7 @@ namespace ZalneLio.SKFSig
             {
                 using (vOut = new MemoryStream())
                 {
-                    using (vAsnOut = new Asn1OutputStream(vOut))
+                    using (vAsnOut = Asn1OutputStream.Create(vOut))
                     {
                         vAsnOut.WriteObject(new DerSequence(cmsEvpSignVector));
                         if (vOut != null)
@@ -353,7 +353,7 @@ namespace ZalneLio.SKFSig
                 {
                     using (bOut = new MemoryStream())
                     {
-                        using (dOut = new Asn1OutputStream(bOut))
+                        using (dOut = Asn1OutputStream.Create(bOut))
                         {
                             // Encodes the signature as a DER SEQUENCE of two INTEGERs, r then s,
                             // and returns its bytes as lowercase hex.

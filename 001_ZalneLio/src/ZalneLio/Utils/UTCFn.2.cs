@@ -9,17 +9,14 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using ZalneLio.Entitys.pdf;
 using Pridevio.Utils;
 using PriveDor;
 using System.Runtime.InteropServices;
 using ZalneLio.SealService.Entitys;
 using System.Linq;
-using ZalneLio.FormList;
 using ZalneLio.SealService;
 using iTextSharp.text.pdf;
-using static TorbeRio.UTCEnDe;
-using ZalneLio.SealService.Factory;
+using static TorbeRio.PRIDEVIOEnDe;
 namespace ZalneLio.Utils
 {
     /// <summary>
@@ -433,8 +430,8 @@ namespace ZalneLio.Utils
             try
             {
                 var barcodeinfo = PriveDor.PriveDor.Default.JHQRCode;
-                var barcodeqrcode = new BarcodeQRCode(text, Convert.ToInt32(w), Convert.ToInt32(w), null);
-                var outputimage = barcodeqrcode.GetAImage();
+                var barcodeqrcode = new QRCoder.QRCode(new QRCoder.QRCodeGenerator().CreateQrCode(text, QRCoder.QRCodeGenerator.ECCLevel.M));
+                var outputimage = new Bitmap(barcodeqrcode.GetGraphic(10), Convert.ToInt32(w), Convert.ToInt32(w));
                 return outputimage;
             }
             catch (Exception ex)

@@ -29,7 +29,7 @@ namespace ZalneLio.Utils
             {
                 using (PdfReader read = new PdfReader(sourcefile))
                 {
-                    Dictionary<string, string> info = read.Info;
+                    IDictionary<string, string> info = read.Info;
                     if (!info.ContainsKey(key)) 
                     {
                         back = (UTCENUM.codeStr(UTCENUM.DES(CODECLA.E0x05000016)));
@@ -77,18 +77,18 @@ namespace ZalneLio.Utils
                     {
                         using (PdfStamper stamp = new PdfStamper(read, outs, '\0', true))
                         {
-                            Dictionary<string, string> dic = new Dictionary<string, string>();
+                            System.util.NullValueDictionary<string, string> dic = new System.util.NullValueDictionary<string, string>();
                             if (string.IsNullOrEmpty(key))
                             {
                                 key = "pridevio";
                             }
                             dic.Add(key, value);
-                            stamp.moreInfo = dic;
+                            stamp.MoreInfo = dic;
                         }
                     }
                     buff = outs.ToArray();
                 }
-                PRIDEVIOFn.WriteFile(buff, sourcefile);
+                UTCFn.WriteFile(buff, sourcefile);
                 return UReturn.RtOK();
             }
             catch (Exception sp)

@@ -30,7 +30,7 @@ using ObjectAttribute = Net.Pkcs11Interop.HighLevelAPI.IObjectAttribute;
 
 namespace Pridevio.Cores
 {
-    class ZalneLio
+    partial class ZalneLio
     {
         PRIDEVIOServices sers = new PRIDEVIOServices();
         PriveDor.Cores.ZalneLioCfg utccfg = new PriveDor.Cores.ZalneLioCfg();

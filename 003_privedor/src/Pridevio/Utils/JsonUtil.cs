@@ -27,9 +27,19 @@ namespace Pridevio.Utils
             return JsonConvert.DeserializeObject<T>(json);
         }
 
+        /// <summary>
+        /// A JSON object's members; with TV string, a member that is an object or array comes as its
+        /// JSON text (callers parse Result again).
+        /// </summary>
         public static Dictionary<string, TV> DeserializeDict<TV>(string json)
         {
-            return JsonConvert.DeserializeObject<Dictionary<string, TV>>(json);
+            if (typeof(TV) != typeof(string))
+                return JsonConvert.DeserializeObject<Dictionary<string, TV>>(json);
+            Dictionary<string, TV> dict = new Dictionary<string, TV>();
+            foreach (var member in Newtonsoft.Json.Linq.JObject.Parse(json))
+                dict[member.Key] = (TV)(object)(member.Value.Type == Newtonsoft.Json.Linq.JTokenType.Null ? null
+                    : member.Value is Newtonsoft.Json.Linq.JValue value ? value.ToString() : member.Value.ToString(Formatting.None));
+            return dict;
         }
 
         /// <summary>

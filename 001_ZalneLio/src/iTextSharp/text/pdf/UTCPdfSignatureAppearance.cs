@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using iTextSharp.text.pdf.security;
+using Org.BouncyCastle.X509;
+
+namespace iTextSharp.text.pdf
+{
+    /// <summary>
+    /// The project's signature appearance: one signature field that may show its seal in several
+    /// widgets (keyword positions, every page, straddle slices). Built on the package's public API
+    /// in two steps: the stamper of CreateSignatureKW/UTCPdfStamper adds the signature field with one
+    /// widget per position (each showing its image) as an incremental update; the signing then
+    /// opens that revision with PdfStamper.CreateSignature and signs the field in place.
+    /// </summary>
+    public class UTCPdfSignatureAppearance
+    {
+        public enum RenderingMode { DESCRIPTION, NAME_AND_DESCRIPTION, GRAPHIC_AND_DESCRIPTION, GRAPHIC }
+
+        private PdfStamper stamper;
+        private string tempFile;
+        private string fieldName;
+        private readonly List<Rectangle> rects = new List<Rectangle>();
+        private readonly List<int> pages = new List<int>();
+        private readonly List<Image> images = new List<Image>();
+        private PdfSignatureAppearance sap;
+
+        public UTCPdfSignatureAppearance(PdfStamper stamper)
+        {
+            this.stamper = stamper;
+            SignDate = DateTime.Now;
+        }
+
+        public ByteBuffer Sigout { get; set; }
+        public Stream Originalout { get; set; }
+        public string Reason { get; set; }
+        public string Location { get; set; }
+        public string Contact { get; set; }
+        public DateTime SignDate { get; set; }
+        public PdfDictionary CryptoDictionary { get; set; }
+        public Image SignatureGraphic { get; set; }
+        public RenderingMode SignatureRenderingMode { get; set; }
+        /// <summary>Certificate and hash algorithm of the key ("SM2"/"SM3" for an SM2 key).</summary>
+        public string SignAlg { get; set; }
+        public string HashAlg { get; set; }
+        /// <summary>The document bytes up to the signature, kept between the two phases of detached signing.</summary>
+        public byte[] bout { get; set; }
+
+        public void SetTempFile(string tempFile) { this.tempFile = tempFile; }
+        public void SetStamper(PdfStamper stamper) { this.stamper = stamper; }
+
+        public string GetNewSigName()
+        {
+            AcroFields af = stamper.AcroFields;
+            int index = 1;
+            while (af.GetFieldItem("Signature" + index) != null)
+                index++;
+            return "Signature" + index;
+        }
+
+        public void SetVisibleSignature(Rectangle pageRect, int page, string fieldName)
+        {
+            SetVisibleSignatureKW(new List<Rectangle> { pageRect }, new List<int> { page }, fieldName);
+        }
+
+        /// <summary>One signature field named fieldName with a widget at each rectangle on its page.</summary>
+        public void SetVisibleSignatureKW(List<Rectangle> pageRects, List<int> pageList, string fieldName)
+        {
+            this.fieldName = fieldName;
+            for (int i = 0; i < pageRects.Count; i++)
+                AddWidget(pageRects[i], pageList[i], null);
+        }
+
+        private void AddWidget(Rectangle rect, int page, Image image)
+        {
+            Rectangle r = new Rectangle(rect);
+            r.Normalize();
+            rects.Add(r);
+            pages.Add(page);
+            images.Add(image);
+        }
+
+        /// <summary>Writes the field with its widgets, then opens the signing appearance on it.</summary>
+        private PdfSignatureAppearance Open()
+        {
+            if (sap != null)
+                return sap;
+            PdfWriter writer = stamper.Writer;
+            PdfFormField field = PdfFormField.CreateSignature(writer);
+            field.FieldName = fieldName;
+            for (int i = 0; i < rects.Count; i++)
+            {
+                PdfFormField widget = PdfFormField.CreateEmpty(writer);
+                widget.SetWidget(rects[i], null);
+                widget.Flags = PdfAnnotation.FLAGS_PRINT | PdfAnnotation.FLAGS_LOCKED;
+                widget.PlaceInPage = pages[i];
+                widget.SetAppearance(PdfAnnotation.AppearanceNormal, Draw(PdfAppearance.CreateAppearance(writer, rects[i].Width, rects[i].Height), images[i] ?? SignatureGraphic, rects[i]));
+                field.AddKid(widget);
+            }
+            stamper.AddAnnotation(field, pages[0]);
+            stamper.Close();
+            byte[] revision = tempFile == null ? Sigout.ToByteArray() : File.ReadAllBytes(tempFile);
+
+            PdfStamper signer = PdfStamper.CreateSignature(new PdfReader(revision), Originalout, '\0', null, true);
+            sap = signer.SignatureAppearance;
+            sap.Reason = Reason;
+            sap.Location = Location;
+            sap.Contact = Contact;
+            sap.SignDate = SignDate;
+            if (CryptoDictionary != null)
+                sap.CryptoDictionary = CryptoDictionary;
+            sap.SetVisibleSignature(fieldName);
+            if (SignatureRenderingMode == RenderingMode.GRAPHIC && (images[0] ?? SignatureGraphic) != null)
+            {
+                sap.Acro6Layers = true;
+                Draw(sap.GetLayer(2), images[0] ?? SignatureGraphic, rects[0]);
+            }
+            else
+            {
+                sap.SignatureGraphic = SignatureGraphic;
+                sap.Render = SignatureGraphic == null ? PdfSignatureAppearance.SignatureRender.Description
+                    : PdfSignatureAppearance.SignatureRender.GraphicAndDescription;
+            }
+            return sap;
+        }
+
+        private static PdfTemplate Draw(PdfTemplate template, Image image, Rectangle rect)
+        {
+            if (image != null)
+                template.AddImage(image, rect.Width, 0, 0, rect.Height, 0, 0);
+            return template;
+        }
+
+        public void PreCloseKW(Dictionary<PdfName, int> exclusionSizes)
+        {
+            System.util.NullValueDictionary<PdfName, int> sizes = new System.util.NullValueDictionary<PdfName, int>();
+            foreach (KeyValuePair<PdfName, int> size in exclusionSizes)
+                sizes[size.Key] = size.Value;
+            Open().PreClose(sizes);
+        }
+
+        public Stream GetRangeStream()
+        {
+            return sap.RangeStream;
+        }
+
+        public void Close(PdfDictionary update)
+        {
+            sap.Close(update);
+        }
+
+        private static void Sign(UTCPdfSignatureAppearance sap, IExternalSignature externalSignature, ICollection<X509Certificate> chain,
+            ICollection<ICrlClient> crlList, IOcspClient ocspClient, ITsaClient tsaClient, int estimatedSize, string pin)
+        {
+            if (externalSignature == null)
+                throw new NotSupportedException("SM2 signing (SignAlg " + sap.SignAlg + ", HashAlg " + sap.HashAlg + ") is not available");
+            MakeSignature.SignDetached(sap.Open(), externalSignature, chain, crlList, ocspClient, tsaClient, estimatedSize, CryptoStandard.Cms);
+        }
+
+        /// <summary>Signs with the seal image at the appearance's rectangle on every page of the document.</summary>
+        public static void UTCSignDetached(UTCPdfSignatureAppearance sap, IExternalSignature externalSignature, ICollection<X509Certificate> chain,
+            ICollection<ICrlClient> crlList, IOcspClient ocspClient, ITsaClient tsaClient, int estimatedSize,
+            PdfReader reader, Image image, float x, float y, string pin)
+        {
+            for (int page = 1; page <= reader.NumberOfPages; page++)
+            {
+                if (page != sap.pages[0])
+                    sap.AddWidget(sap.rects[0], page, image);
+            }
+            sap.images[0] = image;
+            Sign(sap, externalSignature, chain, crlList, ocspClient, tsaClient, estimatedSize, pin);
+        }
+
+        /// <summary>Straddle seal: slice N of the image (Base64 PNG, keyed 1..N) at the right edge of page N, y from the page bottom.</summary>
+        public static void UTCSignDetachedQifeng(UTCPdfSignatureAppearance sap, IExternalSignature externalSignature, ICollection<X509Certificate> chain,
+            ICollection<ICrlClient> crlList, IOcspClient ocspClient, ITsaClient tsaClient, int estimatedSize, CryptoStandard sigtype,
+            object signaturePolicy, PdfReader reader, SortedList<int, string> slices, float y)
+        {
+            sap.fieldName = sap.GetNewSigName();
+            foreach (KeyValuePair<int, string> slice in slices)
+            {
+                Image image = Image.GetInstance(Convert.FromBase64String(slice.Value));
+                Rectangle page = reader.GetPageSizeWithRotation(slice.Key);
+                float width = image.Width * ZalneLio.AdobeSeal.sealScale, height = image.Height * ZalneLio.AdobeSeal.sealScale;
+                sap.AddWidget(new Rectangle(page.Right - width, page.Bottom + y, page.Right, page.Bottom + y + height), slice.Key, image);
+            }
+            sap.SignatureRenderingMode = RenderingMode.GRAPHIC;
+            Sign(sap, externalSignature, chain, crlList, ocspClient, tsaClient, estimatedSize, null);
+        }
+
+        /// <summary>Signs the field of SetVisibleSignatureKW, whose widgets all show the seal.</summary>
+        public static void UTCSignDetachedKW(UTCPdfSignatureAppearance sap, IExternalSignature externalSignature, ICollection<X509Certificate> chain,
+            ICollection<ICrlClient> crlList, IOcspClient ocspClient, ITsaClient tsaClient, int estimatedSize,
+            string sigName, int count, string pin)
+        {
+            Sign(sap, externalSignature, chain, crlList, ocspClient, tsaClient, estimatedSize, pin);
+        }
+    }
+
+    /// <summary>
+    /// A stamper for UTCPdfSignatureAppearance: an incremental update of the reader's document,
+    /// whose signature is written to the given stream by the UTCSignDetached* calls.
+    /// </summary>
+    public class UTCPdfStamper : IDisposable
+    {
+        private readonly PdfStamper stamper;
+
+        public UTCPdfSignatureAppearance SignatureAppearance { get; private set; }
+
+        private UTCPdfStamper(PdfReader reader, Stream os, char pdfVersion, string tempFile, bool append)
+        {
+            ByteBuffer revision = new ByteBuffer();
+            stamper = new PdfStamper(reader, revision, pdfVersion, true);
+            SignatureAppearance = new UTCPdfSignatureAppearance(stamper) { Sigout = revision, Originalout = os };
+        }
+
+        public static UTCPdfStamper CreateSignature(PdfReader reader, Stream os, char pdfVersion, string tempFile, bool append)
+        {
+            return new UTCPdfStamper(reader, os, pdfVersion, tempFile, append);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    /// <summary>Signing of the package's appearance with an SM2 key (SKF).</summary>
+    public static class UTCMakeSignature
+    {
+        public static void SignDetachedSM2(PdfSignatureAppearance sap, string pin, string dn, ICollection<X509Certificate> chain,
+            ICollection<ICrlClient> crlList, IOcspClient ocspClient, ITsaClient tsaClient, int estimatedSize, CryptoStandard sigtype)
+        {
+            throw new NotSupportedException("SM2 signing is not available");
+        }
+    }
+
+    /// <summary>
+    /// The package's PdfSignatureAppearance as the code sets it: SignatureRenderingMode GRAPHIC shows
+    /// the SignatureGraphic alone over the whole rectangle (the package has no graphic-only mode).
+    /// </summary>
+    public static class UTCPdfSignatureAppearanceExtensions
+    {
+        extension(PdfSignatureAppearance sap)
+        {
+            public UTCPdfSignatureAppearance.RenderingMode SignatureRenderingMode
+            {
+                get { return sap.Render == PdfSignatureAppearance.SignatureRender.Description ? UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION : UTCPdfSignatureAppearance.RenderingMode.GRAPHIC; }
+                set
+                {
+                    if (value == UTCPdfSignatureAppearance.RenderingMode.GRAPHIC && sap.SignatureGraphic != null)
+                    {
+                        sap.Acro6Layers = true;
+                        sap.GetLayer(2).AddImage(sap.SignatureGraphic, sap.Rect.Width, 0, 0, sap.Rect.Height, 0, 0);
+                    }
+                    else
+                        sap.Render = PdfSignatureAppearance.SignatureRender.Description;
+                }
+            }
+        }
+    }
+}
