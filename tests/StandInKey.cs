@@ -2,10 +2,26 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using Newtonsoft.Json.Linq;
+using System.Collections.Generic;
+using System.Linq;
 using PriveDor.BLL;
+using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("Security.Tests.KeyCertificateLast", "Security.Tests")]
 
 namespace Security.Tests
 {
+    // KeyServiceTests replaces the key's certificate with one whose private key only the token holds
+    // (the CSP stand-in, Mono's store, cannot reach it), so the tests that seal with the key run first.
+    public class KeyCertificateLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName.Contains(nameof(KeyServiceTests)));
+        }
+    }
+
     // A fresh stand-in key (stubs/key/make-key.sh), made once a test run before the process first
     // loads the PKCS#11 module, and calls through the library's JSON surface as the example program
     // makes them. Needs the environment of stubs/env.sh.

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using PriveDor.BLL;
 
 namespace KeyService
@@ -54,16 +56,38 @@ namespace KeyService
             Type type = typeof(UTC_InterFace).Assembly.GetType(className);
             MethodInfo method = type?.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
                 .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length
-                    && m.GetParameters().All(p => p.ParameterType.IsPrimitive || p.ParameterType == typeof(string)));
+                    && m.GetParameters().All(p => Convertible(p.ParameterType)));
             if (method == null)
             {
                 Console.Error.WriteLine("no such method: " + className + "." + name + " with " + args.Length + " arguments");
                 return 2;
             }
-            object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(args[i], p.ParameterType)).ToArray();
+            object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
             object result = method.Invoke(method.IsStatic ? null : Activator.CreateInstance(type, true), values);
             Console.WriteLine(result is string || result == null ? result : Newtonsoft.Json.JsonConvert.SerializeObject(result));
             return 0;
+        }
+
+        static bool Convertible(Type type)
+        {
+            return type.IsPrimitive || type == typeof(string) || type == typeof(X509Certificate2) || type == typeof(ArrayList);
+        }
+
+        // A certificate is the one in CurrentUser\My (the key's CSP) whose subject contains the text;
+        // a list is a JSON array of number arrays, e.g. [[1,100,100],[2,300,200]] for {page, x, y} entries.
+        static object Convert(string text, Type type)
+        {
+            if (type == typeof(X509Certificate2))
+            {
+                X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+                store.Open(OpenFlags.ReadOnly);
+                return store.Certificates.Cast<X509Certificate2>().FirstOrDefault(c => c.Subject.Contains(text));
+            }
+            if (type == typeof(ArrayList))
+            {
+                return new ArrayList(Newtonsoft.Json.JsonConvert.DeserializeObject<float[][]>(text));
+            }
+            return System.Convert.ChangeType(text, type);
         }
     }
 }
