@@ -94,6 +94,7 @@ namespace Security.Tests
         {
             string pdf = NewPdf();
             Assert.Equal("0", (string)Json(seal.DoPdfStdSealByKeyAtPos(pdf, Pin, 1, 300, 300))["Code"]);
+            System.Threading.Thread.Sleep(1100);   // the newest seal is told by its signing time, in seconds
             Assert.Equal("0", (string)Json(seal.DoPdfStdSealByKeyAtKw(pdf, Pin, Dn, sealPng, "SEALHERE"))["Code"]);
             Assert.Equal(new[] { "Signature1", "Signature2" }, seal.GetAllSealNames(pdf));
             Assert.Equal(5 * 2, Widgets(pdf, "Signature2").Length);   // one signature, a widget on each page

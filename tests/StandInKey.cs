@@ -12,13 +12,14 @@ using Xunit.Abstractions;
 
 namespace Security.Tests
 {
-    // KeyServiceTests replaces the key's certificate with one whose private key only the token holds
-    // (the CSP stand-in, Mono's store, cannot reach it), so the tests that seal with the key run first.
+    // KeyServiceTests and SelfServiceTests' renewal replace the key's certificate with one whose private
+    // key only the token holds (the CSP stand-in, Mono's store, cannot reach it), so the tests that seal
+    // with the key's certificate run first.
     public class KeyCertificateLast : ITestCollectionOrderer
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
         {
-            return collections.OrderBy(c => c.DisplayName.Contains(nameof(KeyServiceTests)));
+            return collections.OrderBy(c => !c.DisplayName.Contains(nameof(PdfSealTests)));
         }
     }
 
