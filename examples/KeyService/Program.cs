@@ -70,11 +70,12 @@ namespace KeyService
 
         static bool Convertible(Type type)
         {
-            return type.IsPrimitive || type == typeof(string) || type == typeof(X509Certificate2) || type == typeof(ArrayList);
+            return type.IsPrimitive || type == typeof(string) || type == typeof(X509Certificate2) || type == typeof(ArrayList) || type == typeof(byte[]);
         }
 
         // A certificate is the one in CurrentUser\My (the key's CSP) whose subject contains the text;
-        // a list is a JSON array of number arrays, e.g. [[1,100,100],[2,300,200]] for {page, x, y} entries.
+        // a list is a JSON array of number arrays, e.g. [[1,100,100],[2,300,200]] for {page, x, y} entries;
+        // bytes are the named file's.
         static object Convert(string text, Type type)
         {
             if (type == typeof(X509Certificate2))
@@ -82,6 +83,10 @@ namespace KeyService
                 X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
                 store.Open(OpenFlags.ReadOnly);
                 return store.Certificates.Cast<X509Certificate2>().FirstOrDefault(c => c.Subject.Contains(text));
+            }
+            if (type == typeof(byte[]))
+            {
+                return System.IO.File.ReadAllBytes(text);
             }
             if (type == typeof(ArrayList))
             {

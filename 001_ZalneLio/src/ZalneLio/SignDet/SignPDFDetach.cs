@@ -11,7 +11,8 @@ using iTextSharp.text.pdf.security;
 
 using ZalneLio.Utils;
 using Pridevio.Utils;
-using UTCEnDe = UTCCrypt.UTCCrypt;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
+using Globals = Pridevio.Entities.Globals;
 
 namespace ZalneLio.SignDet
 {
@@ -367,7 +368,7 @@ namespace ZalneLio.SignDet
                 AdobeSeal.utcappearance.SetVisibleSignatureKW(listRects, listPages, AdobeSeal.utcappearance.GetNewSigName());
 
                 AdobeSeal.utcappearance.SignatureGraphic = image;
-                PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKLITE, PdfName.ADBE_PKCS7_DETACHED);
+                PdfSignature dic = new PdfSignature(PdfName.AdobePpklite, PdfName.AdbePkcs7Detached);
                 DateTime signtime = AdobeSeal.utcappearance.SignDate;
                 string signName = AdobeSeal.utcappearance.Contact;
                 dic.Reason = AdobeSeal.utcappearance.Reason;
@@ -382,7 +383,7 @@ namespace ZalneLio.SignDet
                 // angle brackets, so 8192 bytes reserve 8192 * 2 + 2 = 16386 characters.
                 // PreCloseKW fixes the byte ranges from this size. It must equal the value used in
                 // the digest pass, or the saved ranges no longer fit.
-                exc[PdfName.CONTENTS] = contentEstimated * 2 + 2;
+                exc[PdfName.Contents] = contentEstimated * 2 + 2;
                 AdobeSeal.utcappearance.PreCloseKW(exc);
                 // The range stream and bout saved by the digest pass are put in place of this
                 // pass's, so the signature is written against the bytes that were hashed earlier.
@@ -394,7 +395,7 @@ namespace ZalneLio.SignDet
                 // SignStdSignature reports as -10.
                 System.Array.Copy(signature, 0, paddedSig, 0, signature.Length);
                 PdfDictionary dic2 = new PdfDictionary();
-                dic2.Put(PdfName.CONTENTS, new PdfString(paddedSig).SetHexWriting(true));
+                dic2.Put(PdfName.Contents, new PdfString(paddedSig).SetHexWriting(true));
                 AdobeSeal.utcappearance.Close(dic2);
                 FileInfo fi = new FileInfo(destPath);
                 // Success requires a non-empty destination file.
@@ -483,13 +484,12 @@ namespace ZalneLio.SignDet
                 reader = new PdfReader(srcPdf);
                 os = new FileStream(filePath, FileMode.Create);
                 // Append mode keeps earlier revisions and signatures intact.
-                stamper = PdfStamper.CreateSignature(reader, os, '\0', null, true);
-                PdfSignatureAppearance appearance = stamper.SignatureAppearance;
+                stamper = new AdobeSeal().CreateSignatureKW(reader, os, '\0', null, true, out UTCPdfSignatureAppearance appearance);
                 appearance.Location = strLocation;
                 appearance.Reason = strReason;
                 // 0 is an approval signature, not a certification.
                 appearance.CertificationLevel = 0;
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
                 try
                 {
                     image = Image.GetInstance(imagestream);
@@ -544,7 +544,7 @@ namespace ZalneLio.SignDet
                 appearance.SetVisibleSignature(new Rectangle(x, y, x + image.Width * sealScale, y + image.Height * sealScale), pageNo, appearance.GetNewSigName());
 
                 appearance.SignatureGraphic = image;
-                PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKLITE, PdfName.ADBE_PKCS7_DETACHED);
+                PdfSignature dic = new PdfSignature(PdfName.AdobePpklite, PdfName.AdbePkcs7Detached);
                 DateTime signtime = appearance.SignDate;
                 string signName = appearance.Contact;
                 dic.Reason = appearance.Reason;
@@ -557,8 +557,8 @@ namespace ZalneLio.SignDet
                 Dictionary<PdfName, int> exc = new Dictionary<PdfName, int>();
                 // Must stay equal to the reservation in GetPdfStdDigestByPosition: 8192 * 2 + 2 =
                 // 16386 hex characters.
-                exc[PdfName.CONTENTS] = contentEstimated * 2 + 2;
-                appearance.PreClose(exc);
+                exc[PdfName.Contents] = contentEstimated * 2 + 2;
+                appearance.PreCloseKW(exc);
                 // The staged range stream and bout from the digest pass are used, not the ones
                 // just prepared.
                 appearance.SetRangeStream(outStream);
@@ -567,7 +567,7 @@ namespace ZalneLio.SignDet
                 // Zero-padded to the reserved 8192 bytes. A longer signature throws here.
                 System.Array.Copy(signature, 0, paddedSig, 0, signature.Length);
                 PdfDictionary dic2 = new PdfDictionary();
-                dic2.Put(PdfName.CONTENTS, new PdfString(paddedSig).SetHexWriting(true));
+                dic2.Put(PdfName.Contents, new PdfString(paddedSig).SetHexWriting(true));
                 appearance.Close(dic2);
                 FileInfo fi = new FileInfo(filePath);
                 if (fi.Exists && fi.Length > 0)
@@ -772,7 +772,7 @@ namespace ZalneLio.SignDet
 
                 appearance.SetVisibleSignatureKW(listRects, listPages, appearance.GetNewSigName());
                 appearance.SignatureGraphic = image;
-                PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKLITE, PdfName.ADBE_PKCS7_DETACHED);
+                PdfSignature dic = new PdfSignature(PdfName.AdobePpklite, PdfName.AdbePkcs7Detached);
                 DateTime signtime = appearance.SignDate;
                 string signName = appearance.Contact;
                 dic.Reason = appearance.Reason;
@@ -782,7 +782,7 @@ namespace ZalneLio.SignDet
                 appearance.CryptoDictionary = dic;
                 int contentEstimated = 8192;
                 Dictionary<PdfName, int> exc = new Dictionary<PdfName, int>();
-                exc[PdfName.CONTENTS] = contentEstimated * 2 + 2;
+                exc[PdfName.Contents] = contentEstimated * 2 + 2;
                 appearance.PreCloseKW(exc);
                 /**获取原文**/
                 IDigest messageDigest = DigestUtilities.GetDigest(AlGName);
@@ -887,10 +887,9 @@ namespace ZalneLio.SignDet
                 /**读取PDF**/
                 PdfReader reader = new PdfReader(pdfstream);
                 os = new FileStream(tempsrcfile, FileMode.Create);
-                PdfStamper stamper = PdfStamper.CreateSignature(reader, os, '\0', null, true);
+                PdfStamper stamper = new AdobeSeal().CreateSignatureKW(reader, os, '\0', null, true, out UTCPdfSignatureAppearance appearance);
 
                 /**获取域**/
-                PdfSignatureAppearance appearance = stamper.SignatureAppearance;
                 appearance.Location = strLocation;
                 appearance.Reason = strReason;
 
@@ -898,7 +897,7 @@ namespace ZalneLio.SignDet
                 Image image = Image.GetInstance(imagestream);
                 appearance.CertificationLevel = 0;
 
-                appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
+                appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
 
                 /**创建坐标**/
                 Rectangle rect = reader.GetPageSizeWithRotation(pageNo);
@@ -936,7 +935,7 @@ namespace ZalneLio.SignDet
                 appearance.SetVisibleSignature(new Rectangle(x, y, x + image.Width * sealScale, y + image.Height * sealScale), pageNo, appearance.GetNewSigName());
 
                 appearance.SignatureGraphic = image;
-                PdfSignature dic = new PdfSignature(PdfName.ADOBE_PPKLITE, PdfName.ADBE_PKCS7_DETACHED);
+                PdfSignature dic = new PdfSignature(PdfName.AdobePpklite, PdfName.AdbePkcs7Detached);
                 DateTime signtime = appearance.SignDate;
                 string signName = appearance.Contact;
                 dic.Reason = appearance.Reason;
@@ -947,8 +946,8 @@ namespace ZalneLio.SignDet
 
                 int contentEstimated = 8192;
                 Dictionary<PdfName, int> exc = new Dictionary<PdfName, int>();
-                exc[PdfName.CONTENTS] = contentEstimated * 2 + 2;
-                appearance.PreClose(exc);
+                exc[PdfName.Contents] = contentEstimated * 2 + 2;
+                appearance.PreCloseKW(exc);
 
                 /**获取原文**/
                 IDigest messageDigest = DigestUtilities.GetDigest(AlGName);

@@ -38,13 +38,23 @@ namespace iTextSharp.text.pdf
         public string Contact { get; set; }
         public DateTime SignDate { get; set; }
         public PdfDictionary CryptoDictionary { get; set; }
+        public int CertificationLevel { get; set; }
         public Image SignatureGraphic { get; set; }
         public RenderingMode SignatureRenderingMode { get; set; }
         /// <summary>Certificate and hash algorithm of the key ("SM2"/"SM3" for an SM2 key).</summary>
         public string SignAlg { get; set; }
         public string HashAlg { get; set; }
-        /// <summary>The document bytes up to the signature, kept between the two phases of detached signing.</summary>
-        public byte[] bout { get; set; }
+        /// <summary>
+        /// The prepared document (after PreCloseKW) with its /Contents placeholder, kept between the two
+        /// phases of detached signing; set from phase 1, Close writes the signature into it.
+        /// </summary>
+        public byte[] bout
+        {
+            get { return boutBytes ?? Prepared(); }
+            set { boutBytes = value; }
+        }
+        private byte[] boutBytes;
+        private Stream rangeStream;
 
         public void SetTempFile(string tempFile) { this.tempFile = tempFile; }
         public void SetStamper(PdfStamper stamper) { this.stamper = stamper; }
@@ -107,6 +117,7 @@ namespace iTextSharp.text.pdf
             sap.Location = Location;
             sap.Contact = Contact;
             sap.SignDate = SignDate;
+            sap.CertificationLevel = CertificationLevel;
             if (CryptoDictionary != null)
                 sap.CryptoDictionary = CryptoDictionary;
             sap.SetVisibleSignature(fieldName);
@@ -139,14 +150,69 @@ namespace iTextSharp.text.pdf
             Open().PreClose(sizes);
         }
 
+        /// <summary>The signed byte ranges of the prepared document (seekable).</summary>
         public Stream GetRangeStream()
         {
-            return sap.RangeStream;
+            if (rangeStream == null)
+            {
+                rangeStream = new MemoryStream();
+                Stream ranges = sap.RangeStream;
+                byte[] buffer = new byte[8192];
+                int n;
+                while ((n = ranges.Read(buffer, 0, buffer.Length)) > 0)   // the package's stream answers -1 at its end
+                    rangeStream.Write(buffer, 0, n);
+                rangeStream.Position = 0;
+            }
+            return rangeStream;
         }
 
+        public void SetRangeStream(Stream rangeStream)
+        {
+            this.rangeStream = rangeStream;
+        }
+
+        /// <summary>Writes update's /Contents into the placeholder: of bout when one was set, else of this appearance's document.</summary>
         public void Close(PdfDictionary update)
         {
-            sap.Close(update);
+            if (boutBytes == null)
+            {
+                sap.Close(update);
+                return;
+            }
+            int[] range = ByteRange(boutBytes);
+            ByteBuffer contents = new ByteBuffer();
+            update.Get(PdfName.Contents).ToPdf(null, contents);
+            byte[] hex = contents.ToByteArray();
+            if (hex.Length > range[2] - range[1])
+                throw new ArgumentException("Not enough space");
+            Array.Copy(hex, 0, boutBytes, range[1], hex.Length);
+            Originalout.Write(boutBytes, 0, boutBytes.Length);
+            Originalout.Flush();
+        }
+
+        /// <summary>The prepared document: the byte ranges around a placeholder of their gap's length.</summary>
+        private byte[] Prepared()
+        {
+            byte[] ranges = ((MemoryStream)GetRangeStream()).ToArray();
+            int[] range = ByteRange(ranges);
+            byte[] document = new byte[ranges.Length + range[2] - range[1]];
+            Array.Copy(ranges, 0, document, 0, range[1]);
+            for (int i = range[1]; i < range[2]; i++)
+                document[i] = (byte)'0';
+            document[range[1]] = (byte)'<';
+            document[range[2] - 1] = (byte)'>';
+            Array.Copy(ranges, range[1], document, range[2], ranges.Length - range[1]);
+            return document;
+        }
+
+        /// <summary>The last /ByteRange [a b c d] of a document.</summary>
+        private static int[] ByteRange(byte[] document)
+        {
+            string text = System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(document);
+            int at = text.LastIndexOf("/ByteRange", StringComparison.Ordinal);
+            string numbers = text.Substring(text.IndexOf('[', at) + 1);
+            numbers = numbers.Substring(0, numbers.IndexOf(']'));
+            return Array.ConvertAll(numbers.Split(new[] { ' ', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries), int.Parse);
         }
 
         private static void Sign(UTCPdfSignatureAppearance sap, IExternalSignature externalSignature, ICollection<X509Certificate> chain,
