@@ -147,6 +147,25 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void TwoPhaseSigningWritesTheSignatureOfTheStagedDigest()
+        {
+            string pdf = NewPdf(), dest = NewPdf();
+            string phase1 = ZalneLio.SignDet.SignPDFDetach.GetPdfStdDigestByKw(File.ReadAllBytes(pdf), File.ReadAllBytes(sealPng), "SEALHERE", 0, 0, "reason", "location");
+            string[] parts = phase1.Split(new[] { "||" }, StringSplitOptions.None);
+            string[] names = parts[0].Split('|');
+            Assert.Equal(new[] { ".utcling", ".utcsrc", ".utcrang", ".utcout" }, names.Select(Path.GetExtension));
+            Assert.Equal(20, Convert.FromBase64String(parts[1]).Length);   // SHA-1 of the byte ranges
+            string p7 = ((string)Json(seal.GetPdfStdSealDataByKey_Obsolete("file000001||" + parts[1], Pin, Dn))["Result"]).Split(new[] { "||" }, StringSplitOptions.None)[1];
+
+            var wrongNames = ZalneLio.SignDet.SignPDFDetach.SignStdSignature(string.Join("|", names.Take(3)) + "||" + p7, dest);
+            Assert.True(wrongNames.Keys.Single() < 0);
+            Assert.Equal(-1, ZalneLio.SignDet.SignPDFDetach.SignStdSignature("no separator", dest).Keys.Single());
+            Assert.Equal(0, ZalneLio.SignDet.SignPDFDetach.SignStdSignature(parts[0] + "||" + p7, dest).Keys.Single());
+            Assert.Equal(new[] { "True" }, Valid(seal.VerifySeal(dest)));
+            Assert.Equal(5 * 2, Widgets(dest, "Signature1").Length);
+        }
+
+        [Fact]
         public void WebSealCarriesTheBoundIdAndVerifiesOnlyItsValue()
         {
             JObject web = Json(seal.DoWebSealByEKey(Dn, Pin, "bound-42", "value of record", "11"));
