@@ -415,6 +415,29 @@ namespace ZalneLio
             }
         }
 
+        /// <summary>Hash-only signing with the key: SM2 keys through GetPdfStdSealDataBySM2Key, others as GetPdfStdSealDataByKey_Obsolete.</summary>
+        public string GetPdfStdSealDataByKey(string fileAbs, string pwd, string keyDn, bool isSM2)
+        {
+            return isSM2 ? GetPdfStdSealDataBySM2Key(fileAbs, pwd, keyDn) : GetPdfStdSealDataByKey_Obsolete(fileAbs, pwd, keyDn);
+        }
+
+        /// <summary>Hash-only signing of several file hashes: Result lists each one's Result, in order; the first failure is returned as it is.</summary>
+        public string GetPdfStdSealDataByKey(string[] filesAbs, string pwd, string keyDn, bool isSM2)
+        {
+            List<object> results = new List<object>();
+            foreach (string fileAbs in filesAbs)
+            {
+                string one = GetPdfStdSealDataByKey(fileAbs, pwd, keyDn, isSM2);
+                Return ret = JsonConvert.DeserializeObject<Return>(one);
+                if (ret.Code != "0")
+                {
+                    return one;
+                }
+                results.Add(ret.Result);
+            }
+            return JsonConvert.SerializeObject(new Return() { Code = "0", Result = results });
+        }
+
 #if AdobeSeal_9_HOLDS_THESE // copy A of the members that AdobeSeal.9.cs holds
         public string GetPdfStdSealDataByKey(string fileAbs, string pwd, string keyDn)
         {

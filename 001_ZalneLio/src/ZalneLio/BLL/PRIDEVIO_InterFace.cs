@@ -620,7 +620,7 @@ namespace ZalneLio.BLL
                     string base64Hash = parameters["base64Hash"].ToString();
                     string userName = parameters["userName"].ToString();
                     string id = parameters["id"].ToString();
-                    string postJsonStr = PriveDor.HttpRequest.CreatePostHttpResponse("http://203.0.113.10:8080/UTCDPC/mobile/getCert", "userName=" + userName + "&id=" + id, null);
+                    string postJsonStr = PriveDor.HttpRequest.CreatePostHttpResponse(Properties.Settings.Default.GetCertUrl, "userName=" + userName + "&id=" + id, null);
 
                     Dictionary<string, string> getCertRet = UTConvert.DeserializeStrToDictionary<string, string>(postJsonStr);
                     string code = getCertRet["code"].ToString();
