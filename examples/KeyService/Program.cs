@@ -63,7 +63,11 @@ namespace KeyService
                 return 2;
             }
             object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
-            object result = method.Invoke(method.IsStatic ? null : Activator.CreateInstance(type, true), values);
+            // An instance from the constructor whose parameters are all optional, with their defaults.
+            ConstructorInfo ctor = type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .FirstOrDefault(c => c.GetParameters().All(p => p.IsOptional));
+            object instance = method.IsStatic ? null : ctor.Invoke(ctor.GetParameters().Select(p => p.DefaultValue).ToArray());
+            object result = method.Invoke(instance, values);
             Console.WriteLine(result is string || result == null ? result : Newtonsoft.Json.JsonConvert.SerializeObject(result));
             return 0;
         }

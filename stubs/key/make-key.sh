@@ -10,6 +10,8 @@
 #    installed where the code loads it (HKCU\SOFTWARE\Braderex\ESealDaemon InstallPath);
 #  - the SM2 key of the SKF stand-in (stubs/SKF) in $UTCEKACI_DIR/sm2: key pair, self-signed SM2/SM3
 #    certificate and the same user PIN.
+#  - empty placeholders of the Office interop DLLs that UTCOffice downloads into the system folder when
+#    they are missing (Office here is the stand-in stubs/Office, in the library).
 # Usage: bash stubs/key/make-key.sh   (then: . stubs/env.sh)
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"; stubs="$(dirname "$here")"
@@ -63,6 +65,8 @@ ZOUS=示例公司
 [PinCount]
 max=10
 INI
+# The Office interop DLLs where UTCOffice looks for them (the system folder: under Mono, this one).
+touch "$d/ICSharpCode.SharpZipLib.dll" "$d/Microsoft.Office.Interop.Word.dll" "$d/Microsoft.Office.Interop.Excel.dll" "$d/office.dll"
 
 # The SM2 key of the SKF stand-in.
 mkdir -p "$d/sm2"

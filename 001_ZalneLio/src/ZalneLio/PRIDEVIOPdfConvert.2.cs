@@ -3,6 +3,7 @@ using System;
 using Microsoft.Office.Interop.Word;
 using System.IO;
 using System.Reflection;
+using PriveDor;
 
 namespace ZalneLio
 {
@@ -24,7 +25,7 @@ namespace ZalneLio
                 //结束当前进程防止出现word残留进程
                 CFn.KillWordProcess();
                
-                appWord = Activator.CreateInstance(Type.GetTypeFromProgID("Word.Application")) as Microsoft.Office.Interop.Word.Application;
+                appWord = Activator.CreateInstance(CFn.GetUsableProgType("Word")) as Microsoft.Office.Interop.Word.Application;
                 // The as-cast gives null when the created object is not a Word Application, and
                 // this reports it as a missing or broken Office install.
                 if(appWord==null)
@@ -119,7 +120,7 @@ namespace ZalneLio
             Workbook workbook = null;
             try
             {
-                appExcel = Activator.CreateInstance(Type.GetTypeFromProgID("Excel.Application")) as Microsoft.Office.Interop.Excel.Application;
+                appExcel = Activator.CreateInstance(CFn.GetUsableProgType("Excel")) as Microsoft.Office.Interop.Excel.Application;
                 if (appExcel == null)
                 {
                     ret.Code = "0x03001001";
@@ -159,6 +160,8 @@ namespace ZalneLio
                                                  OpenAfterPublish: System.Type.Missing,
                                                  FixedFormatExtClassPtr: System.Type.Missing);
                 }
+                ret.Code = "0";
+                ret.Result = targetPath;
                  
                 
             }

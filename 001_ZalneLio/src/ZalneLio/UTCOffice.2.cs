@@ -15,6 +15,8 @@ using System.Net;
 using System.Reflection;
 using Application = Microsoft.Office.Interop.Word.Application;
 using Document = Microsoft.Office.Interop.Word.Document;
+using PriveDor;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace ZalneLio
 {
@@ -51,10 +53,12 @@ namespace ZalneLio
 
             string dllName4 = @"office.dll";
 
-            string depdll = Environment.SystemDirectory + "\\" + dllName1;
-            string depdll2 = Environment.SystemDirectory + "\\" + dllName2;
-            string depdll3 = Environment.SystemDirectory + "\\" + dllName3;
-            string depdll4 = Environment.SystemDirectory + "\\" + dllName4;
+            // The system folder; under Mono (none) the folder of the key's INI, as PRIDEVIOFn.ReadUtcekaciIniValue.
+            string sysDir = Environment.GetEnvironmentVariable(Pridevio.Utils.PRIDEVIOFn.UtcekaciDirVariable) ?? Environment.SystemDirectory;
+            string depdll = sysDir + "\\" + dllName1;
+            string depdll2 = sysDir + "\\" + dllName2;
+            string depdll3 = sysDir + "\\" + dllName3;
+            string depdll4 = sysDir + "\\" + dllName4;
             if ((!File.Exists(depdll)))
             {
                 string path = bPath + dllName1;
@@ -519,6 +523,8 @@ namespace ZalneLio
             }
             finally
             {
+                try
+                {
                 if (null != wordDoc)
                 {
                     wordDoc.Close(oMissing, oMissing, oMissing);
@@ -530,6 +536,11 @@ namespace ZalneLio
                     wordApp.Quit(oMissing, oMissing, oMissing);
                     Marshal.ReleaseComObject(wordApp);
                     wordApp = null;
+                }
+                }
+                catch (Exception ex)
+                {
+                    Pridevio.Entities.Globals.logger.Error(ex.ToString());
                 }
             }
             return verifyIsSuccess;
@@ -630,7 +641,8 @@ namespace ZalneLio
         {
             try
             {
-                UTCEnDe.ChangeFile(newfile, sourcefile);
+                // A seal that failed leaves the new file empty: the document stays as it was.
+                if (new FileInfo(newfile).Length > 0) UTCEnDe.ChangeFile(newfile, sourcefile);
             }
             catch (Exception ex)
             {

@@ -1,4 +1,7 @@
 using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Security.Cryptography;
 using System.Text;
 using System.IO;
 using System.Reflection;
@@ -178,5 +181,95 @@ namespace PriveDor
             return isok;
         }
 
+        /// <summary>
+        /// Word's or Excel's automation class ("Word" or "Excel"), for Activator.CreateInstance. This build's Office
+        /// is the stand-in of stubs/Office (no Office here, and Mono has no COM), so its Application class.
+        /// </summary>
+        internal static Type GetUsableProgType(string progName)
+        {
+            return progName == "Excel" ? typeof(Microsoft.Office.Interop.Excel.ApplicationClass) : typeof(Microsoft.Office.Interop.Word.ApplicationClass);
+        }
+
+        /// <summary>
+        /// 结束残留的Word/WPS进程 (those without a window).
+        /// </summary>
+        internal static void KillWordProcess()
+        {
+            foreach (Process p in Process.GetProcessesByName("WINWORD").Concat(Process.GetProcessesByName("wps")))
+            {
+                if (p.MainWindowTitle == "")
+                {
+                    p.Kill();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The extension without its dot, as written ("docx").
+        /// </summary>
+        internal static string GetFileExtension(string path)
+        {
+            return Path.GetExtension(path).TrimStart('.');
+        }
+
+        internal static bool IsWord(string ext)
+        {
+            return new[] { "doc", "docx" }.Contains(ext.ToLower());
+        }
+
+        internal static bool IsExcel(string ext)
+        {
+            return new[] { "xls", "xlsx" }.Contains(ext.ToLower());
+        }
+
+        internal static string SerializeToJson(object obj)
+        {
+            return JsonConvert.SerializeObject(obj);
+        }
+
+        /// <summary>
+        /// Writes the image bytes to a new temp file and gives its path.
+        /// </summary>
+        internal static string ByteStreamToImg(byte[] img)
+        {
+            string path = PRIDEVIOEnDe.createTempFile("png");
+            File.WriteAllBytes(path, img);
+            return path;
+        }
+
+        /// <summary>
+        /// Detached PKCS#7 signature (Base64) of data with the certificate dn (empty: the key's), which a seal picture
+        /// carries as its alternative text. With useKey the key is logged in with keypin first. Throws on failure.
+        /// </summary>
+        internal static string GetSign(string data, string keypin, bool useKey, string dn)
+        {
+            Return login = useKey ? Pridevio.Cores.UTCKey.LoginKey(keypin) : null;
+            if (login != null && login.Code != "0")
+            {
+                throw new Exception("电子钥匙登录失败：" + login.Message);
+            }
+            JObject ret = JObject.Parse(new UTCCrypt.UTCCrypt().SignMsgDetached(data, dn, UTCCrypt.UTCCrypt.SHA1));
+            if (ret["Code"].ToString() != "0")
+            {
+                throw new Exception(ret["Message"].ToString());
+            }
+            return ret["Result"].ToString();
+        }
+
+        /// <summary>
+        /// Whether sign (from GetSign) is a valid signature of data.
+        /// </summary>
+        internal static bool VerifySign(string sign, string data)
+        {
+            return CheckResult(new UTCCrypt.UTCCrypt().VerifyMsgDetached(sign, data));
+        }
+
+        /// <summary>
+        /// MD5 of the text (UTF-8), hex.
+        /// </summary>
+        internal static string GetMD5(string text)
+        {
+            return BitConverter.ToString(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "");
+        }
     }
 }

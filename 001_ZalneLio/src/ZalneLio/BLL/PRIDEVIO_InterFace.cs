@@ -10,6 +10,7 @@ using System.Windows.Forms;
 
 namespace ZalneLio.BLL
 {
+    using ZalneLio = Pridevio.Cores.ZalneLio;
     class PRIDEVIO_InterFace
     {
         static bool IsNeedCheckAuthorizeOn = false;//暂不校验授权编码
@@ -105,7 +106,7 @@ namespace ZalneLio.BLL
                 Dictionary<string, string> parameters = UTConvert.DeserializeStrToDictionary<string, string>(parmStr);
                 if (PRIDEVIOFn.checkParams(parameters, paramsArray))
                 {
-                    string pdfFileName = parameters["pdfFileName"].ToString();
+                    string pdfFileName = parameters["sSourceFile"].ToString();
                     int xPosition = Convert.ToInt32(parameters["xPosition"].ToString());
                     int yPosition = Convert.ToInt32(parameters["yPosition"].ToString());
                     int pageNo = Convert.ToInt32(parameters["pageNo"].ToString());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Pridevio.Entities;
 using Pridevio.Utils;
+using PriveDor;
 
 namespace ZalneLio.SignDet
 {

@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using iTextSharp.text.pdf;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.Content;
@@ -16,12 +15,13 @@ namespace Pridevio.Cores
         internal static ArrayList findAllKeyStringPosition(PdfReader reader, string keyWord)
         {
             ArrayList found = new ArrayList();
-            byte[] pdf;
-            using (MemoryStream ms = new MemoryStream())
-            {
-                new PdfStamper(reader, ms).Close();
-                pdf = ms.ToArray();
-            }
+            // The reader's own file, read without touching the reader (callers go on using it).
+            RandomAccessFileOrArray file = reader.SafeFile;
+            file.ReOpen();
+            byte[] pdf = new byte[file.Length];
+            file.Seek(0);
+            file.ReadFully(pdf);
+            file.Close();
             using (UglyToad.PdfPig.PdfDocument document = UglyToad.PdfPig.PdfDocument.Open(pdf))
             {
                 foreach (Page page in document.GetPages())
