@@ -143,6 +143,15 @@ namespace Security.Tests
                 Assert.True(signer.Verify(cms.GetCertificates().EnumerateMatches(signer.SignerID).First()));
 
             Assert.Equal("E0x05000005", (string)Json(seal.GetPdfStdSealDataByKey_Obsolete("file000001||not base64!", Pin, Dn))["Code"]);
+
+            // Through PRIDEVIO_InterFace: the PFX of the certificate server (its user and password), and its parameter check.
+            object iface = Activator.CreateInstance(typeof(AdobeSeal).Assembly.GetType("ZalneLio.BLL.PRIDEVIO_InterFace"), true);
+            Func<string, object, JObject> call = (method, request) => Json((string)iface.GetType().GetMethod(method).Invoke(iface, new object[] { Newtonsoft.Json.JsonConvert.SerializeObject(request) }));
+            string userSigned = ((string)call("GetUserCert", new { base64Hash = "file000001||" + hash, userName = "test", id = "123456" })["Result"]).Split(new[] { "||" }, StringSplitOptions.None)[1];
+            var userCms = new CmsSignedData(new CmsProcessableByteArray(data), Convert.FromBase64String(userSigned));
+            Assert.Contains("111 Stand-in User", userCms.GetCertificates().EnumerateMatches(null).First().SubjectDN.ToString());
+            Assert.Equal("1", (string)call("GetUserCert", new { base64Hash = "file000001||" + hash, userName = "test", id = "wrong" })["Code"]);
+            Assert.Equal("E0x05000001", (string)call("GetUserCert", new { userName = "test" })["Code"]);
             Assert.Equal("E0x03000024", (string)Json(seal.GetPdfStdSealDataByKey("file000001||" + hash, Pin, Dn, "proid"))["Code"]);
         }
 

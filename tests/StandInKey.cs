@@ -19,7 +19,7 @@ namespace Security.Tests
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
         {
-            return collections.OrderBy(c => !c.DisplayName.Contains(nameof(PdfSealTests)));
+            return collections.OrderBy(c => !c.DisplayName.Contains(nameof(PdfSealTests)) && !c.DisplayName.Contains(nameof(OfficeTests)));
         }
     }
 
