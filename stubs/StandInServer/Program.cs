@@ -1,11 +1,14 @@
 // Stand-in for the vendor's web servers (the update server, the key self-service endpoints in
 // SelfVarious.cs). Not the vendor's code: a small server bound to 127.0.0.1 on the port of its
 // setting "Urls" (appsettings.json), serving each endpoint from its data folder ("DataFolder",
-// relative to the program). In an .xml file the text {server} becomes this server's own address.
+// relative to the program), and the WebSocket relay of phone signing (Relay.cs). In an .xml
+// file the text {server} becomes this server's own address.
 using Microsoft.Extensions.FileProviders;
 
 var app = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory }).Build();
 var data = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, app.Configuration["DataFolder"] ?? "data"));
+
+Relay.Map(app); // /ws/{cid}: the phone-signing relay (Relay.cs), before the catch-all below.
 
 // Update XML (<Update><Soft Name=..>..</Soft></Update>), e.g. /res/c/pc/install.xml.
 app.MapGet("/{**path}", async (HttpContext ctx, string path) =>

@@ -18,7 +18,7 @@ using System.ComponentModel;
 using System.Management;
 namespace ZalneLio
 {
-    using Globals = ZalneLio.Utils.Globals;
+    using Globals = Pridevio.Entities.Globals;
     public class ZalneLioSet : Form
     {
 
@@ -199,7 +199,7 @@ namespace ZalneLio
             pama.KeyPin = Properties.Settings.Default.PinCode;
             pama.IsGetSeal = checkBox2.Checked;
             pama.SealData = sealbase64Str;
-            UTCFn.SetCache<ZalneLioParam>("ZalneLioSetCache" + keyid, pama, new TimeSpan(1, 0, 0));
+            PRIDEVIOFn.SetCache<ZalneLioParam>("ZalneLioSetCache" + keyid, pama, new TimeSpan(1, 0, 0));
             Globals.logger.Error("pama.IsGetSeal:" + pama.IsGetSeal.ToString());
 
         }

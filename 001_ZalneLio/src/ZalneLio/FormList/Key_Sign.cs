@@ -7,6 +7,7 @@ namespace ZalneLio.FormList
     using System.Threading;
     using System.Windows.Forms;
     using Utils;
+    using Globals = Pridevio.Entities.Globals;
 
     /// <summary>
     /// Holds the PIN panel. Whichever constructor is used decides which branch DoWork takes. The
@@ -144,7 +145,7 @@ namespace ZalneLio.FormList
                     tip_textBox.Text = "加密提交中";
                     if (null == pdfbytes || pdfbytes.Count < 1)
                     {
-                        pdfbytes = PRIDEVIOFn.ConvertToSig(files);
+                        pdfbytes = UTCFn.ConvertToSig(files);
                     }
 
                     // This path always passes false, so the PIN is not remembered regardless of

@@ -13,6 +13,8 @@ using Pridevio.Utils;
 using ZalneLio.Utils;
 using ZalneLio.Utils.Entitys;
 using Timer = System.Windows.Forms.Timer;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using UTConvert = Pridevio.Utils.UTConvert;
 
 #endregion
 
@@ -269,9 +271,9 @@ namespace ZalneLio.FormList
                                 PID = device.PID,
                                 LibraryName = device.DriverDLL,
                                 DriverIsAvailable = driverIsAvailable,
-                                CspName = UTCFn.ReadUtcekaciIniValue("VID_" + device.VID, "CSP_" + device.PID),
+                                CspName = PRIDEVIOFn.ReadUtcekaciIniValue("VID_" + device.VID, "CSP_" + device.PID),
                                 InitTime = UTConvert.ToUnixTime(DateTime.Now),
-                                DriverUrl = UTCFn.ReadUtcekaciIniValue("VID_" + device.VID, "DriverUrl_" + device.PID)
+                                DriverUrl = PRIDEVIOFn.ReadUtcekaciIniValue("VID_" + device.VID, "DriverUrl_" + device.PID)
                             };
                         }
                         catch (Exception ex)

@@ -168,7 +168,7 @@ namespace ZalneLio.FormList
             }
             if (string.IsNullOrEmpty(channelid))
             {
-                channelid = UTCFn.NewUuidString();
+                channelid = PRIDEVIOFn.NewUuidString();
                 CacheUtil.Set("channelid", channelid, 2);
             }
 

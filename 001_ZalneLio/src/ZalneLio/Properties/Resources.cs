@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using iTextSharp.text.pdf;
 
@@ -14,5 +15,10 @@ namespace ZalneLio.Properties
         {
             get { return File.ReadAllBytes(typeof(BaseFont).Assembly.Location); }
         }
+
+        // The product's pictures are not supplied: a blank placeholder stands in for each.
+        internal static Bitmap close { get { return new Bitmap(16, 16); } }
+        internal static Bitmap nokey { get { return new Bitmap(120, 120); } }
+        internal static Bitmap key_logo { get { return new Bitmap(120, 120); } }
     }
 }

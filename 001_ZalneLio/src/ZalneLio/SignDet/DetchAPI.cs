@@ -12,6 +12,7 @@ using ZalneLio.Utils.Entitys;
 using System.Collections;
 using System.Linq;
 using System.Windows.Forms;
+using Globals = Pridevio.Entities.Globals;
 namespace ZalneLio.SignDet
 {
     /// <summary>

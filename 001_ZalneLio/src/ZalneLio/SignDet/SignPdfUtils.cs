@@ -84,7 +84,4 @@ namespace ZalneLio.SignDet
             }
         }
     }
-
-    /// <summary>Gives the data to sign of a document.</summary>
-    public delegate string GetDigestFromDoc(byte[] document);
 }

@@ -4,15 +4,20 @@ using System.ComponentModel;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using PRIDEVIOCrypt.BLL;
+using UTCCrypt.BLL;
 using privedor;
 using Pridevio.Entities;
 using Pridevio.Cores;
 using Pridevio.Utils;
 using Pridevio.BLL;
 using Net.Pkcs11Admin;
-using Pridevio.Security;
+using PRIDEVIOOffice = ZalneLio.UTCOffice;
 using ZalneLio.FormList;
+using PRIDEVIOKey = Pridevio.Cores.UTCKey;
+using PridevioResult = Pridevio.Entities.UtcResult;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
+using PridevioEX509Cert = Pridevio.Entities.UtcEX509Cert;
+using PridevioEnums = Pridevio.Entities.UtcEnums;
 
 namespace ZalneLio.Utils
 {
@@ -89,7 +94,7 @@ namespace ZalneLio.Utils
                     Return backs = new Return();
                     foreach (SortedList<string, string> file in files)
                     {
-                        EveryToSigEntity ets = PRIDEVIOFn.ConvertToSig(file);
+                        EveryToSigEntity ets = UTCFn.ConvertToSig(file);
                         i++;
                         if (key_backgroundWorker.CancellationPending)
                         {
@@ -163,7 +168,7 @@ namespace ZalneLio.Utils
                     Return backs = new Return();
                     foreach (SortedList<string, string> file in files)
                     {
-                        EveryToSigEntity ets = PRIDEVIOFn.ConvertToSig(file);
+                        EveryToSigEntity ets = UTCFn.ConvertToSig(file);
                         string str = string.Empty;
                         if (PagUtils.IsPDF(ets.PdfOrOffpath))
                         {

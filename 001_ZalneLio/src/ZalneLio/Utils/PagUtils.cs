@@ -3,16 +3,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using PRIDEVIOCrypt.BLL;
+using UTCCrypt.BLL;
 using privedor;
 using System.IO;
 using Pridevio.Entities;
 using Pridevio.Cores;
 using Pridevio.Utils;
-using Pridevio.Security;
 using System.Windows.Forms;
 using ZalneLio.FormList;
-using ZalneLio.TaskList;
 using ZalneLio.SignDet;
 
 namespace ZalneLio.Utils
@@ -196,7 +194,7 @@ namespace ZalneLio.Utils
                     }
                     Dictionary<string, string> dicpdf = new Dictionary<string, string>();
                     Dictionary<string, string> dicofc = new Dictionary<string, string>();
-                    PRIDEVIOFn.SplitDictionaryTo(new Dictionary<string, string>(finallist), out dicpdf, out dicofc);
+                    UTCFn.SplitDictionaryTo(new Dictionary<string, string>(finallist), out dicpdf, out dicofc);
 
                     DetchAPI det = new DetchAPI(FormList.QR_Sign.wc_DownloadProgressChanged);
                     if (dicpdf.Count <= 0 && dicofc.Count <= 0)
@@ -287,7 +285,7 @@ namespace ZalneLio.Utils
                     UTSealByApp.Seal = certBase64;
                     List<Dictionary<string, string>> pdfStdFiles = new List<Dictionary<string, string>>();
                     List<Dictionary<string, string>> officeFiles = new List<Dictionary<string, string>>();
-                    PRIDEVIOFn.SplitListTo(AllFiles, out pdfStdFiles, out officeFiles);
+                    UTCFn.SplitListTo(AllFiles, out pdfStdFiles, out officeFiles);
 
                     if (pdfStdFiles.Count <= 0 && officeFiles.Count <= 0)
                     {
@@ -320,8 +318,8 @@ namespace ZalneLio.Utils
                         {
                             SortedList<string, string> outrelate = new SortedList<string, string>();
                             SortedList<string, string> _split = PagUtils.DigestList_Slip(new SortedList<string, string>(response), out outrelate);
-                            relates = PRIDEVIOFn.MergeDictionary(relates, outrelate);
-                            split = PRIDEVIOFn.MergeDictionary(split, _split);
+                            relates = UTCFn.MergeDictionary(relates, outrelate);
+                            split = UTCFn.MergeDictionary(split, _split);
                         }
                         else
                         {
@@ -408,7 +406,7 @@ namespace ZalneLio.Utils
         {
             foreach (SortedList<string, string> list in lists)
             {
-                EveryToSigEntity objs = PRIDEVIOFn.ConvertToSig(new SortedList<string, string>(list));
+                EveryToSigEntity objs = UTCFn.ConvertToSig(new SortedList<string, string>(list));
                 FileInfo fileinfo = new FileInfo(objs.PdfOrOffpath);
                 if (fileinfo.Length <= 0)
                 {

@@ -13,7 +13,7 @@ namespace ZalneLio.Utils
     /// Watches WMI for USB controller device creation and deletion, raises the key insert, pull and
     /// change events, and warns when a signing key is pulled out.
     /// </summary>
-    class USBEvent
+    public class USBEvent
     {
         ManagementEventWatcher insertWatcher;
         ManagementEventWatcher removeWatcher;
@@ -93,7 +93,7 @@ namespace ZalneLio.Utils
                         try
                         {
                             string shellres = new privedor.Service().GetKeyCount();
-                            UtcResult utcResult = Pridevio.Utils.UTCFn.DeserializeJson<UtcResult>(shellres);
+                            UtcResult utcResult = Pridevio.Utils.PRIDEVIOFn.DeserializeJson<UtcResult>(shellres);
                             // A missing native library also counts as an inserted key. A null
                             // utcResult throws here, and the catch below logs it.
                             if ("0".Equals(utcResult.Code) || shellres.Contains("Unable to load library"))

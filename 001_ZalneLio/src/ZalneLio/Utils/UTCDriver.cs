@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Net;
 using System.Management;
+using Globals = Pridevio.Entities.Globals;
 
 namespace ZalneLio.Utils
 {
@@ -76,8 +77,8 @@ namespace ZalneLio.Utils
         internal List<Entitys.PnDevice> GetUsbDevices()
         {
             //先取配置文件
-            var vids = Pridevio.Utils.UTCFn.ReadUtcekaciIniValue("EKeyDriver", "vids");
-            var pids = Pridevio.Utils.UTCFn.ReadUtcekaciIniValue("EKeyDriver", "pids");
+            var vids = Pridevio.Utils.PRIDEVIOFn.ReadUtcekaciIniValue("EKeyDriver", "vids");
+            var pids = Pridevio.Utils.PRIDEVIOFn.ReadUtcekaciIniValue("EKeyDriver", "pids");
             // Both lists must be configured, or null is returned instead of an empty list. Null is
             // also returned when no USB device is found, so callers must check for null.
             if (string.IsNullOrEmpty(vids) || string.IsNullOrEmpty(pids))
@@ -131,7 +132,7 @@ namespace ZalneLio.Utils
 
             using (WebClient wc = new WebClient())
             {
-                var lnks = TorbeRio.UTCEnDe.readProfile("UTCHOST", "hostName")[0];
+                var lnks = TorbeRio.PRIDEVIOEnDe.readProfile("UTCHOST", "hostName")[0];
                 var wcUrl = lnks + "/utcbpc/daemon/getKeyDriverDownloadUrl";
                 // Network and JSON errors from DownloadString and DeserializeObject are not caught
                 // here and reach the caller.
@@ -165,7 +166,7 @@ namespace ZalneLio.Utils
 
             using (WebClient wc = new WebClient())
             {
-                var lnks = Pridevio.Utils.UTCFn.ReadUtcekaciIniValue("UTCHOST", "hostName");
+                var lnks = Pridevio.Utils.PRIDEVIOFn.ReadUtcekaciIniValue("UTCHOST", "hostName");
                 var wcUrl = lnks + "/utcbpc/daemon/getKeyDriverDownloadUrl";
                 var resp = Newtonsoft.Json.JsonConvert.DeserializeObject<Entitys.EResp<Entitys.PnDevice>>(wc.DownloadString(wcUrl));
                 if (resp != null && resp.Code == 0)
@@ -206,7 +207,7 @@ namespace ZalneLio.Utils
             // as available only when every listed DLL exists and any named CSP is registered.
             string sectionName = "VID_" + vid, keyFileName = "DLL_" + pid, cspName = "CSP_" + pid;
             //先取配置文件
-            var dlls = Pridevio.Utils.UTCFn.ReadUtcekaciIniValue(sectionName, keyFileName);
+            var dlls = Pridevio.Utils.PRIDEVIOFn.ReadUtcekaciIniValue(sectionName, keyFileName);
             // With no DLL entry the key is unknown to the config, so it is reported as unavailable
             // and p11Dll is left unchanged.
             if (string.IsNullOrEmpty(dlls))
@@ -224,7 +225,7 @@ namespace ZalneLio.Utils
                         return false;
                 }
             }
-            var dllCsp = Pridevio.Utils.UTCFn.ReadUtcekaciIniValue(sectionName, cspName);
+            var dllCsp = Pridevio.Utils.PRIDEVIOFn.ReadUtcekaciIniValue(sectionName, cspName);
             // The CSP entry is optional, and without it the DLL check alone decides.
             if (string.IsNullOrEmpty(dllCsp))
                 return true;

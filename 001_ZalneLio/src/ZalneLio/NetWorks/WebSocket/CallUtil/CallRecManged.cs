@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using ZalneLio.SealService.Entitys;
-using System.Net.WebSockets.Managed;
+using System.Net.WebSockets;
 
 namespace ZalneLio.NetWorks.WebSocket.CallUtil
 {

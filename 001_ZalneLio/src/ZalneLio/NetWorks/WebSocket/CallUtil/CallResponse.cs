@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using ZalneLio.SealService.Entitys;
 using Pridevio.Extensions;
 using Pridevio.Utils;
-using ClientWebSocket = System.Net.WebSockets.Managed.ClientWebSocket;
+using ClientWebSocket = System.Net.WebSockets.ClientWebSocket;
 
 namespace ZalneLio.NetWorks.WebSocket.CallUtil
 {
