@@ -14,6 +14,7 @@ namespace KeyService
     //        mono KeyService.exe <class> <method> [arg ...]      a public method of a named library class, e.g.
     //                                                            ZalneLio.AdobeSeal DoPdfStdSealByKeyAtPos a.pdf 12345678 "" 1 100 100
     //                                                            (arguments converted to the parameter types)
+    //        mono KeyService.exe <form class> new [arg ...]      a dialog made with its public constructor, shown
     static class Program
     {
         static int Main(string[] args)
@@ -54,9 +55,17 @@ namespace KeyService
         static int CallClass(string className, string name, string[] args)
         {
             Type type = typeof(UTC_InterFace).Assembly.GetType(className);
+            // "new": a form (dialog) made with the public constructor of these arguments, shown until it is closed.
+            if (name == "new")
+            {
+                ConstructorInfo made = type?.GetConstructors().FirstOrDefault(c => c.GetParameters().Length == args.Length);
+                object form = made?.Invoke(made.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray());
+                if (form is System.Windows.Forms.Form window && !window.IsDisposed && !window.Visible)
+                    System.Windows.Forms.Application.Run(window);
+                return form == null ? 2 : 0;
+            }
             MethodInfo method = type?.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length
-                    && m.GetParameters().All(p => Convertible(p.ParameterType)));
+                .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
             if (method == null)
             {
                 Console.Error.WriteLine("no such method: " + className + "." + name + " with " + args.Length + " arguments");
@@ -72,14 +81,9 @@ namespace KeyService
             return 0;
         }
 
-        static bool Convertible(Type type)
-        {
-            return type.IsPrimitive || type == typeof(string) || type == typeof(X509Certificate2) || type == typeof(ArrayList) || type == typeof(byte[]);
-        }
-
         // A certificate is the one in CurrentUser\My (the key's CSP) whose subject contains the text;
         // a list is a JSON array of number arrays, e.g. [[1,100,100],[2,300,200]] for {page, x, y} entries;
-        // bytes are the named file's.
+        // bytes are the named file's; other types are JSON, e.g. [{"PdfOrOffpath":"/tmp/a.pdf","PageNo":1,"XPos":300,"YPos":300}].
         static object Convert(string text, Type type)
         {
             if (type == typeof(X509Certificate2))
@@ -96,7 +100,11 @@ namespace KeyService
             {
                 return new ArrayList(Newtonsoft.Json.JsonConvert.DeserializeObject<float[][]>(text));
             }
-            return System.Convert.ChangeType(text, type);
+            if (type.IsPrimitive || type == typeof(string))
+            {
+                return System.Convert.ChangeType(text, type);
+            }
+            return Newtonsoft.Json.JsonConvert.DeserializeObject(text, type);
         }
     }
 }

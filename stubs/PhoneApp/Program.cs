@@ -7,7 +7,8 @@
 //   getsealinfo         -> setsealinfo  Base64 of the seal PNG (the file given, default
 //                          stubs/StandInServer/data/111/seal.png, else one drawn here)
 //   getsealdata/odigest -> setsealdata  {"<uuid>": "<Base64 signature>"} for {"dig": {"<uuid>": "<Base64 SHA-1>"}}
-//                                       (odigest: the map without "dig")
+//                                       (odigest: the map without "dig"); a value "<names>||<digest>" is
+//                                       answered "<names>||<signature>", "||<digest>" with the signature alone
 //   getdn               -> setdn        Base64 DER of its certificate
 //   getdigest/hash      -> setdigest    the same, for {"hash": {...}} (hash: the map without "hash")
 //   getsealdatasuccess/success: done, exit 0; fail, or digest with an empty body: exit 1.
@@ -218,10 +219,15 @@ static class PhoneApp
         if (digests[wrapper] is JsonObject inner) digests = inner;
         foreach (KeyValuePair<string, JsonNode> entry in digests)
         {
+            // A PDF's value is "<staged names>||<digest>" (an Office file's "||<digest>"): the answer keeps the
+            // names before the signature, as the PC writes it back (an Office file's is the signature alone).
+            string value = entry.Value is JsonValue v && v.TryGetValue(out string s) ? s : "";
+            int cut = value.LastIndexOf("||", StringComparison.Ordinal);
+            string names = cut < 0 ? "" : value.Substring(0, cut);
             byte[] digest;
             try
             {
-                digest = Convert.FromBase64String(entry.Value is JsonValue v && v.TryGetValue(out string s) ? s : "");
+                digest = Convert.FromBase64String(cut < 0 ? value : value.Substring(cut + 2));
             }
             catch (FormatException)
             {
@@ -232,7 +238,8 @@ static class PhoneApp
                 Console.WriteLine($"   {entry.Key}: not a Base64 digest, skipped");
                 continue;
             }
-            answer[entry.Key] = Convert.ToBase64String(SignDigest(digest, cert, key));
+            string signature = Convert.ToBase64String(SignDigest(digest, cert, key));
+            answer[entry.Key] = names == "" ? signature : names + "||" + signature;
         }
         Console.WriteLine($"   signed {answer.Count} digest(s)");
         return answer.ToJsonString(Json);
@@ -271,7 +278,11 @@ static class PhoneApp
     // else a red ring drawn here.
     static byte[] LoadSeal(string path)
     {
-        if (path != null) return File.ReadAllBytes(path);
+        if (path != null)
+        {
+            Console.WriteLine($"seal: {Path.GetFullPath(path)}");
+            return File.ReadAllBytes(path);
+        }
         for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
         {
             string file = Path.Combine(dir.FullName, "stubs", "StandInServer", "data", "111", "seal.png");

@@ -6,6 +6,7 @@
 #    key's Windows CSP and so is emptied first (with the key pairs Mono keeps for it);
 #  - the same again as the PFX file "$ProgramFiles/PRIDEVIO ESeal System/test.pfx";
 #  - the vendor INI UTCEKACI and the USB device list "usbdevices" that the WMI stand-in answers from;
+#  - the key's CSP registered as Windows has it (HKLM Cryptography\Defaults\Provider), in Mono's registry;
 #  - the native stand-ins (kernel32 INI reading, ngp11v211 PIN tries) and the CryptoKit stand-in,
 #    installed where the code loads it (HKCU\SOFTWARE\Braderex\ESealDaemon InstallPath);
 #  - the SM2 key of the SKF stand-in (stubs/SKF) in $UTCEKACI_DIR/sm2: key pair, self-signed SM2/SM3
@@ -81,4 +82,7 @@ bash "$stubs/native/build.sh" "$d"
 dotnet build "$stubs/CryptoKitLib/CryptoKitLib.csproj" -v q -nologo -o "$d/install/CryptoKit.CertEnrollment.Pro" >/dev/null
 reg="$HOME/.mono/registry/CurrentUser/software/braderex/esealdaemon"; mkdir -p "$reg"
 printf '<values>\n<value name="InstallPath"\ntype="string">%s</value>\n</values>' "$d/install" > "$reg/values.xml"
+# The key's CSP as Windows registers it (HKLM ...\Cryptography\Defaults\Provider\<CSP> "Image Path"), in Mono's registry.
+reg="/etc/mono/registry/LocalMachine/software/microsoft/cryptography/defaults/provider/ft3000 csp"; mkdir -p "$reg"
+printf '<values>\n<value name="Image Path"\ntype="string">%s</value>\n</values>' "$d/ngp11v211.dll" > "$reg/values.xml"
 echo "stand-in key: $d (token $label, user PIN $pin)"

@@ -47,7 +47,7 @@ namespace ZalneLio.NetWorks.WebSocket.CallUtil
                 ArraySegment<byte> abuffer = new ArraySegment<byte>(Encoding.UTF8.GetBytes(rtMsg));
                 ws.SendAsync(abuffer, WebSocketMessageType.Text, true, CancellationToken.None);
                 var code = JsonUtil.Deserialize<UEntitys>(rtMsg).msgType;
-                if (code == "success")
+                if (code == "success" || code == UTPEConst.GetSealDataSuccess)
                 {
                     try
                     {
