@@ -10,7 +10,8 @@ namespace KeyService
     // The library's example: calls a method of its JSON surface, PriveDor.BLL.UTC_InterFace.
     // Usage: mono KeyService.exe <method> ['<JSON request>']     one call, e.g. ChkKeyPin '{"pin":"12345678"}'
     //        mono KeyService.exe < calls.txt                     one call a line: <method> <JSON request>,
-    //                                                            all in one process (the key stays logged in)
+    //                                                            all in one process (the key stays logged in);
+    //                                                            a line may also be a class call (no spaces in its arguments)
     //        mono KeyService.exe <class> <method> [arg ...]      a public method of a named library class, e.g.
     //                                                            ZalneLio.AdobeSeal DoPdfStdSealByKeyAtPos a.pdf 12345678 "" 1 100 100
     //                                                            (arguments converted to the parameter types)
@@ -35,7 +36,10 @@ namespace KeyService
             {
                 line = line.Trim();
                 int space = line.IndexOf(' ');
-                if (line.Length > 0) Call(iface, space < 0 ? line : line.Substring(0, space), space < 0 ? "{}" : line.Substring(space + 1));
+                string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length > 1 && words[0].Contains("."))
+                    CallClass(words[0], words[1], words.Skip(2).ToArray());   // arguments without spaces
+                else if (line.Length > 0) Call(iface, space < 0 ? line : line.Substring(0, space), space < 0 ? "{}" : line.Substring(space + 1));
             }
             return 0;
         }

@@ -44,7 +44,9 @@ openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
 
 # The key on the USB bus, its vendor PKCS#11 DLL (named as the code knows it) and the vendor INI.
 ln -sf "$PKCS11_MODULE" "$d/ngp11v211.dll"
-echo 'USB\VID_096E&PID_0401\5&1A2B3C4D&0&1|ePass3000|FT ePass3000 USB Key|usbccgp|OK|{36fc9e60-c465-11cf-8056-444553540000}' > "$d/usbdevices"
+# As Windows lists a CCID token: the USB device and the smart card device it brings (two instances, two WMI events).
+printf '%s\n' 'USB\VID_096E&PID_0401\5&1A2B3C4D&0&1|ePass3000|FT ePass3000 USB Key|usbccgp|OK|{36fc9e60-c465-11cf-8056-444553540000}' \
+  'SWD\SCDEVICEENUM\1_FT_EPASS3000_0|ePass3000 Smart Card|Smart card|ScDeviceEnum|OK|{990a2bd7-e738-46c7-b26f-1cf8fb9f1391}' > "$d/usbdevices"
 cat > "$d/UTCEKACI" <<INI
 [UTCHOST]
 hostName=http://127.0.0.1:18080

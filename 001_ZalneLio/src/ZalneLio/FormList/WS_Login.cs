@@ -221,7 +221,7 @@ namespace ZalneLio.FormList
                 UTCServices utc = new UTCServices();
                 UTCDriver _utkdriver = new UTCDriver();
                 List<PnDevice> devicesAll = _utkdriver.GetUsbDevices();
-                int cout = devicesAll.Count;
+                int cout = devicesAll == null ? 0 : devicesAll.Count;
                 if (cout != kcou.KeyNum)
                 {
                     kcou.KeyNum = cout;
@@ -387,7 +387,7 @@ namespace ZalneLio.FormList
             int cout = 0;
             if (UC_Key_Event.keyDealCount == 0)
             {
-                cout = _utkdriver.GetUsbDevices().Count;
+                cout = _utkdriver.GetUsbDevices()?.Count ?? 0;
                 if (cout == 0)
                 {
                     UC_Key_Event.keyDealCount++;
