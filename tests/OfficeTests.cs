@@ -21,7 +21,7 @@ namespace Security.Tests
         JObject Call(string method, object request) =>
             JObject.Parse((string)iface.GetType().GetMethod(method).Invoke(iface, new object[] { Newtonsoft.Json.JsonConvert.SerializeObject(request) }));
 
-        static string NewDocx(params string[] paragraphs)
+        internal static string NewDocx(params string[] paragraphs)
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".docx");
             using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))

@@ -32,7 +32,7 @@ namespace Security.Tests
         string Dn => (string)key.Call("GetCertDn", "{}")["Result"][0]["SubjectName"];
 
         // The key's certificate as its CSP (CurrentUser\My) holds it.
-        static X509Certificate2 StoreCert
+        internal static X509Certificate2 StoreCert
         {
             get
             {
@@ -43,7 +43,7 @@ namespace Security.Tests
         }
 
         // Two A4 pages with the text "SEALHERE" at (72,400) on page 1 and (300,200) on page 2.
-        static string NewPdf()
+        internal static string NewPdf()
         {
             string[] pages = { "1 0 0 1 72 760 Tm (Contract) Tj 1 0 0 1 72 400 Tm (Party A: SEALHERE) Tj", "1 0 0 1 300 200 Tm (Party B: SEALHERE) Tj" };
             var objs = new System.Collections.Generic.List<string> { "<< /Type /Catalog /Pages 2 0 R >>", "<< /Type /Pages /Kids [3 0 R 5 0 R] /Count 2 >>" };

@@ -13,13 +13,13 @@ using Xunit.Abstractions;
 namespace Security.Tests
 {
     // KeyServiceTests and SelfServiceTests' renewal replace the key's certificate with one whose private
-    // key only the token holds (the CSP stand-in, Mono's store, cannot reach it), so the tests that seal
-    // with the key's certificate run first.
+    // key only the token holds (the CSP stand-in, Mono's store, cannot reach it), so they run after the
+    // tests that sign with the key's certificate.
     public class KeyCertificateLast : ITestCollectionOrderer
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
         {
-            return collections.OrderBy(c => !c.DisplayName.Contains(nameof(PdfSealTests)) && !c.DisplayName.Contains(nameof(OfficeTests)));
+            return collections.OrderBy(c => c.DisplayName.Contains(nameof(KeyServiceTests)) || c.DisplayName.Contains(nameof(SelfServiceTests)));
         }
     }
 
