@@ -36,6 +36,7 @@ namespace Security.Tests
         public StandInKey()
         {
             bool made = Made.Value;
+            SKF_.NET.WindowsOids.Register();   // the SM2 names Windows knows (stubs/SKF)
             Pridevio.Entities.UtcEUkey.Ware = Pridevio.Cores.UTCKey.GetUsbEWare();
         }
 

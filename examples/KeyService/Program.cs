@@ -20,6 +20,7 @@ namespace KeyService
     {
         static int Main(string[] args)
         {
+            SKF_.NET.WindowsOids.Register();   // the SM2 names Windows knows (stubs/SKF)
             UTC_InterFace iface = new UTC_InterFace();
             // The key found on the USB bus, as the host programs record it when the key is plugged in.
             Pridevio.Entities.UtcEUkey.Ware = Pridevio.Cores.UTCKey.GetUsbEWare();

@@ -219,7 +219,10 @@ namespace iTextSharp.text.pdf
             ICollection<ICrlClient> crlList, IOcspClient ocspClient, ITsaClient tsaClient, int estimatedSize, string pin)
         {
             if (externalSignature == null)
-                throw new NotSupportedException("SM2 signing (SignAlg " + sap.SignAlg + ", HashAlg " + sap.HashAlg + ") is not available");
+            {
+                MakeSignature.SignExternalContainer(sap.Open(), new UTCSM2SignatureContainer(chain, pin), UTCSM2SignatureContainer.Size);
+                return;
+            }
             MakeSignature.SignDetached(sap.Open(), externalSignature, chain, crlList, ocspClient, tsaClient, estimatedSize, CryptoStandard.Cms);
         }
 
@@ -296,7 +299,112 @@ namespace iTextSharp.text.pdf
         public static void SignDetachedSM2(PdfSignatureAppearance sap, string pin, string dn, ICollection<X509Certificate> chain,
             ICollection<ICrlClient> crlList, IOcspClient ocspClient, ITsaClient tsaClient, int estimatedSize, CryptoStandard sigtype)
         {
-            throw new NotSupportedException("SM2 signing is not available");
+            MakeSignature.SignExternalContainer(sap, new UTCSM2SignatureContainer(chain, pin), UTCSM2SignatureContainer.Size);
+        }
+    }
+
+    /// <summary>
+    /// The /Contents of an SM2 seal, as the SM2 verifiers (AdobeSeal VerifySM2Seal, SM2RSASealDetailsAndVerify) read
+    /// it: the signer's certificate (DER; they read the head of /Contents as an X509Certificate2, which Mono does only
+    /// for a certificate, not for a PKCS#7 blob), the marker "UTCSIG", then the SM2 envelope: the Base64 attached
+    /// PKCS#7 (SM3withSM2, with the certificate) of the SM3 digest (hex) of the signed byte ranges, which
+    /// UTCCrypt.VerifyMsg checks. The key signs through the SKF APIs (CertUtils.SignMsgBySm2: SM3 with the Z value
+    /// of the key, then SM2); padded with spaces to Size.
+    /// </summary>
+    internal class UTCSM2SignatureContainer : IExternalSignatureContainer
+    {
+        internal const int Size = 8192;
+        private readonly ICollection<X509Certificate> chain;
+        private readonly string pin;
+
+        internal UTCSM2SignatureContainer(ICollection<X509Certificate> chain, string pin)
+        {
+            this.chain = chain;
+            this.pin = pin;
+        }
+
+        public void ModifySigningDictionary(PdfDictionary signDic)
+        {
+            signDic.Put(PdfName.Filter, PdfName.AdobePpklite);
+            signDic.Put(PdfName.Subfilter, PdfName.AdbePkcs7Detached);
+        }
+
+        public byte[] Sign(Stream data)
+        {
+            MemoryStream ranges = new MemoryStream();
+            byte[] buffer = new byte[8192];
+            int n;
+            while ((n = data.Read(buffer, 0, buffer.Length)) > 0)   // the package's stream answers -1 at its end
+                ranges.Write(buffer, 0, n);
+            byte[] digest = Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SM3", ranges.ToArray());
+            byte[] certificate = Signer.GetEncoded();
+            byte[] envelope = System.Text.Encoding.ASCII.GetBytes("UTCSIG" + Convert.ToBase64String(Generate(System.Text.Encoding.Default.GetBytes(Org.BouncyCastle.Utilities.Encoders.Hex.ToHexString(digest)), true)));
+            if (certificate.Length + envelope.Length > Size)
+                throw new ArgumentException("Not enough space");
+            byte[] contents = new byte[Size];
+            for (int i = 0; i < Size; i++)
+                contents[i] = (byte)' ';
+            Array.Copy(certificate, contents, certificate.Length);
+            Array.Copy(envelope, 0, contents, certificate.Length, envelope.Length);
+            return contents;
+        }
+
+        private X509Certificate Signer
+        {
+            get
+            {
+                foreach (X509Certificate cert in chain)
+                    return cert;
+                return null;
+            }
+        }
+
+        private byte[] Generate(byte[] content, bool attached)
+        {
+            Org.BouncyCastle.Cms.CmsSignedDataGenerator generator = new Org.BouncyCastle.Cms.CmsSignedDataGenerator();
+            generator.AddSignerInfoGenerator(new Org.BouncyCastle.Cms.SignerInfoGeneratorBuilder().Build(new SKFSignatureFactory(pin), Signer));
+            generator.AddCertificates(Org.BouncyCastle.Utilities.Collections.CollectionUtilities.CreateStore(new List<X509Certificate>(chain)));
+            return generator.Generate(new Org.BouncyCastle.Cms.CmsProcessableByteArray(content), attached).GetEncoded();
+        }
+
+        /// <summary>SM3withSM2 on the SKF key: the signed data goes to the key, which answers r and s.</summary>
+        private class SKFSignatureFactory : Org.BouncyCastle.Crypto.ISignatureFactory
+        {
+            private readonly string pin;
+
+            internal SKFSignatureFactory(string pin) { this.pin = pin; }
+
+            public object AlgorithmDetails
+            {
+                get { return new Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier(Org.BouncyCastle.Asn1.GM.GMObjectIdentifiers.sm2sign_with_sm3); }
+            }
+
+            public Org.BouncyCastle.Crypto.IStreamCalculator<Org.BouncyCastle.Crypto.IBlockResult> CreateCalculator()
+            {
+                return new Calculator(pin);
+            }
+        }
+
+        private class Calculator : Org.BouncyCastle.Crypto.IStreamCalculator<Org.BouncyCastle.Crypto.IBlockResult>
+        {
+            private readonly string pin;
+            private readonly MemoryStream stream = new MemoryStream();
+
+            internal Calculator(string pin) { this.pin = pin; }
+
+            public Stream Stream { get { return stream; } }
+
+            public Org.BouncyCastle.Crypto.IBlockResult GetResult()
+            {
+                byte[] rs = ZalneLio.Cert.CertUtils.SignMsgBySm2(stream.ToArray(), pin);
+                if (rs == null)
+                    throw new ArgumentException("SM2 signing failed");
+                int half = rs.Length / 2;
+                byte[] der = new Org.BouncyCastle.Asn1.DerSequence(
+                    new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, rs, 0, half)),
+                    new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, rs, half, half))).GetEncoded();
+                return new Org.BouncyCastle.Crypto.SimpleBlockResult(der);
+            }
         }
     }
 
