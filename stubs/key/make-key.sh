@@ -14,15 +14,29 @@
 #  - empty placeholders of the Office interop DLLs that UTCOffice downloads into the system folder when
 #    they are missing (Office here is the stand-in stubs/Office, in the library).
 # Usage: bash stubs/key/make-key.sh   (then: . stubs/env.sh)
+#        KEY=SM2 bash stubs/key/make-key.sh   the key made as an SM2 key: a Longmai GM3000 (VID_055C PID_E618, SO PIN
+#        "admin", CSP "Longmai GM3000 for CFCA CSP V1.1", which the code routes to SKF, and logs in to through advapi32)
+#        whose token certificate is the SM2 certificate of the SKF stand-in; the CSP store keeps the RSA certificate
+#        and key (the SM2-RSA jobs sign the DN with it), the RSA key pair stays on the token.
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"; stubs="$(dirname "$here")"
 . "$stubs/env.sh"
 d="$UTCEKACI_DIR"; pin=12345678; sopin=rockey; label=ePass3000
+vid=096E; pid=0401; csp="FT3000 CSP"; model=FT3000; name="飞天ePass3000"
+[ "$KEY" = SM2 ] && { sopin=admin; vid=055C; pid=E618; csp="Longmai GM3000 for CFCA CSP V1.1"; model=GM3000; name="龙脉GM3000"; }
 mkdir -p "$d"
 rm -rf "$HOME/.config/.mono/certs/My" "$HOME/.config/.mono/keypairs"
 rm -rf "$d/tokens" && mkdir -p "$d/tokens"
 printf 'directories.tokendir = %s/tokens\nobjectstore.backend = file\nlog.level = ERROR\n' "$d" > "$SOFTHSM2_CONF"
 softhsm2-util --init-token --free --label "$label" --pin $pin --so-pin $sopin >/dev/null
+
+# The SM2 key of the SKF stand-in.
+mkdir -p "$d/sm2"
+openssl ecparam -name SM2 -genkey -noout -out "$d/sm2/sm2.key"
+openssl req -x509 -new -key "$d/sm2/sm2.key" -sm3 -sigopt "distid:1234567812345678" -days 3650 \
+  -subj "/C=CN/O=示例公司/OU=测试部门/CN=示例公司SM2测试章" -utf8 \
+  -addext "keyUsage=critical,digitalSignature,nonRepudiation" -outform der -out "$d/sm2/sm2.cer"
+echo $pin > "$d/sm2/pin"
 
 # Test key pair and certificate (a seal holder of the sample company).
 openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -keyout "$d/key.pem" -out "$d/cert.pem" \
@@ -32,7 +46,7 @@ openssl pkcs8 -topk8 -nocrypt -in "$d/key.pem" -out "$d/key.p8"
 openssl x509 -in "$d/cert.pem" -outform der -out "$d/cert.der"
 softhsm2-util --import "$d/key.p8" --token "$label" --label "$label" --id 01 --pin $pin >/dev/null
 pkcs11-tool --module "$PKCS11_MODULE" --token-label "$label" --login --pin $pin \
-  --write-object "$d/cert.der" --type cert --id 01 --label "$label" >/dev/null
+  --write-object "$([ "$KEY" = SM2 ] && echo "$d/sm2/sm2.cer" || echo "$d/cert.der")" --type cert --id 01 --label "$label" >/dev/null
 openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1 \
   -in "$d/cert.pem" -inkey "$d/key.pem" -passout pass:$pin -out "$d/key.pfx"
 cp "$d/cert.der" "$d/cert.cer" && certmgr -add -c My "$d/cert.cer" >/dev/null
@@ -45,20 +59,20 @@ openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
 # The key on the USB bus, its vendor PKCS#11 DLL (named as the code knows it) and the vendor INI.
 ln -sf "$PKCS11_MODULE" "$d/ngp11v211.dll"
 # As Windows lists a CCID token: the USB device and the smart card device it brings (two instances, two WMI events).
-printf '%s\n' 'USB\VID_096E&PID_0401\5&1A2B3C4D&0&1|ePass3000|FT ePass3000 USB Key|usbccgp|OK|{36fc9e60-c465-11cf-8056-444553540000}' \
+printf '%s\n' "USB\\VID_$vid&PID_$pid\\5&1A2B3C4D&0&1|ePass3000|FT ePass3000 USB Key|usbccgp|OK|{36fc9e60-c465-11cf-8056-444553540000}" \
   'SWD\SCDEVICEENUM\1_FT_EPASS3000_0|ePass3000 Smart Card|Smart card|ScDeviceEnum|OK|{990a2bd7-e738-46c7-b26f-1cf8fb9f1391}' > "$d/usbdevices"
 cat > "$d/UTCEKACI" <<INI
 [UTCHOST]
 hostName=http://127.0.0.1:18080
 [EKeyDriver]
-vids=096E
-pids=0401
-[VID_096E]
-DLL_0401=$d/ngp11v211.dll
-CSP_0401=FT3000 CSP
+vids=$vid
+pids=$pid
+[VID_$vid]
+DLL_$pid=$d/ngp11v211.dll
+CSP_$pid=$csp
 [PRIDEVIOAllEKey]
 cnt=1
-1={"1"}{"FT3000"}{"飞天ePass3000"}{"$d/ngp11v211.dll"}{"VID_096E"}{"FT3000 CSP"}{"PID_0401"}
+1={"1"}{"$model"}{"$name"}{"$d/ngp11v211.dll"}{"VID_$vid"}{"$csp"}{"PID_$pid"}
 [Cert]
 NeedSetCert=true
 [UserSet]
@@ -71,20 +85,12 @@ INI
 # The Office interop DLLs where UTCOffice looks for them (the system folder: under Mono, this one).
 touch "$d/ICSharpCode.SharpZipLib.dll" "$d/Microsoft.Office.Interop.Word.dll" "$d/Microsoft.Office.Interop.Excel.dll" "$d/office.dll"
 
-# The SM2 key of the SKF stand-in.
-mkdir -p "$d/sm2"
-openssl ecparam -name SM2 -genkey -noout -out "$d/sm2/sm2.key"
-openssl req -x509 -new -key "$d/sm2/sm2.key" -sm3 -sigopt "distid:1234567812345678" -days 3650 \
-  -subj "/C=CN/O=示例公司/OU=测试部门/CN=示例公司SM2测试章" -utf8 \
-  -addext "keyUsage=critical,digitalSignature,nonRepudiation" -outform der -out "$d/sm2/sm2.cer"
-echo $pin > "$d/sm2/pin"
-
 # Native stand-ins and the CryptoKit stand-in where the code loads it.
 bash "$stubs/native/build.sh" "$d"
 dotnet build "$stubs/CryptoKitLib/CryptoKitLib.csproj" -v q -nologo -o "$d/install/CryptoKit.CertEnrollment.Pro" >/dev/null
 reg="$HOME/.mono/registry/CurrentUser/software/braderex/esealdaemon"; mkdir -p "$reg"
 printf '<values>\n<value name="InstallPath"\ntype="string">%s</value>\n</values>' "$d/install" > "$reg/values.xml"
 # The key's CSP as Windows registers it (HKLM ...\Cryptography\Defaults\Provider\<CSP> "Image Path"), in Mono's registry.
-reg="/etc/mono/registry/LocalMachine/software/microsoft/cryptography/defaults/provider/ft3000 csp"; mkdir -p "$reg"
+reg="/etc/mono/registry/LocalMachine/software/microsoft/cryptography/defaults/provider/${csp,,}"; mkdir -p "$reg"
 printf '<values>\n<value name="Image Path"\ntype="string">%s</value>\n</values>' "$d/ngp11v211.dll" > "$reg/values.xml"
 echo "stand-in key: $d (token $label, user PIN $pin)"
