@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 
 using Pridevio.Utils;
-using Pridevio.Crypto;
 using Pridevio.Extensions;
 using Pridevio.Entities;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 
 using ZalneLio;
-using ZalneLio.Model;
-using ZalneLio.Business;
 using ZalneLio.Utils;
 
 namespace UES.API
@@ -97,7 +95,7 @@ namespace UES.API
             {
                 return FnInvokeFail();
             }
-            var x509Cert = Pridevio.Cores.UTCert.ToPridevioX509Cert(Pridevio.Cores.UTCert.GetX509CertByPkcs(), true);
+            var x509Cert = Pridevio.Cores.UTCert.ToUtcX509Cert(Pridevio.Cores.UTCert.GetX509CertByPkcs(), true);
             if (x509Cert != null)
             {
                 // Stores the DN and algorithm in static PridevioEUkey fields as a side effect, for
@@ -115,6 +113,14 @@ namespace UES.API
                 }
             }
             return UReturn.JsonResult(x509Cert, true);
+        }
+        /// <summary>
+        /// 客户端版本信息：Digit（客户端位数32/64）、Version（客户端版本）
+        /// </summary>
+        /// <returns></returns>
+        public string GetVerType()
+        {
+            return UReturn.JsonResult(new Dictionary<string, string> { { "Digit", UECfgs.CBit }, { "Version", UtcECfg.Version } }, true);
         }
     }
 }

@@ -19,5 +19,14 @@ namespace Pridevio.Extensions
             }
             return value.ToString();
         }
+
+        /// <summary>
+        /// 取参数的布尔值（true/false 或其文本），没有该参数或不是布尔值时返回false
+        /// </summary>
+        public static bool GetBoolean<TValue>(this IDictionary<string, TValue> map, string key)
+        {
+            bool result;
+            return bool.TryParse(map.GetString(key), out result) && result;
+        }
     }
 }
