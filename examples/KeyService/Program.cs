@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.Collections;
 using System.Linq;
@@ -69,19 +70,28 @@ namespace KeyService
                     System.Windows.Forms.Application.Run(window);
                 return form == null ? 2 : 0;
             }
+            // out parameters are not given: they are written after the result, as JSON {"result": .., "<name>": ..}.
             MethodInfo method = type?.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-                .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == args.Length);
+                .FirstOrDefault(m => m.Name == name && m.GetParameters().Count(p => !p.IsOut) == args.Length);
             if (method == null)
             {
                 Console.Error.WriteLine("no such method: " + className + "." + name + " with " + args.Length + " arguments");
                 return 2;
             }
-            object[] values = method.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
+            int given = 0;
+            object[] values = method.GetParameters().Select(p => p.IsOut ? null : Convert(args[given++], p.ParameterType)).ToArray();
             // An instance from the constructor whose parameters are all optional, with their defaults.
             ConstructorInfo ctor = type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 .FirstOrDefault(c => c.GetParameters().All(p => p.IsOptional));
             object instance = method.IsStatic ? null : ctor.Invoke(ctor.GetParameters().Select(p => p.DefaultValue).ToArray());
             object result = method.Invoke(instance, values);
+            if (method.GetParameters().Any(p => p.IsOut))
+            {
+                var outs = new Dictionary<string, object> { { "result", result } };
+                foreach (ParameterInfo p in method.GetParameters().Where(p => p.IsOut))
+                    outs[p.Name] = values[p.Position];
+                result = outs;
+            }
             Console.WriteLine(result is string || result == null ? result : Newtonsoft.Json.JsonConvert.SerializeObject(result));
             return 0;
         }

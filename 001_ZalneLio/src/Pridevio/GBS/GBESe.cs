@@ -8,6 +8,7 @@ using System.Security.Cryptography.X509Certificates;
 using Org.BouncyCastle.Asn1;
 using Pridevio.GBS.Ses.V4;
 using Pridevio.Security;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 using Org.BouncyCastle.X509;
 
 namespace Pridevio.GBS
@@ -39,7 +40,7 @@ namespace Pridevio.GBS
                     signerCert = Convert.FromBase64String(ret.Result.ToString());
 
                     //获取所有图片
-                    var util = new Cores.ZalneLio(Entities.PridevioEnums.SealSignType.SKF);
+                    var util = new Cores.ZalneLio(Entities.UtcEnums.SealSignType.SKF);
                     ret = util.GetSealImageUni(keyPin, "", false);
                     logger.Error("GetSealImageUni" + ret.Code);
                     if (ret.Code == "0")

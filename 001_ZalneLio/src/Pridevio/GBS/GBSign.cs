@@ -4,6 +4,7 @@ using System.Security.Cryptography;
 using Pridevio.Entities;
 using Pridevio.GBS.Ses.V4;
 using Pridevio.Security;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
 using Pridevio.Utils;
 using Org.BouncyCastle.Asn1;
 using System.Security.Cryptography.X509Certificates;

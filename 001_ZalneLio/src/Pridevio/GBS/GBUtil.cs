@@ -1,4 +1,3 @@
-using Pridevio.Sec;
 using Pridevio.Utils;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;

@@ -9,6 +9,8 @@ using Pridevio.Extensions;
 using Org.BouncyCastle.Asn1;
 using ZalneLio.Utils;
 using Pridevio.GBS;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
+using PridevioRD = TorbeRio.Return;
 
 namespace ZalneLio.API
 {
@@ -541,7 +543,7 @@ namespace ZalneLio.API
             PridevioEUkey.VerifyedPin = null;
             if (String.IsNullOrEmpty(keyPin)) return UReturn.ToErrCode(CODECLA.E0x05100000);
 
-            PridevioRD rr = (new Pridevio.Cores.PRIDEVIOKey()).ChecKeyPin(keyPin);
+            PridevioRD rr = (new Pridevio.Cores.UTCKey()).ChecKeyPin(keyPin);
             // Only the result code "0" from the key means success. Any other code is reported as a
             // PIN error.
             if (rr.Code != "0") return UReturn.ToErrCode(CODECLA.E0x05100000);
