@@ -51,6 +51,29 @@ namespace Security.Tests
         }
     }
 
+    // KeyUtils.GetUkeyX509Cert reads a Longmai key's (VID 055C) certificate through SKFLM, on the SKF stand-in.
+    public class SM2CertificateTests
+    {
+        [Fact]
+        public void ALongmaiKeysCertificateIsReadThroughSKF()
+        {
+            new StandInKey();
+            Pridevio.Entities.UtcEWare ware = Pridevio.Entities.UtcEUkey.Ware;
+            string vid = ware.VID;
+            try
+            {
+                ware.VID = "055C";   // the key as KEY=SM2 make-key.sh lists it
+                X509Certificate2 cert = ZalneLio.Utils.KeyUtils.GetUkeyX509Cert(StandInKey.Pin);
+                Assert.Equal(File.ReadAllBytes(Path.Combine(Environment.GetEnvironmentVariable("UTCEKACI_DIR"), "sm2", "sm2.cer")), cert.RawData);
+                Assert.Null(ZalneLio.Utils.KeyUtils.GetUkeyX509Cert("00000000"));
+            }
+            finally
+            {
+                ware.VID = vid;
+            }
+        }
+    }
+
     // The stand-in key made as an SM2 key (KEY=SM2 make-key.sh) in a folder and home of its own, so that the RSA
     // key of the other tests stays; the jobs run through the library's example in that environment.
     public class SM2KeyTests
