@@ -1,5 +1,3 @@
-using ZalneLio.Model;
-using ZalneLio.Business;
 using Pridevio.Utils;
 using ZalneLio.Utils;
 
