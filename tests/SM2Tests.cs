@@ -51,6 +51,21 @@ namespace Security.Tests
         }
     }
 
+    public class SM2PositionsTests
+    {
+        [Fact]
+        public void AnSM2SealAtAListOfPositionsVerifies()
+        {
+            new StandInKey();
+            string pdf = PdfSealTests.NewPdf();
+            string b64 = Convert.ToBase64String(File.ReadAllBytes(Path.Combine(StandInKey.RepoRoot, "stubs", "StandInServer", "data", "111", "seal.png")));
+            var cert = new X509Certificate2(Path.Combine(Environment.GetEnvironmentVariable("UTCEKACI_DIR"), "sm2", "sm2.cer"));
+            string sealed_ = new AdobeSeal().DoPdfStdSealByKeyAnyWhere(pdf, StandInKey.Pin, cert, b64, new System.Collections.ArrayList { new float[] { 1, 100, 150 }, new float[] { 2, 400, 300 } }, 1);
+            Assert.True("0" == (string)JObject.Parse(sealed_)["Code"], sealed_);
+            Assert.Equal(1, (int)JObject.Parse(new AdobeSeal().VerifySM2Seal(pdf))["valid"]);
+        }
+    }
+
     // KeyUtils.GetUkeyX509Cert reads a Longmai key's (VID 055C) certificate through SKFLM, on the SKF stand-in.
     public class SM2CertificateTests
     {
