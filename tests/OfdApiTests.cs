@@ -89,6 +89,16 @@ namespace Security.Tests
             string method;
             Pridevio.Entities.UtcEUkey.CertAlg = null;
             Assert.Equal("Liceness is Invalid or Expired", Assert.ThrowsAny<Exception>(() => OfdApi.OES_GetSignMethod(out method)).Message);
+            string value;
+            System.Collections.Generic.List<string> seals;
+            int length;
+            foreach (Action gated in new Action[] {
+                () => OfdApi.OES_GetSealList(out seals, out length), () => OfdApi.OES_GetSeal("seal0001", out value),
+                () => OfdApi.OES_Digest("ZGF0YQ==", "SM3", out value), () => OfdApi.OES_Verify("", "", "", "", "", 0),
+                () => OfdApi.OES_Sign("seal0001", "doc.ofd", "ZGF0YQ==", "1.2.156.10197.1.501", "20260102030405Z", out value) })
+            {
+                Assert.Equal("Liceness is Invalid or Expired", Assert.ThrowsAny<Exception>(gated).Message);
+            }
         }
     }
 }
