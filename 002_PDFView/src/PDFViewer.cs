@@ -19,6 +19,7 @@ using Pridevio.Entities;
 using Pridevio.Utils;
 using Pridevio.Utils.NLog;
 using ZalneLio;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace PDFView
 { 
