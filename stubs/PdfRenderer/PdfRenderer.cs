@@ -123,7 +123,7 @@ namespace PDFView
                 using (var pr = doc.GetPageReader(page))
                 {
                     int w = pr.GetPageWidth(), h = pr.GetPageHeight();
-                    byte[] raw = pr.GetImage(new NaiveTransparencyRemover(255, 255, 255));
+                    byte[] raw = pr.GetImage(new NaiveTransparencyRemover(255, 255, 255), RenderFlags.RenderAnnotations);
                     Bitmap bmp = new Bitmap(w, h, PixelFormat.Format32bppArgb);
                     BitmapData data = bmp.LockBits(new Rectangle(0, 0, w, h), ImageLockMode.WriteOnly, PixelFormat.Format32bppArgb);
                     for (int y = 0; y < h; y++)

@@ -11,6 +11,8 @@ namespace PDFView.Forms
         {
             Text = "验证结果";
             StartPosition = FormStartPosition.CenterParent;
+            KeyPreview = true;
+            KeyDown += (s, e) => { if (e.KeyCode == Keys.Escape) Close(); };
             ClientSize = new Size(760, 300);
             ListView view = new ListView { Name = "sigs", Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, GridLines = true };
             Controls.Add(view);

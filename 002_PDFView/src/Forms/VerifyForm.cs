@@ -11,6 +11,8 @@ namespace PDFView.Forms
         {
             Text = "验证印章 " + sealName;
             StartPosition = FormStartPosition.CenterParent;
+            KeyPreview = true;
+            KeyDown += (s, e) => { if (e.KeyCode == Keys.Escape) Close(); };
             ClientSize = new Size(560, 320);
             string text;
             try { text = JToken.Parse(json).ToString(); } catch { text = json; }
