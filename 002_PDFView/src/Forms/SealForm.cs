@@ -35,7 +35,7 @@ namespace PDFView.Forms
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(340, 220);
-            list.Format += (s, e) => { UtcESeal seal = (UtcESeal)e.ListItem; e.Value = seal.Id + " " + seal.Name; };
+            list.DisplayMember = "Id";
             foreach (UtcESeal s in seals)
                 if (!string.IsNullOrEmpty(s.Value)) list.Items.Add(s);
             list.SelectedIndexChanged += (s, e) => { try { pic.Image = CFn.Base64StringToImg(((UtcESeal)list.SelectedItem).Value); } catch { pic.Image = null; } };
