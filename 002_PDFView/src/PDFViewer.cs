@@ -517,10 +517,9 @@ namespace PDFView
 
         private void StartOpenFile()
         {
-            // This runs on the thread started by SelectFile, so Document is assigned off the UI
-            // thread. That works only because PDFViewer_Load turns off
-            // CheckForIllegalCrossThreadCalls.
-            Document = OpenDocument(fileNameInForm);
+            // This runs on the thread started by SelectFile; Document is assigned on the UI
+            // thread, since Mono lays out controls touched off their thread wrongly.
+            Invoke(new Action(() => Document = OpenDocument(fileNameInForm)));
 
             IsCompleted = true;
         }
