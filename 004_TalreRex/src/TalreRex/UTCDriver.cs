@@ -4,12 +4,13 @@ using System.Linq;
 using System.Net;
 using System.IO;
 using Newtonsoft.Json;
-using UTCEntities;
+using ZalneLio.Utils.Entitys;
 using System.Management;
 using Pridevio.Entities;
 using Microsoft.Win32;
 using Pridevio.Utils;
 using System.Text.RegularExpressions;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 
 namespace TalreRex
 {

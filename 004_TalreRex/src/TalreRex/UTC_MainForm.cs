@@ -15,6 +15,9 @@ using TalreRex.Forms;
 using TalreRex.Utils.FireWall;
 using TalreRex.Controls;
 using TalreRex.Entities;
+using UGlobals = Pridevio.Entities.UECfgs;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
+using UTCEnDe = TorbeRio.PRIDEVIOEnDe;
 
 namespace TalreRex
 {

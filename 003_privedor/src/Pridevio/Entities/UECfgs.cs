@@ -91,6 +91,14 @@ namespace Pridevio.Entities
             get { return !"false".Equals(Ini("UECfgs", "IsTrialVer"), StringComparison.OrdinalIgnoreCase); }
         }
 
+        /// <summary>
+        /// [UECfgs] ProductVersion: the product version shown in 关于 ("1.2.3.4"); empty when not set.
+        /// </summary>
+        public static string ProductVersion
+        {
+            get { return Ini("UECfgs", "ProductVersion"); }
+        }
+
         private static string Ini(string section, string key)
         {
             return (PRIDEVIOFn.ReadUtcekaciIniValue(section, key) ?? "").Trim();

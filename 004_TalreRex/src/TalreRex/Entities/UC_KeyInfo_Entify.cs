@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Net.Pkcs11Admin;
+using UTCEntities = ZalneLio.Utils.Entitys;
 namespace TalreRex.Entities
 {
     class UC_KeyInfo_Entify

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using PriveDor;
 using Pridevio.Entities;
 using Pridevio.Utils;
+using UTCFn = ZalneLio.Utils.UTCFn;
 
 namespace TalreRex.Forms
 {

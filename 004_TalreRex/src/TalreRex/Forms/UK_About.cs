@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using TalreRex.Entities;
+using UGlobals = Pridevio.Entities.UECfgs;
 
 using Pridevio.Entities;
 using TalreRex.Utils;

@@ -7,6 +7,7 @@ using TalreRex.Utils;
 using PriveDor;
 using Pridevio.Utils;
 using Pridevio.Entities;
+using PRIDEVIOFlags = TalreRex.Entities.UTCFlags;
 
 namespace TalreRex.Forms
 {

@@ -6,10 +6,11 @@ using System.IO;
 using System.Windows.Forms;
 using System.Diagnostics;
 using System.Xml;
-using TalreRex.Controls.UC_CHKeyInfos;
+using static TalreRex.Controls.UC_CHKeyInfos;
 using Pridevio.Entities;
 using Pridevio.Utils;
 using UTCEntities = TalreRex.Entities;
+using PnDevice = ZalneLio.Utils.Entitys.PnDevice;
 using utc = Pridevio.Entities;
 using Net.Pkcs11Admin;
 using PriveDor;
@@ -17,6 +18,9 @@ using Net.Pkcs11Interop.Common;
 using System.Net.Sockets;
 using System.Management;
 using System.Threading;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
+using Result = Pridevio.Entities.UtcResult;
 
 namespace TalreRex.Utils
 {
@@ -184,7 +188,7 @@ namespace TalreRex.Utils
             /// </summary>
             internal static bool IsRightDriverID()
             {
-                return Pridevio.Utils.UTCFn.ISRigntDriverID(Pridevio.Entities.UtcEUkey.KeyId);
+                return Pridevio.Utils.PRIDEVIOFn.ISRigntDriverID(Pridevio.Entities.UtcEUkey.KeyId);
             }
         }
         #endregion
@@ -456,7 +460,7 @@ namespace TalreRex.Utils
                 return null;
             }
 
-            slot = new Pridevio.Utils.UTCServices().GetSelectedSlot(UC_KeyInfo.KeyPin);
+            slot = new Pridevio.Utils.PRIDEVIOServices().GetSelectedSlot(UC_KeyInfo.KeyPin);
             UC_KeyInfo.slot = slot;
             return slot;
         }
@@ -557,7 +561,7 @@ namespace TalreRex.Utils
                 try
                 {
                     UtcEAuth _outResult = new UtcEAuth();
-                    UtcResult _Result = Pridevio.Cores.UTCAuth.GetProID_Skf(out _outResult);
+                    UtcResult _Result = Pridevio.Cores.PRIDEVIOAuth.GetProID_Skf(out _outResult);
                     if (!string.IsNullOrEmpty(_Result.Code) && _Result.Code.Equals("0"))
                     {
                         res1 = "OK";
@@ -581,7 +585,7 @@ namespace TalreRex.Utils
             {
                 try
                 {
-                    if (Pridevio.Utils.UTCFn.AreLibraryCfca())
+                    if (Pridevio.Utils.PRIDEVIOFn.AreLibraryCfca())
                     {
                         // For this library the session is logged out and the library unloaded
                         // before a fresh slot is opened with the stored PIN.
@@ -595,7 +599,7 @@ namespace TalreRex.Utils
                             slot = utc.GetSelectedSlot(UC_KeyInfo.KeyPin);
                             privedor.Service._selectedSlot = slot;
                             UtcEAuth _outResult = new UtcEAuth();
-                            UtcResult _Result = Pridevio.Cores.UTCAuth.GetProIDNoLogOut(privedor.Service._selectedSlot, out _outResult);
+                            UtcResult _Result = Pridevio.Cores.PRIDEVIOAuth.GetProIDNoLogOut(privedor.Service._selectedSlot, out _outResult);
                             if (!string.IsNullOrEmpty(_Result.Code) && _Result.Code.Equals("0"))
                             {
                                 res1 = "OK";
@@ -633,7 +637,7 @@ namespace TalreRex.Utils
                         UtcEAuth _outResult = new UtcEAuth();
                         if (slot != null)
                         {
-                            UtcResult _Result = Pridevio.Cores.UTCAuth.GetProIDNoLogOut(slot, out _outResult);
+                            UtcResult _Result = Pridevio.Cores.PRIDEVIOAuth.GetProIDNoLogOut(slot, out _outResult);
                             if (!string.IsNullOrEmpty(_Result.Code) && _Result.Code.Equals("0"))
                             {
                                 res1 = "OK";
@@ -769,7 +773,7 @@ namespace TalreRex.Utils
                 try
                 {
                     Pridevio.Cores.ZalneLio eutcse = new Pridevio.Cores.ZalneLio(UtcEnums.SealSignType.P11);
-                    if (Pridevio.Utils.UTCFn.AreLibraryCfca())
+                    if (Pridevio.Utils.PRIDEVIOFn.AreLibraryCfca())
                     {
                         // Same logout-and-reload sequence as GetAuth. The slot passed in is
                         // replaced by a newly logged-in one.
@@ -798,7 +802,7 @@ namespace TalreRex.Utils
         /// Get日志的时候获取当前key的信息
         /// </summary>
         /// <returns></returns>
-        internal UTCEntities.PnDevice GetKeyDriverInfo()
+        internal PnDevice GetKeyDriverInfo()
         {
             try
             {
@@ -809,14 +813,14 @@ namespace TalreRex.Utils
                 mutgetKeydriverinfo.Reset();
                 //获取key驱动
                 UTCDriver api = new UTCDriver();
-                List<UTCEntities.PnDevice> pndevices = api.GetUsbDevices();
+                List<PnDevice> pndevices = api.GetUsbDevices();
                 if (pndevices == null || pndevices.Count == 0)
                 {
                     return null;
                 }
 
                 // Only the first USB device found is used when several keys are present.
-                UTCEntities.PnDevice pendev = pndevices[0];
+                PnDevice pendev = pndevices[0];
 
                 //检查库的可用性
                 bool result = api.CheckUKeyDriverIsAvailable(pendev.VID, pendev.PID, ref pendev.DriverDLL);
@@ -1216,7 +1220,7 @@ namespace TalreRex.Utils
                             // The key counts as inserted either when the service reports code "0"
                             // or when the library failed to load. In both cases the error form is
                             // closed.
-                            if ("0".Equals(result.code) || _jsoncount.Contains("Unable to load library"))
+                            if ("0".Equals(result.Code) || _jsoncount.Contains("Unable to load library"))
                             {
                                 UTCService.CloseErrorForm();
                                 UC_KeyInfo.IsInsertKey = true;
@@ -1244,7 +1248,7 @@ namespace TalreRex.Utils
                             try
                             {
                                 UTCDriver api = new UTCDriver();
-                                List<UTCEntities.PnDevice> _listKeys = api.GetUsbDevices();
+                                List<PnDevice> _listKeys = api.GetUsbDevices();
                                 // The notice is raised only when the current USB device count
                                 // differs from the count stored for the inserted key.
                                 if (_listKeys.Count != UC_KeyInfo.InsertCount)
