@@ -82,7 +82,10 @@ namespace TalreRex.Controls
             catch (Exception ex)
             {
                 Globals.logger.Error("PIN登录：" + ex);
-                tip_label.Text = "登录失败";
+                // The key service throws "<code>PRIDEVIOError<text>" (wrong PIN, locked key...):
+                // its text is shown.
+                int i = ex.Message.IndexOf("PRIDEVIOError");
+                tip_label.Text = i >= 0 ? ex.Message.Substring(i + "PRIDEVIOError".Length).Replace("\r\n", " ").Replace("\n", " ") : "登录失败";
                 return false;
             }
         }
