@@ -11,11 +11,28 @@ namespace Security.Tests
 {
     // The tray client TalreRex.exe: its main window and the "my key" pages, driven through the program's
     // own classes with the stand-in key plugged (the stand-in usbdevices list).
-    public class TalreRexTests
+    public class TalreRexTests : IDisposable
     {
+        // The key page marks the key plugged in and keeps its ware (as the program does until the key is
+        // pulled); the other tests find the key afresh, so each test ends as an unplugging does.
+        public void Dispose()
+        {
+            UtcEUkey.Clear();
+            UC_CHKeyInfos.UC_KeyInfo.CleanAll();
+        }
+
         readonly StandInKey key = new StandInKey();
 
         static Control Page(Control root, string name) => root.Controls.Find(name, true).FirstOrDefault();
+
+        // The key page's USB watcher outlives the page (nothing stops it); left running it would take the
+        // other tests' unplugging for its own and log the key out, so each test stops it.
+        static void StopWatching(Control root)
+        {
+            foreach (UC_CHKeyInfos keys in root.Controls.Find("UC_CHKeyInfos", true).Cast<UC_CHKeyInfos>().Concat(root is UC_CHKeyInfos k ? new[] { k } : new UC_CHKeyInfos[0]))
+                foreach (string name in new[] { "insertWatcher", "removeWatcher" })
+                    ((System.Management.ManagementEventWatcher)typeof(USBEvent).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(keys.mydetector))?.Stop();
+        }
 
         static void LogOut()
         {
@@ -37,6 +54,7 @@ namespace Security.Tests
                 // The stand-in key is plugged and its driver is in the INI: the PIN page.
                 Assert.NotNull(Page(form, "UC_Hkey"));
                 Assert.Null(Page(form, "UC_Nokey"));
+                StopWatching(form);
             }
         }
 
@@ -59,6 +77,7 @@ namespace Security.Tests
                 inter.exit_button.PerformClick();
                 Assert.NotNull(Page(keys, "UC_Hkey"));
                 Assert.False(UtcEUkey.OnLoged);
+                StopWatching(keys);
             }
         }
 
@@ -79,6 +98,21 @@ namespace Security.Tests
         {
             // No authorisation code is made: the check refuses, so 关于 shows no "®".
             Assert.False(MainForm_Utils.CheckAuthCode());
+        }
+
+        [Fact]
+        public void AboutShowsNameVersionCompanyAndSite()
+        {
+            using (var about = new TalreRex.Forms.UK_About("产品", "2.1.0.0"))
+            {
+                about.Show();
+                var settings = TalreRex.Properties.Settings.Default;
+                Assert.StartsWith("产品", Page(about, "lblProduct").Text);
+                Assert.DoesNotContain("®", Page(about, "lblProduct").Text);
+                Assert.Contains("2.1.0.0", Page(about, "lblVer").Text);
+                Assert.Contains(settings.PRODCOMP, Page(about, "lblCoypright").Text);
+                Assert.Contains(settings.PRODSITE, Page(about, "lblSite").Text);
+            }
         }
 
         [Fact]
