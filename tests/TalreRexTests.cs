@@ -81,6 +81,40 @@ namespace Security.Tests
             }
         }
 
+        // The page a new key page shows, for the stand-in key's devices and INI as they are now.
+        static string FirstPage()
+        {
+            LogOut();
+            UtcEUkey.Clear();
+            using (var host = new Form())
+            {
+                var keys = new UC_CHKeyInfos();
+                host.Controls.Add(keys);
+                host.Show();
+                StopWatching(keys);
+                return new[] { "UC_Nokey", "UC_DLDriver", "UC_Hkey", "UC_LogInter" }.Last(name => Page(keys, name) != null);
+            }
+        }
+
+        [Fact]
+        public void NoKeyAndKeyPagesFollowTheDevices()
+        {
+            string dir = Environment.GetEnvironmentVariable("UTCEKACI_DIR") ?? "/tmp/security-standin";
+            string devices = System.IO.Path.Combine(dir, "usbdevices"), ini = System.IO.Path.Combine(dir, "UTCEKACI");
+            string devicesText = System.IO.File.ReadAllText(devices), iniText = System.IO.File.ReadAllText(ini);
+            try
+            {
+                Assert.Equal("UC_Hkey", FirstPage());
+                System.IO.File.WriteAllText(devices, "");
+                Assert.Equal("UC_Nokey", FirstPage());
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(devices, devicesText);
+                System.IO.File.WriteAllText(ini, iniText);
+            }
+        }
+
         [Fact]
         public void AWrongPinShowsTheKeyServicesMessage()
         {
