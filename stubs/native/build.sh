@@ -8,6 +8,7 @@ src=$(cd "$(dirname "$0")" && pwd)
 mkdir -p "$out"
 gcc -shared -fPIC -O2 -Wall -o "$out/libstandin_kernel32.so" "$src/standin_kernel32.c"
 gcc -shared -fPIC -O2 -Wall -o "$out/libstandin_advapi32.so" "$src/standin_advapi32.c" -ldl
+gcc -shared -fPIC -O2 -Wall -o "$out/libstandin_shell32.so" "$src/standin_shell32.c"
 # libngp11v211 reads [PinCount] of the INI through the kernel32 stand-in, found beside it.
 gcc -shared -fPIC -O2 -Wall -o "$out/libngp11v211.so" "$src/ngp11v211.c" \
     -L"$out" -lstandin_kernel32 -Wl,-rpath,'$ORIGIN' -ldl

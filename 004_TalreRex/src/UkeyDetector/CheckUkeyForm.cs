@@ -12,6 +12,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using UkeyDetector;
+using Ecp.Core.Base;
 using TalreRex.Properties;
 using Pridevio.Entities;
 

@@ -6,7 +6,11 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Web;
 using TalreRex;
-using TalreRex.PRIDEVIOEntities;
+using PnDevice = ZalneLio.Utils.Entitys.PnDevice;
+using PRIDEVIODriver = TalreRex.UTCDriver;
+using PridevioEUkey = Pridevio.Entities.UtcEUkey;
+using PridevioEWare = Pridevio.Entities.UtcEWare;
+using PRIDEVIOService = TalreRex.Utils.UTCService;
 using Net.Pkcs11Admin;
 using Net.Pkcs11Interop.Common;
 using System.Text.RegularExpressions;
@@ -184,7 +188,7 @@ namespace UkeyDetector
 
         public FileStream fs;
         public bool ifwritelog = false;
-        public static string utckey = "TOKEN_DATA_KEY_PLACEHOLDER";
+        public static string utckey = TorbeRio.UTCKEYTAG.utckey;
 
         public delegate void UkeyHandler();
 
@@ -571,9 +575,9 @@ namespace UkeyDetector
         {
             try
             {
-                Net.Pkcs11Interop.LowLevelAPI41.Pkcs11 p11LL = new Net.Pkcs11Interop.LowLevelAPI41.Pkcs11(dll, false);
+                Net.Pkcs11Interop.LowLevelAPI41.Pkcs11Library p11LL = new Net.Pkcs11Interop.LowLevelAPI41.Pkcs11Library(dll, false);
 
-                Net.Pkcs11Interop.HighLevelAPI.Pkcs11 pkcs11 = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11(dll, Net.Pkcs11Interop.Common.AppType.MultiThreaded, Net.Pkcs11Interop.Common.InitType.WithFunctionList);
+                Net.Pkcs11Interop.HighLevelAPI.IPkcs11Library pkcs11 = new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories().Pkcs11LibraryFactory.LoadPkcs11Library(new Net.Pkcs11Interop.HighLevelAPI.Pkcs11InteropFactories(), dll, Net.Pkcs11Interop.Common.AppType.MultiThreaded, Net.Pkcs11Interop.Common.InitType.WithFunctionList);
                 var slotList = pkcs11.GetSlotList(Net.Pkcs11Interop.Common.SlotsType.WithOrWithoutTokenPresent);
                 UInt32 slotId = 0;
 
@@ -585,7 +589,7 @@ namespace UkeyDetector
                     {
                         // 获取指定ID的插槽信息
                         var retVal2 = p11LL.C_GetSlotInfo((uint)item.SlotId, ref pkcs11SlotInfo);
-                        if (retVal2 == CKR.OK)
+                        if (retVal2 == CKR.CKR_OK)
                         {
                             // Lowest flag bit set means a token is present in the slot (PKCS#11
                             // CKF_TOKEN_PRESENT). The first such slot is used. If none has it,
@@ -629,7 +633,7 @@ namespace UkeyDetector
                 iR = (CKR)E_GetAuxFunctionList(ref pAuxFuncList);
                 C_Initialize(0);
 
-                if (iR == CKR.OK)
+                if (iR == CKR.CKR_OK)
                 {
                     // Entry 7 of the auxiliary table is called through the GETPININFO signature.
                     GETPININFO getPin = new GETPININFO(Marshal.GetDelegateForFunctionPointer(pAuxFuncList->pFunc7, typeof(GETPININFO)) as GETPININFO);
@@ -641,7 +645,7 @@ namespace UkeyDetector
                     iR = (CKR)C_GetSlotList(1, 0, ref readCnt);
 
                     iR = (CKR)getPin.Invoke(slotId, ref aux_PIN_INFO);
-                    if (iR == CKR.OK)
+                    if (iR == CKR.CKR_OK)
                     {
                         Globals.logger.Error("登陆失败，密码剩余次数" + aux_PIN_INFO.bUserPinCurCounter.ToString());
 
@@ -717,7 +721,7 @@ namespace UkeyDetector
 
                     try
                     {
-                        CKR ckr = CKR.OK;
+                        CKR ckr = CKR.CKR_OK;
 
                         // Any open login is ended first, so Login is not refused because a user is
                         // already logged in.
@@ -728,11 +732,11 @@ namespace UkeyDetector
 
                         ckr = slot.Login(CKU.CKU_USER, OldPin);
 
-                        if (ckr == CKR.OK)
+                        if (ckr == CKR.CKR_OK)
                         {
                             ckr = slot.ChangePin(OldPin, NewPin);
 
-                            if (ckr == CKR.OK)
+                            if (ckr == CKR.CKR_OK)
                             {
                                 returnkeyinfo[indexkey].Value[7] = NewPin;
                                 return true;
@@ -923,7 +927,7 @@ namespace UkeyDetector
                                     tokeninfo.CurrentSlot = slot;
                                     tokeninfo.LoginCKR = ckr;
 
-                                    if (ckr == CKR.OK)
+                                    if (ckr == CKR.CKR_OK)
                                     {
                                         if (ifwritelog)
                                         {
