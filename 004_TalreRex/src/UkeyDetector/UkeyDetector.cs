@@ -756,12 +756,12 @@ namespace UkeyDetector
                     {
                         // Runs after the first slot with a token, so later slots are never tried.
                         slot.Dispose();
-                        _selectedLibrary.Dispose();
+                        _selectedLibrary.Dispose(); _selectedLibrary = null;
                     }
                 }
             }
 
-            _selectedLibrary.Dispose();
+            _selectedLibrary.Dispose(); _selectedLibrary = null;
             return false;
         }
 
@@ -836,24 +836,24 @@ namespace UkeyDetector
                                 if (cert.NotBefore < DateTime.Now && DateTime.Now < cert.NotAfter)
                                 {
                                     slot.Dispose();
-                                    _selectedLibrary.Dispose();
+                                    _selectedLibrary.Dispose(); _selectedLibrary = null;
                                     return cert.NotAfter - DateTime.Now;
                                 }
                                 else
                                 {
                                     slot.Dispose();
-                                    _selectedLibrary.Dispose();
+                                    _selectedLibrary.Dispose(); _selectedLibrary = null;
                                     return TimeSpan.Zero;
                                 }
                             }
                         }
                     }
 
-                    _selectedLibrary.Dispose();
+                    _selectedLibrary.Dispose(); _selectedLibrary = null;
                     return TimeSpan.MinValue;
                 }
 
-                _selectedLibrary.Dispose();
+                _selectedLibrary.Dispose(); _selectedLibrary = null;
                 return TimeSpan.MinValue;
             }
             catch (Exception e)
@@ -1105,20 +1105,20 @@ namespace UkeyDetector
                                 finally
                                 {
                                     slot.Dispose();
-                                    _selectedLibrary.Dispose();
+                                    _selectedLibrary.Dispose(); _selectedLibrary = null;
                                 }
                             }
                         }
                         else
                         {
-                            _selectedLibrary.Dispose();
+                            _selectedLibrary.Dispose(); _selectedLibrary = null;
                             tokeninfo.CurrentSlot = null;
                             return null;
                         }
 
                     }
 
-                    _selectedLibrary.Dispose();
+                    _selectedLibrary.Dispose(); _selectedLibrary = null;
                     tokeninfo.CurrentSlot = null;
 
                     return null;
