@@ -15,13 +15,15 @@ namespace Security.Tests
     // KeyServiceTests and SelfServiceTests' renewal replace the key's certificate with one whose private
     // key only the token holds (the CSP stand-in, Mono's store, cannot reach it), so they run after the
     // tests that sign with the key's certificate. TalreRexTests' key pages log the key in and out as the tray
-    // client does, so they come last. The SM2 tests switch the process to an SM2 key, whose state the key
-    // service keeps: they run after the tests that sign with the RSA key.
+    // client does, so they come last (UkeyDetectorTests' key window after them). The SM2 tests switch the
+    // process to an SM2 key, whose state the key service keeps: they run after the tests that sign with the
+    // RSA key.
     public class KeyCertificateLast : ITestCollectionOrderer
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
         {
-            return collections.OrderBy(c => c.DisplayName.Contains(nameof(TalreRexTests)) ? 3
+            return collections.OrderBy(c => c.DisplayName.Contains(nameof(UkeyDetectorTests)) ? 4
+                : c.DisplayName.Contains(nameof(TalreRexTests)) ? 3
                 : c.DisplayName.Contains(nameof(KeyServiceTests)) || c.DisplayName.Contains(nameof(SelfServiceTests)) ? 2
                 : c.DisplayName.Contains("Security.Tests.SM2") ? 1 : 0);
         }

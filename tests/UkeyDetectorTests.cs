@@ -1,0 +1,107 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Net.Pkcs11Interop.Common;
+using Pridevio.Entities;
+using Xunit;
+using static Security.Tests.StandInKey;
+
+namespace Security.Tests
+{
+    // The key window UkeyDetector.exe (ukeydetector.CheckUkeyForm and its engine UkeyDetector.UkeyDetector)
+    // on the stand-in key. It logs the key in and out as TalreRexTests' pages do, so it runs after them.
+    public class UkeyDetectorTests : IDisposable
+    {
+        readonly StandInKey key = new StandInKey();
+
+        public void Dispose()
+        {
+            UtcEUkey.Clear();
+        }
+
+        // The window's USB watchers outlive it (nothing stops them): each test stops them.
+        static void StopWatching(UkeyDetector.UkeyDetector detector)
+        {
+            foreach (string name in new[] { "insertWatcher", "removeWatcher" })
+                ((System.Management.ManagementEventWatcher)typeof(UkeyDetector.UkeyDetector).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(detector))?.Stop();
+        }
+
+        static string KeyDll()
+        {
+            var detector = new UkeyDetector.UkeyDetector();
+            var keys = detector.checkstatus();
+            Assert.Single(keys);
+            Assert.True(keys[0].Key); // the driver is in the INI
+            return keys[0].Value[3];
+        }
+
+        [Fact]
+        public void TheWindowShowsOneTileForThePluggedKeyAndItsPinPage()
+        {
+            using (var form = new ukeydetector.CheckUkeyForm(new string[0]))
+            {
+                StopWatching(form.mydetector);
+                Assert.Single(form.mydetector.returnkeyinfo);
+                Assert.Equal(0, form.indexkey);
+                Button button = FindAll(form).OfType<Button>().Single(b => b.Name.StartsWith("chkbtn_"));
+                Assert.Equal("确定", button.Text);
+                Assert.Contains(FindAll(form), c => c.Text == "输入密码访问电子签章");
+            }
+        }
+
+        static System.Collections.Generic.IEnumerable<Control> FindAll(Control root)
+        {
+            foreach (Control c in root.Controls)
+            {
+                yield return c;
+                foreach (Control d in FindAll(c))
+                    yield return d;
+            }
+        }
+
+        [Fact]
+        public void ThePinReadsTheKeysSealPictureAndCertificate()
+        {
+            string sealPng = Path.Combine(RepoRoot, "stubs/StandInServer/data/111/seal.png");
+            key.Call("SetSealInfo", new { pin = Pin, num = "11", data = Convert.ToBase64String(File.ReadAllBytes(sealPng)), sealName = "seal", sealType = "seal" });
+            // The key service keeps its login in this process; the window runs on its own (as a program).
+            Pridevio.Utils.PRIDEVIOServices.LogoutSlot();
+            Pridevio.Utils.PRIDEVIOServices.DisposeLibrary();
+            string dll = KeyDll();
+            var detector = new UkeyDetector.UkeyDetector();
+            // The window asks the certificate's time left first; the login after it opens the library again.
+            Assert.True(detector.lefttimeforcert(dll) > TimeSpan.FromDays(90));
+            var token = detector.GetCertInfoFromUkeyLib(dll, Pin).Single();
+            Assert.Equal(CKR.CKR_OK, token.LoginCKR);
+            // The seal picture, read back with the key the library writes it with.
+            var seal = token.ListTokenDataInfo.Single(d => d.CkaLabel == "11");
+            using (var image = Image.FromStream(new MemoryStream(seal.Data)))
+                Assert.True(image.Width > 0);
+            Assert.Contains(token.ListCertInfo, c => !c.Expired && c.SubjectName.Length > 0);
+
+            var wrong = detector.GetCertInfoFromUkeyLib(dll, "11111111").Single();
+            Assert.NotEqual(CKR.CKR_OK, wrong.LoginCKR);
+        }
+
+        [Fact]
+        public void ChangePwdChangesThePin()
+        {
+            var detector = new UkeyDetector.UkeyDetector();
+            detector.checkstatus();
+            Assert.True(detector.ChangePwd(Pin, "87654321", 0));
+            try
+            {
+                string dll = detector.returnkeyinfo[0].Value[3];
+                Assert.NotEqual(CKR.CKR_OK, detector.GetCertInfoFromUkeyLib(dll, Pin).Single().LoginCKR);
+                Assert.Equal(CKR.CKR_OK, detector.GetCertInfoFromUkeyLib(dll, "87654321").Single().LoginCKR);
+                Assert.False(detector.ChangePwd("00000000", Pin, 0));
+            }
+            finally
+            {
+                Assert.True(detector.ChangePwd("87654321", Pin, 0));
+            }
+        }
+    }
+}
