@@ -16,6 +16,13 @@ namespace Security.Tests
     {
         readonly StandInKey key = new StandInKey();
 
+        public UkeyDetectorTests()
+        {
+            // The window is a program of its own: the key service's login in this process ends first.
+            Pridevio.Utils.PRIDEVIOServices.LogoutSlot();
+            Pridevio.Utils.PRIDEVIOServices.DisposeLibrary();
+        }
+
         public void Dispose()
         {
             UtcEUkey.Clear();
@@ -90,17 +97,17 @@ namespace Security.Tests
         {
             var detector = new UkeyDetector.UkeyDetector();
             detector.checkstatus();
+            Assert.False(detector.ChangePwd("00000000", "87654321", 0));
             Assert.True(detector.ChangePwd(Pin, "87654321", 0));
             try
             {
-                string dll = detector.returnkeyinfo[0].Value[3];
-                Assert.NotEqual(CKR.CKR_OK, detector.GetCertInfoFromUkeyLib(dll, Pin).Single().LoginCKR);
-                Assert.Equal(CKR.CKR_OK, detector.GetCertInfoFromUkeyLib(dll, "87654321").Single().LoginCKR);
-                Assert.False(detector.ChangePwd("00000000", Pin, 0));
+                // Checked through the key service (in this process other tests' sessions keep a login alive).
+                Assert.Equal("0", (string)key.Call("ChkKeyPin", new { pin = "87654321" })["Code"]);
+                Assert.NotEqual("0", (string)key.Call("ChkKeyPin", new { pin = Pin })["Code"]);
             }
             finally
             {
-                Assert.True(detector.ChangePwd("87654321", Pin, 0));
+                key.Call("ChangePin", new { oPin = "87654321", nPin = Pin });
             }
         }
     }

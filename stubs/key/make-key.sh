@@ -70,6 +70,7 @@ pids=$pid
 [VID_$vid]
 DLL_$pid=$d/ngp11v211.dll
 CSP_$pid=$csp
+Vendor=$model|$name
 [PRIDEVIOAllEKey]
 cnt=1
 1={"1"}{"$model"}{"$name"}{"$d/ngp11v211.dll"}{"VID_$vid"}{"$csp"}{"PID_$pid"}
