@@ -110,5 +110,17 @@ namespace Security.Tests
                 key.Call("ChangePin", new { oPin = "87654321", nPin = Pin });
             }
         }
+
+        [Fact]
+        public void TheExpiryNoticeGivesTheDaysLeft()
+        {
+            using (var soon = new ukeydetector.CertExpireForm(TimeSpan.FromDays(29.5)))
+            using (var gone = new ukeydetector.CertExpireForm(TimeSpan.Zero))
+            {
+                Assert.True(soon.ifminized); // not shown yet: the window shows it once
+                Assert.Contains("30天后过期", FindAll(soon).Single(c => c.Name == "msg").Text);
+                Assert.Contains("已过期", FindAll(gone).Single(c => c.Name == "msg").Text);
+            }
+        }
     }
 }

@@ -18,6 +18,8 @@
 #        "admin", CSP "Longmai GM3000 for CFCA CSP V1.1", which the code routes to SKF, and logs in to through advapi32)
 #        whose token certificate is the SM2 certificate of the SKF stand-in; the CSP store keeps the RSA certificate
 #        and key (the SM2-RSA jobs sign the DN with it), the RSA key pair stays on the token.
+#        CERT_DAYS=30 bash stubs/key/make-key.sh   the RSA certificate valid for 30 days (default 3650): a key whose
+#        certificate is about to expire.
 set -e
 here="$(cd "$(dirname "$0")" && pwd)"; stubs="$(dirname "$here")"
 . "$stubs/env.sh"
@@ -39,7 +41,7 @@ openssl req -x509 -new -key "$d/sm2/sm2.key" -sm3 -sigopt "distid:12345678123456
 echo $pin > "$d/sm2/pin"
 
 # Test key pair and certificate (a seal holder of the sample company).
-openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -keyout "$d/key.pem" -out "$d/cert.pem" \
+openssl req -x509 -newkey rsa:2048 -nodes -days "${CERT_DAYS:-3650}" -keyout "$d/key.pem" -out "$d/cert.pem" \
   -subj "/C=CN/O=示例公司/OU=测试部门/CN=示例公司测试章" -utf8 \
   -addext "keyUsage=critical,digitalSignature,nonRepudiation" 2>/dev/null
 openssl pkcs8 -topk8 -nocrypt -in "$d/key.pem" -out "$d/key.p8"

@@ -22,6 +22,7 @@ namespace ukeydetector
             this.MinimizeBox = false;
             this.ShowInTaskbar = false;
             this.StartPosition = FormStartPosition.CenterScreen;
+            this.TopMost = true;
             this.BackColor = Color.White;
             this.ClientSize = new Size(360, 150);
             this.Font = new Font("黑体", 10.5F, FontStyle.Regular, GraphicsUnit.Point, (byte)134);
