@@ -20,6 +20,11 @@ app.MapGet("/{**path}", async (HttpContext ctx, string path) =>
     return Results.Text(xml, "text/xml");
 });
 
+// The key drivers' download list (TalreRex.UTCDriver): data/utcbpc/drivers.json, {server} as in the update XML; the
+// installers it names are placeholders under data/driver.
+app.MapGet("/utcbpc/daemon/getKeyDriverDownloadUrl", (HttpContext ctx) => Results.Text(File.ReadAllText(Path.Combine(data, "utcbpc", "drivers.json"))
+    .Replace("{server}", $"{ctx.Request.Scheme}://{ctx.Request.Host}"), "application/json"));
+
 SelfVarious.Map(app, data);
 Sign111.Map(app, data);
 
