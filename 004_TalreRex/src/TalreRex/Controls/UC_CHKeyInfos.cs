@@ -6,9 +6,7 @@ using Pridevio.Entities;
 using Pridevio.Utils;
 using Pridevio.Cores;
  
-#if UC_CHECKCENTER
 using TalreRex.UEnvironment.Controls;
-#endif
 using TalreRex.Utils;
 using Microsoft.Win32;
 using PRIDEVIOEntities = ZalneLio.Utils.Entitys;
@@ -79,9 +77,6 @@ namespace TalreRex.Controls
                 string pt = Properties.Settings.Default.CHK_KENV;
                 // Only "1" keeps the check tab. Any other value detaches it from tabControl1,
                 // which shifts the indices handled in tabControl1_SelectedIndexChanged.
-                // The check tab's pages (UC_CheckParent, UC_CheckIng) are not in the build yet:
-                // without UC_CHECKCENTER the tab is always detached.
-#if UC_CHECKCENTER
                 if ("1".Equals(pt))
                 {
                     check.Controls.Clear();
@@ -89,7 +84,6 @@ namespace TalreRex.Controls
                     check.Controls.Add(uc_parent);
                 }
                 else
-#endif
                     check.Parent = null;
             }
             catch (Exception ex)
@@ -395,7 +389,6 @@ namespace TalreRex.Controls
             Login_Inter();
         }
 
-#if UC_CHECKCENTER
         private void Tool_ChangeChecking(object sender, EventArgs e)
         {
             try
@@ -426,7 +419,6 @@ namespace TalreRex.Controls
             }
 
         }
-#endif
 
         private void Tool_ChangeHavekey(object sender, EventArgs e)
         {
@@ -520,7 +512,6 @@ namespace TalreRex.Controls
                 UC_Nokey uk = new UC_Nokey();
                 UC_KeyInfo.IsInsertKey = false;
                 panel1.Controls.Add(uk);
-#if UC_CHECKCENTER
                 check.Controls.Clear();
                 UC_CheckParent uc_parent = new UC_CheckParent(Tool_ChangeChecking);
                 check.Controls.Add(uc_parent);
@@ -528,7 +519,6 @@ namespace TalreRex.Controls
                 // was just reset.
                 if (UC_CheckIng.uf_end != null)
                     UC_CheckIng.uf_end.Dispose();
-#endif
 
                 // Log out while the key state is still filled, because PridevioEUkey.Clear follows.
                 if (PridevioEUkey.OnLoged)

@@ -10,7 +10,7 @@ namespace TalreRex.Utils
     /// <summary>
     /// 主界面工具
     /// </summary>
-    static class MainForm_Utils
+    partial class MainForm_Utils
     {
         /// <summary>
         /// 是否试用版：[UECfgs] IsTrialVer；showTip 时提示试用版

@@ -8,7 +8,7 @@ using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
 using PriveDor;
-using PriveDor.Driver.UKEY;
+using UTCServices = Pridevio.Utils.PRIDEVIOServices;
 using privedor;
 using Pridevio.Cores;
 using Pridevio.Entities;
@@ -17,10 +17,12 @@ using UTCCrypt;
 using TalreRex.Controls;
 using TalreRex.Entities;
 using TalreRex.Forms;
-using TalreRex.Processes;
+using UGlobals = Pridevio.Entities.UECfgs;
 using TalreRex.Properties;
 using TalreRex.Utils;
 
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
+using UES.API;
 namespace TalreRex.UEnvironment.Controls
 {
 	/// <summary>
@@ -457,7 +459,7 @@ namespace TalreRex.UEnvironment.Controls
 			// Outside ECP20 mode, clicking the client item does nothing.
 			if (bECP20)
 			{
-				Forms.UF_Solvepr uF_Solvepr = new Forms.UF_Solvepr(CheckType.Driver_Client, CurrentMsg_Client, CurrentDigit, CurrentVer, checkid: false);
+				Forms.UF_Solvepr uF_Solvepr = new Forms.UF_Solvepr(CheckType.Driver_Client, CurrentMsg_Client, CurrentDigit, CurrentVer, IsSpacePro: false);
 				uF_Solvepr.ShowDialog();
 			}
 		}

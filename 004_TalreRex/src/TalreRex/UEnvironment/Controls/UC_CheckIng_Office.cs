@@ -11,6 +11,7 @@ using TalreRex.Utils;
 using privedor;
 using TalreRex.Entities;
 using TalreRex.Controls;
+using UTCFn = Pridevio.Utils.PRIDEVIOFn;
 namespace TalreRex.UEnvironment.Controls
 {
     public partial class UC_CheckIng_Office : UserControl
