@@ -1,18 +1,16 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
-using Pridevio.Cores;
 using TalreRex.Controls;
 
 namespace TalreRex.Forms
 {
     /// <summary>
-    /// 输入电子钥匙密码登录 (环境检测的数字签名项)；登录成功后记入 UC_KeyInfo.KeyPin，钥匙被锁时 Locked 为 true
+    /// 输入电子钥匙密码登录 (环境检测的数字签名项)：我的钥匙的密码页 UC_Hkey，登录后记入 UC_KeyInfo.KeyPin；钥匙被锁时 Locked 为 true
     /// </summary>
     public class Device_Login : Form
     {
-        internal TextBox pin_textBox = new TextBox();
-        internal Label tip_label = new Label();
-        internal Button ok_button = new Button();
+        internal UC_Hkey hkey = new UC_Hkey();
         private readonly bool blnLocked;
 
         // 上次登录时电子钥匙已经被锁
@@ -24,46 +22,21 @@ namespace TalreRex.Forms
             this.blnLocked = blnLocked;
             Locked = false;
             Text = "电子钥匙登录";
-            ClientSize = new System.Drawing.Size(300, 120);
+            ClientSize = new Size(640, 230);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterScreen;
             MaximizeBox = MinimizeBox = false;
-            Label title = new Label { Text = "请输入电子钥匙密码", Left = 20, Top = 12, Width = 260 };
-            pin_textBox.Name = "pin_textBox";
-            pin_textBox.PasswordChar = '*';
-            pin_textBox.SetBounds(20, 38, 260, 24);
-            tip_label.Name = "tip_label";
-            tip_label.ForeColor = System.Drawing.Color.Red;
-            tip_label.SetBounds(20, 64, 260, 18);
-            ok_button.Name = "ok_button";
-            ok_button.Text = "确定";
-            ok_button.SetBounds(120, 86, 75, 26);
-            ok_button.Click += ok_button_Click;
-            Button cancel_button = new Button { Text = "取消", DialogResult = DialogResult.Cancel };
-            cancel_button.SetBounds(205, 86, 75, 26);
-            AcceptButton = ok_button;
-            CancelButton = cancel_button;
-            Controls.AddRange(new Control[] { title, pin_textBox, tip_label, ok_button, cancel_button });
+            hkey.Delegate_Login += (s, e) => DialogResult = DialogResult.OK;
+            // After UC_Hkey's own handler, which logs in and shows the key service's message.
+            hkey.login_button.Click += login_button_Click;
+            AcceptButton = hkey.login_button;
+            Controls.Add(hkey);
         }
 
-        private void ok_button_Click(object sender, EventArgs e)
+        private void login_button_Click(object sender, EventArgs e)
         {
-            string pin = pin_textBox.Text;
-            if (string.IsNullOrEmpty(pin))
-            {
-                tip_label.Text = "请输入钥匙密码";
-                return;
-            }
-            TorbeRio.Return ret = UTCKey.LoginKey(pin);
-            if (ret.Code == "0")
-            {
-                UC_CHKeyInfos.UC_KeyInfo.KeyPin = pin;
-                DialogResult = DialogResult.OK;
-                return;
-            }
-            tip_label.Text = Convert.ToString(ret.Message);
             // The key service's text for a locked key is "电子钥匙已经被锁".
-            Locked = blnLocked && tip_label.Text.Contains("锁");
+            Locked = blnLocked && hkey.tip_label.Text.Contains("被锁");
             if (Locked) DialogResult = DialogResult.Abort;
         }
     }
