@@ -7,7 +7,8 @@
 #  - the same again as the PFX file "$ProgramFiles/PRIDEVIO ESeal System/test.pfx";
 #  - the vendor INI UTCEKACI and the USB device list "usbdevices" that the WMI stand-in answers from;
 #  - the key's CSP registered as Windows has it (HKLM Cryptography\Defaults\Provider), in Mono's registry;
-#  - the native stand-ins (kernel32 INI reading, ngp11v211 PIN tries) and the CryptoKit stand-in,
+#  - the native stand-ins (kernel32 INI reading, ngp11v211 PIN tries, the key's PKCS#11 module with
+#    its PIN retry counter) and the CryptoKit stand-in,
 #    installed where the code loads it (HKCU\SOFTWARE\Braderex\ESealDaemon InstallPath);
 #  - the SM2 key of the SKF stand-in (stubs/SKF) in $UTCEKACI_DIR/sm2: key pair, self-signed SM2/SM3
 #    certificate and the same user PIN.
@@ -28,7 +29,7 @@ vid=096E; pid=0401; csp="FT3000 CSP"; model=FT3000; name="飞天ePass3000"
 [ "$KEY" = SM2 ] && { sopin=admin; vid=055C; pid=E618; csp="Longmai GM3000 for CFCA CSP V1.1"; model=GM3000; name="龙脉GM3000"; }
 mkdir -p "$d"
 rm -rf "$HOME/.config/.mono/certs/My" "$HOME/.config/.mono/keypairs"
-rm -rf "$d/tokens" && mkdir -p "$d/tokens"
+rm -rf "$d/tokens" "$d/userpin.tries" && mkdir -p "$d/tokens"
 printf 'directories.tokendir = %s/tokens\nobjectstore.backend = file\nlog.level = ERROR\n' "$d" > "$SOFTHSM2_CONF"
 softhsm2-util --init-token --free --label "$label" --pin $pin --so-pin $sopin >/dev/null
 
@@ -59,7 +60,7 @@ openssl pkcs12 -export -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
   -in "$d/cert.pem" -inkey "$d/key.pem" -passout 'pass:<PFX_PASSWORD>' -out "$ProgramFiles/PRIDEVIO ESeal System/test.pfx"
 
 # The key on the USB bus, its vendor PKCS#11 DLL (named as the code knows it) and the vendor INI.
-ln -sf "$PKCS11_MODULE" "$d/ngp11v211.dll"
+ln -sf "$d/libstandin_token.so" "$d/ngp11v211.dll"   # SoftHSM2's module with a PIN retry counter (stubs/native)
 # As Windows lists a CCID token: the USB device and the smart card device it brings (two instances, two WMI events).
 printf '%s\n' "USB\\VID_$vid&PID_$pid\\5&1A2B3C4D&0&1|ePass3000|FT ePass3000 USB Key|usbccgp|OK|{36fc9e60-c465-11cf-8056-444553540000}" \
   'SWD\SCDEVICEENUM\1_FT_EPASS3000_0|ePass3000 Smart Card|Smart card|ScDeviceEnum|OK|{990a2bd7-e738-46c7-b26f-1cf8fb9f1391}' > "$d/usbdevices"

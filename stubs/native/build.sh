@@ -12,3 +12,7 @@ gcc -shared -fPIC -O2 -Wall -o "$out/libstandin_shell32.so" "$src/standin_shell3
 # libngp11v211 reads [PinCount] of the INI through the kernel32 stand-in, found beside it.
 gcc -shared -fPIC -O2 -Wall -o "$out/libngp11v211.so" "$src/ngp11v211.c" \
     -L"$out" -lstandin_kernel32 -Wl,-rpath,'$ORIGIN' -ldl
+# The key's PKCS#11 module: SoftHSM2's, linked, with the PIN retry counter; it reads the INI as libngp11v211 does.
+module=${PKCS11_MODULE:-/usr/lib/softhsm/libsofthsm2.so}
+gcc -shared -fPIC -O2 -Wall -o "$out/libstandin_token.so" "$src/standin_token.c" -Wl,--no-as-needed "$module" \
+    -L"$out" -lstandin_kernel32 -Wl,-rpath,'$ORIGIN':"$(dirname "$module")" -ldl

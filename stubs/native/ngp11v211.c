@@ -1,41 +1,23 @@
 /* Stand-in for ngp11v211.dll, the key vendor's PKCS#11 library, as far as TorbeRio/GetPinCount.cs imports it:
  * C_Initialize, C_Finalize, C_GetSlotList, C_GetSlotInfo, C_GetTokenInfo and the vendor extension
  * E_GetAuxFunctionList, whose table entry 7 is GetPinInfo (PIN tries left). The C_ calls go to the stand-in
- * key's PKCS#11 module (env PKCS11_MODULE, else SoftHSM2's); Mono maps ngp11v211.dll to this library
+ * key's PKCS#11 module ($UTCEKACI_DIR/ngp11v211.dll, standin_token.c); Mono maps ngp11v211.dll to this library
  * (Security/Security.dll.config).
  *
  * The C# declarations were written for 32-bit Windows: CK_ULONG, slot ids and flags are 4 bytes and the
  * pointer arguments are passed as uint. The module here has 8-byte CK_ULONG, so each call converts between
- * the two layouts. SoftHSM2 keeps no PIN retry counter: GetPinInfo derives the tries left from the token's
- * PIN flags (locked 0, final try 1, count low 2) and otherwise answers the maximum, UTCEKACI [PinCount] max
+ * the two layouts. GetPinInfo derives the tries left from the token's PIN flags, which the module sets from
+ * its retry counter (locked 0, final try 1, count low 2) and otherwise answers the maximum, UTCEKACI [PinCount] max
  * (default 10). */
-#define _GNU_SOURCE
-#include <dlfcn.h>
+#include "standin_pkcs11.h"
 #include <stdint.h>
-#include <stdio.h>
-#include <stdlib.h>
 #include <string.h>
 
-#ifndef RTLD_DEEPBIND
-#define RTLD_DEEPBIND 0
-#endif
-
-/* The module's types (Linux: CK_ULONG is unsigned long). */
-typedef unsigned long CK_ULONG;
-typedef CK_ULONG CK_RV;
-typedef struct { unsigned char major, minor; } CK_VERSION;
 typedef struct {
     unsigned char slotDescription[64], manufacturerID[32];
     CK_ULONG flags;
     CK_VERSION hardwareVersion, firmwareVersion;
 } CK_SLOT_INFO;
-typedef struct {
-    unsigned char label[32], manufacturerID[32], model[16], serialNumber[16];
-    CK_ULONG flags, ulMaxSessionCount, ulSessionCount, ulMaxRwSessionCount, ulRwSessionCount, ulMaxPinLen,
-        ulMinPinLen, ulTotalPublicMemory, ulFreePublicMemory, ulTotalPrivateMemory, ulFreePrivateMemory;
-    CK_VERSION hardwareVersion, firmwareVersion;
-    unsigned char utcTime[16];
-} CK_TOKEN_INFO;
 
 /* The caller's types: GetPinCount.cs, 4-byte integers. */
 #pragma pack(push, 1)
@@ -92,21 +74,27 @@ static CK_RV (*m_GetTokenInfo)(CK_ULONG, CK_TOKEN_INFO *);
  * C_GetFunctionList gives Pkcs11Interop. RTLD_DEEPBIND binds the module to its own functions. */
 __attribute__((constructor)) static void load_module(void)
 {
-    const char *path = getenv("PKCS11_MODULE");
+    const char *dir = getenv("UTCEKACI_DIR");
+    char path[4096];
     void *module;
+    CK_FUNCTION_LIST *list;
+    CK_RV (*get_list)(CK_FUNCTION_LIST **);
 
-    if (!path || !*path)
-        path = "/usr/lib/softhsm/libsofthsm2.so";
+    snprintf(path, sizeof path, "%s/ngp11v211.dll", dir && *dir ? dir : "/tmp/security-standin");
     module = dlopen(path, RTLD_NOW | RTLD_LOCAL | RTLD_DEEPBIND);
     if (!module) {
         fprintf(stderr, "ngp11v211 stand-in: %s\n", dlerror());
         return;
     }
-    m_Initialize = (CK_RV(*)(void *))dlsym(module, "C_Initialize");
-    m_Finalize = (CK_RV(*)(void *))dlsym(module, "C_Finalize");
-    m_GetSlotList = (CK_RV(*)(unsigned char, CK_ULONG *, CK_ULONG *))dlsym(module, "C_GetSlotList");
-    m_GetSlotInfo = (CK_RV(*)(CK_ULONG, CK_SLOT_INFO *))dlsym(module, "C_GetSlotInfo");
-    m_GetTokenInfo = (CK_RV(*)(CK_ULONG, CK_TOKEN_INFO *))dlsym(module, "C_GetTokenInfo");
+    /* The module's function list (PKCS#11 2.40 order), which holds its PIN retry counter. */
+    get_list = (CK_RV(*)(CK_FUNCTION_LIST **))dlsym(module, "C_GetFunctionList");
+    if (!get_list || get_list(&list) != CKR_OK)
+        return;
+    m_Initialize = (CK_RV(*)(void *))list->f[0];
+    m_Finalize = (CK_RV(*)(void *))list->f[1];
+    m_GetSlotList = (CK_RV(*)(unsigned char, CK_ULONG *, CK_ULONG *))list->f[4];
+    m_GetSlotInfo = (CK_RV(*)(CK_ULONG, CK_SLOT_INFO *))list->f[5];
+    m_GetTokenInfo = (CK_RV(*)(CK_ULONG, CK_TOKEN_INFO *))list->f[6];
 }
 
 /* A CK_ULONG as 4 bytes: "unavailable" (all ones) stays all ones, larger values stop just below it. */

@@ -4,19 +4,11 @@
  * the key's PKCS#11 module (env PKCS11_MODULE, else SoftHSM2's), first slot with a token. Mono maps
  * advapi32.dll to this library (Security/Security.dll.config). A wrong PIN answers FALSE with errno set
  * (Marshal.GetLastWin32Error reads it). */
-#define _GNU_SOURCE
-#include <dlfcn.h>
+#include "standin_pkcs11.h"
 #include <errno.h>
 #include <stdint.h>
-#include <stdlib.h>
 #include <string.h>
 
-#ifndef RTLD_DEEPBIND
-#define RTLD_DEEPBIND 0
-#endif
-
-typedef unsigned long CK_ULONG;
-typedef CK_ULONG CK_RV;
 #define CKR_OK 0UL
 #define CKR_USER_ALREADY_LOGGED_IN 0x100UL
 #define CKR_CRYPTOKI_ALREADY_INITIALIZED 0x191UL
