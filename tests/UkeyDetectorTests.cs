@@ -58,6 +58,43 @@ namespace Security.Tests
             }
         }
 
+        // A key's lines leaving the device list take its tile away; putting them back brings it back.
+        [Fact]
+        public void TheTileFollowsTheKeysDeviceLines()
+        {
+            string devices = Path.Combine(Environment.GetEnvironmentVariable("UTCEKACI_DIR") ?? "/tmp/security-standin", "usbdevices");
+            string devicesText = File.ReadAllText(devices);
+            using (var form = new ukeydetector.CheckUkeyForm(new string[0]))
+            {
+                form.Show();
+                Control tiles = FindAll(form).Single(c => c.Name == "flowLayoutPanel1");
+                try
+                {
+                    Assert.Single(tiles.Controls);
+                    File.WriteAllText(devices, "");
+                    Assert.True(Waits(() => tiles.Controls.Count == 0));
+                    File.WriteAllText(devices, devicesText);
+                    Assert.True(Waits(() => tiles.Controls.Count == 1));
+                }
+                finally
+                {
+                    File.WriteAllText(devices, devicesText);
+                    StopWatching(form.mydetector);
+                }
+            }
+        }
+
+        // Pumps the window's messages until the condition holds (the USB watcher polls the list each second).
+        internal static bool Waits(Func<bool> condition)
+        {
+            for (int i = 0; i < 100 && !condition(); i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(100);
+            }
+            return condition();
+        }
+
         static System.Collections.Generic.IEnumerable<Control> FindAll(Control root)
         {
             foreach (Control c in root.Controls)
@@ -90,6 +127,28 @@ namespace Security.Tests
 
             var wrong = detector.GetCertInfoFromUkeyLib(dll, "11111111").Single();
             Assert.NotEqual(CKR.CKR_OK, wrong.LoginCKR);
+        }
+
+        // A wrong PIN shows the tries left that the vendor's PIN-info call reads from the token's PIN flags, which
+        // the stand-in key sets from its retry counter (count low 2, final try 1, locked 0); the SO's reset unlocks.
+        [Fact]
+        public void TheTriesLeftFollowTheTokensPinFlags()
+        {
+            string dll = KeyDll();
+            var detector = new UkeyDetector.UkeyDetector();
+            Assert.Equal(CKR.CKR_OK, detector.GetCertInfoFromUkeyLib(dll, Pin).Single().LoginCKR);
+            Assert.Equal(10, detector.PinCnt(dll));
+            try
+            {
+                var left = Enumerable.Range(0, 10).Select(i => { detector.GetCertInfoFromUkeyLib(dll, "11111111"); return detector.PinCnt(dll); });
+                Assert.Equal(new[] { 2, 2, 2, 2, 2, 2, 2, 2, 1, 0 }, left.ToArray());
+                Assert.Equal(CKR.CKR_PIN_LOCKED, detector.GetCertInfoFromUkeyLib(dll, Pin).Single().LoginCKR);
+            }
+            finally
+            {
+                Assert.Equal("0", (string)key.Call("ResetPwd", new { pin = Pin })["Code"]);
+            }
+            Assert.Equal(10, detector.PinCnt(dll));
         }
 
         [Fact]
