@@ -81,6 +81,8 @@ namespace Security.Tests
             }
         }
 
+        static string DriverLink;
+
         // The page a new key page shows, for the stand-in key's devices and INI as they are now.
         static string FirstPage()
         {
@@ -92,6 +94,7 @@ namespace Security.Tests
                 host.Controls.Add(keys);
                 host.Show();
                 StopWatching(keys);
+                DriverLink = (Page(keys, "UC_DLDriver") as UC_DLDriver)?.dl_linkLabel.Text;
                 return new[] { "UC_Nokey", "UC_DLDriver", "UC_Hkey", "UC_LogInter" }.Last(name => Page(keys, name) != null);
             }
         }
@@ -105,6 +108,11 @@ namespace Security.Tests
             try
             {
                 Assert.Equal("UC_Hkey", FirstPage());
+                // The INI names the key's model but not its driver DLL: the driver page, with the server's installer.
+                System.IO.File.WriteAllText(ini, System.Text.RegularExpressions.Regex.Replace(iniText, @"(?m)^DLL_0401=.*\n", ""));
+                Pridevio.Utils.CacheUtil.Remove("096E0401install"); // the driver found above, kept 8 h (a new process has none)
+                Assert.Equal("UC_DLDriver", FirstPage());
+                Assert.Equal("http://127.0.0.1:18080/driver/FT3000_Setup.exe", DriverLink);
                 System.IO.File.WriteAllText(devices, "");
                 Assert.Equal("UC_Nokey", FirstPage());
             }
@@ -112,6 +120,39 @@ namespace Security.Tests
             {
                 System.IO.File.WriteAllText(devices, devicesText);
                 System.IO.File.WriteAllText(ini, iniText);
+            }
+        }
+
+        static bool Shows(Control root, string page) => UkeyDetectorTests.Waits(() => Page(root, page) != null);
+
+        [Fact]
+        public void UnpluggingTheKeyLogsItOutAndPluggingItBackShowsThePinPage()
+        {
+            LogOut();
+            string devices = System.IO.Path.Combine(Environment.GetEnvironmentVariable("UTCEKACI_DIR") ?? "/tmp/security-standin", "usbdevices");
+            string devicesText = System.IO.File.ReadAllText(devices);
+            using (var host = new Form())
+            {
+                var keys = new UC_CHKeyInfos();
+                host.Controls.Add(keys);
+                host.Show();
+                try
+                {
+                    var hkey = (UC_Hkey)Page(keys, "UC_Hkey");
+                    hkey.pin_textBox.Text = StandInKey.Pin;
+                    hkey.login_button.PerformClick();
+                    Assert.True(UtcEUkey.OnLoged);
+                    System.IO.File.WriteAllText(devices, "");
+                    Assert.True(Shows(keys, "UC_Nokey"));
+                    Assert.False(UtcEUkey.OnLoged);
+                    System.IO.File.WriteAllText(devices, devicesText);
+                    Assert.True(Shows(keys, "UC_Hkey"));
+                }
+                finally
+                {
+                    System.IO.File.WriteAllText(devices, devicesText);
+                    StopWatching(keys);
+                }
             }
         }
 

@@ -28,7 +28,7 @@ namespace TalreRex.Controls
             tip.Dock = DockStyle.Top;
             tip.Height = 120;
             dl_linkLabel.Dock = DockStyle.Top;
-            dl_linkLabel.TextAlign = ContentAlignment.MiddleCenter;
+            // Left-aligned: Mono draws the link of a centred LinkLabel out of place.
             dl_linkLabel.Height = 40;
             dl_linkLabel.LinkClicked += dl_linkLabel_LinkClicked;
             Controls.Add(dl_linkLabel);
