@@ -105,12 +105,8 @@ namespace TalreRex.Controls
                 // is detached.
                 if (Pridevio.Entities.UC_CtrlUI.uc_ctrl.ToolUI == "1")
                 {
-#if UC_CHECKCENTER
                     UC_DLCenter ud = new UC_DLCenter();
                     panel2.Controls.Add(ud);
-#else
-                    download.Parent = null;
-#endif
                 }
                 else
                     download.Parent = null;

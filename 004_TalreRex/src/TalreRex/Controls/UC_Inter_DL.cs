@@ -10,13 +10,12 @@ namespace TalreRex.Controls
     using System.Windows.Forms;
     using PriveDor;
     using PriveDor.Utils;
-    using PriveDor.Vars;
-    using Utc;
     using Pridevio.Entities;
     using Pridevio.Utils;
     using TalreRex;
     using TalreRex.Entities;
     using TalreRex.Utils;
+    using UGlobals = Pridevio.Entities.UECfgs;
 
     public class UC_Inter_DL : UserControl
     {

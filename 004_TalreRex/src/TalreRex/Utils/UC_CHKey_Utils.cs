@@ -302,7 +302,7 @@ namespace TalreRex.Utils
         /// <returns></returns>
         internal static bool PDF_IsInstalledPack()
         {
-            string systempath = Environment.SystemDirectory;
+            string systempath = Environment.GetEnvironmentVariable(UTCFn.UtcekaciDirVariable) ?? Environment.SystemDirectory;
 
             string u11Path = systempath + "\\PDFView.dll";
             string utcpath = systempath + "\\pdfium.dll";
