@@ -63,6 +63,8 @@ ln -sf "$PKCS11_MODULE" "$d/ngp11v211.dll"
 # As Windows lists a CCID token: the USB device and the smart card device it brings (two instances, two WMI events).
 printf '%s\n' "USB\\VID_$vid&PID_$pid\\5&1A2B3C4D&0&1|ePass3000|FT ePass3000 USB Key|usbccgp|OK|{36fc9e60-c465-11cf-8056-444553540000}" \
   'SWD\SCDEVICEENUM\1_FT_EPASS3000_0|ePass3000 Smart Card|Smart card|ScDeviceEnum|OK|{990a2bd7-e738-46c7-b26f-1cf8fb9f1391}' > "$d/usbdevices"
+# [verInfo] UIList: the client's UI switches {"ToolUI":"1"} (the download centre tab), as the client reads them: RC4 under
+# EnDeUtil's placeholder key, Base64.
 cat > "$d/UTCEKACI" <<INI
 [UTCHOST]
 hostName=http://127.0.0.1:18080
@@ -84,6 +86,8 @@ UsingCert=1
 ZOUS=示例公司
 [PinCount]
 max=10
+[verInfo]
+UIList={"tYw68bvaG/79t3L63YQ="}
 INI
 # The Office interop DLLs where UTCOffice looks for them (the system folder: under Mono, this one).
 touch "$d/ICSharpCode.SharpZipLib.dll" "$d/Microsoft.Office.Interop.Word.dll" "$d/Microsoft.Office.Interop.Excel.dll" "$d/office.dll"
