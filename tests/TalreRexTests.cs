@@ -11,7 +11,7 @@ namespace Security.Tests
 {
     // The tray client TalreRex.exe: its main window and the "my key" pages, driven through the program's
     // own classes with the stand-in key plugged (the stand-in usbdevices list).
-    public class TalreRexTests : IDisposable
+    public partial class TalreRexTests : IDisposable
     {
         // The key page marks the key plugged in and keeps its ware (as the program does until the key is
         // pulled); the other tests find the key afresh, so each test ends as an unplugging does.

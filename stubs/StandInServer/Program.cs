@@ -27,5 +27,6 @@ app.MapGet("/utcbpc/daemon/getKeyDriverDownloadUrl", (HttpContext ctx) => Result
 
 SelfVarious.Map(app, data);
 Sign111.Map(app, data);
+WeChat.Map(app, data);
 
 app.Run();

@@ -284,6 +284,17 @@ namespace PriveDor
         }
 
         /// <summary>
+        /// WeChat sign-in API (access_token and userinfo calls); callers append "oauth2/access_token?..." or "userinfo?...".
+        /// </summary>
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:18080/sns/")]
+        public string WXAPI
+        {
+            get { return ((string)(this["WXAPI"])); }
+            set { this["WXAPI"] = value; }
+        }
+
+        /// <summary>
         /// SGJB download address inside the private network.
         /// </summary>
         [global::System.Configuration.UserScopedSettingAttribute()]
