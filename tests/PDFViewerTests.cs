@@ -2,7 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
 using PDFView;
+using PDFView.Commons;
+using PDFView.Forms;
 using Xunit;
 using ZalneLio;
 
@@ -105,6 +109,83 @@ namespace Security.Tests
             // DeleteSign refuses a seal that is not the newest.
             Assert.False(ad.CheckSealNameIsLast(pdf, first[0]));
             Assert.True(ad.CheckSealNameIsLast(pdf, second[0]));
+        }
+
+        const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        static object Call(object o, string method, params object[] args) => o.GetType().GetMethod(method, Private).Invoke(o, args);
+
+        // The viewer in a window, on the PDF, as PDFViewerHost opens it.
+        static PDFViewer Host(string pdf)
+        {
+            Form host = new Form { Size = new Size(900, 700) };
+            PDFViewer viewer = new PDFViewer { Dock = DockStyle.Fill };
+            host.Controls.Add(viewer);
+            host.Show();
+            PDFViewer.LocalFileName = pdf;
+            viewer.Document = viewer.OpenDocument(pdf);
+            return viewer;
+        }
+
+        [Fact]
+        public void PinLogin_SignsWherePlaced_DeletesTheSealUnderARightClick()
+        {
+            new StandInKey();
+            string pdf = PdfSealTests.NewPdf();
+            PDFViewer viewer = Host(pdf);
+            int added = 0, deleted = 0;
+            viewer.OnAddSeal += () => added++;
+            viewer.OnDelSeal += () => deleted++;
+            using (PinForm pin = new PinForm())
+            {
+                TextBox box = (TextBox)typeof(PinForm).GetField("pin", Private).GetValue(pin);
+                box.Text = "00000000";
+                Call(pin, "Login");
+                Assert.False(pin.iOK);
+                Assert.Contains("E0x03000008", ((Label)typeof(PinForm).GetField("msg", Private).GetValue(pin)).Text);
+                box.Text = StandInKey.Pin;
+                Call(pin, "Login");
+                Assert.True(pin.iOK);
+            }
+            Assert.Equal("1.2.840.113549.1.1.11", PDFEntity.CertAlg); // the RSA key's certificate: DoSealSign's RSA route
+            PDFEntity.picBase64 = System.Convert.ToBase64String(File.ReadAllBytes(Path.Combine(StandInKey.RepoRoot, "stubs", "StandInServer", "data", "111", "seal.png")));
+            typeof(PDFViewer).GetField("isPlace", Private).SetValue(viewer, true);
+            Point at = viewer.Renderer.PointFromPdf(new PdfPoint(0, new PointF(200, 300)));
+            Call(viewer, "_AddPlacePicture", at, 90);
+            Call(viewer, "DoSealSign");
+            Assert.Equal(1, added);
+            Assert.Single(new AdobeSeal().GetSealNamesBySealPosition(pdf, 1, 200f / 595, 1 - 300f / 842));
+            Call(viewer, "DoPdfRenderMouseRightEvent", at);
+            Call(viewer, "DeleteSign");
+            Assert.NotEqual(0, deleted);
+            Assert.Empty(new AdobeSeal().GetAllSealNames(pdf));
+            viewer.FindForm().Dispose();
+        }
+
+        [Fact]
+        public void PositionOnly_AlarmCarriesThePlacement_FileUnchanged()
+        {
+            string pdf = PdfSealTests.NewPdf();
+            byte[] before = File.ReadAllBytes(pdf);
+            PDFViewer.OnlyShowPDF = true;
+            try
+            {
+                PDFViewer viewer = Host(pdf);
+                float[] alarm = null;
+                viewer.Alarm += p => alarm = p;
+                viewer.OnAddSeal += () => viewer.UDPResult(); // as the batch signer (PDFViewerHost --batch) does
+                Call(viewer, "toolStripBtnPlace_Click", null, System.EventArgs.Empty);
+                Call(viewer, "_AddPlacePicture", viewer.Renderer.PointFromPdf(new PdfPoint(0, new PointF(150, 250))), 90);
+                Call(viewer, "GetSignPositions"); // DoSeall's path after its two confirmations
+                Assert.InRange(alarm[0], 149f, 151f);
+                Assert.InRange(alarm[1], 249f, 251f);
+                Assert.Equal(before, File.ReadAllBytes(pdf));
+                viewer.FindForm().Dispose();
+            }
+            finally
+            {
+                PDFViewer.OnlyShowPDF = false;
+            }
         }
     }
 }

@@ -1845,9 +1845,9 @@ namespace PDFView
         }
         private void _RemovePlacePicture(object sender)
         {
-            Control pb1 = this.contextMenuStripPic.SourceControl;
+            Control pb1 = (Control)this.contextMenuStripPic.Tag;
             pdfRenderer1.Controls.Remove(pb1);
-            this.contextMenuStripPic.SourceControl.Dispose();
+            pb1.Dispose();
             // If no entry has this id, FindIndex returns -1 and RemoveAt throws
             // ArgumentOutOfRangeException.
             picPlaces.RemoveAt(picPlaces.FindIndex(item => item.id.Equals(pb1.Name)));
@@ -1926,8 +1926,9 @@ namespace PDFView
         {
             if (e.Button == MouseButtons.Right)
             {
-                // The menu's SourceControl becomes this picture, and the move, delete and
-                // every-page handlers read it.
+                // The menu's Tag keeps this picture for the move and delete handlers (Mono clears
+                // SourceControl when the menu closes, before the item's Click).
+                contextMenuStripPic.Tag = sender;
                 contextMenuStripPic.Show((Control)sender, e.X, e.Y);
             }
         }

@@ -37,7 +37,10 @@ namespace PDFView.Forms
                     return;
                 }
                 PDFEntity.UKeyPin = pin.Text;
-                PDFEntity.cert = privedor.Service.GetAvailableSignerCert();
+                // The signing certificate, SM2 first (an SM2 key's own certificate, else the store's RSA one);
+                // its algorithm is what sends DoSealSign down its SM2 route.
+                PDFEntity.cert = Pridevio.Cores.UTCert.GetSignerCertRSM(null, null);
+                PDFEntity.CertAlg = PDFEntity.cert?.SignatureAlgorithm.Value;
                 iOK = true;
                 Close();
             }
