@@ -202,5 +202,32 @@ namespace Security.Tests
             settings.Reload();
             Assert.Equal("0", settings.CHK_KENV);
         }
+
+        [Fact]
+        public void UpdateIsOfferedOnlyForANewerServerVersion()
+        {
+            // 检测更新: the server's install.xml (2.1.0.0) against the installed version in the registry.
+            var update = new PriveDor.Utils.UTChkUpdate();
+            string xml = update.GetXmlContents();
+            using (var daemon = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Braderex\ESealDaemon"))
+            {
+                object before = daemon.GetValue("Version");
+                try
+                {
+                    foreach (var (installed, offered) in new[] { ("2.0.0.0", true), ("2.1.0.0", false) })
+                    {
+                        daemon.SetValue("Version", installed);
+                        Pridevio.Utils.CacheUtil.Remove("GetAuxCtlVer");
+                        Assert.Equal(offered, update.CanUpdate(xml, "TalreRex_PDF", out string old, out string latest));
+                        Assert.Equal(("2.1.0.0", installed), (latest, old));
+                    }
+                }
+                finally
+                {
+                    if (before == null) daemon.DeleteValue("Version", false); else daemon.SetValue("Version", before);
+                    Pridevio.Utils.CacheUtil.Remove("GetAuxCtlVer");
+                }
+            }
+        }
     }
 }
