@@ -41,10 +41,16 @@ openssl req -x509 -new -key "$d/sm2/sm2.key" -sm3 -sigopt "distid:12345678123456
   -addext "keyUsage=critical,digitalSignature,nonRepudiation" -outform der -out "$d/sm2/sm2.cer"
 echo $pin > "$d/sm2/pin"
 
-# Test key pair and certificate (a seal holder of the sample company).
-openssl req -x509 -newkey rsa:2048 -nodes -days "${CERT_DAYS:-3650}" -keyout "$d/key.pem" -out "$d/cert.pem" \
+# Test key pair and certificate (a seal holder of the sample company). Mono's key store loses a private key one of
+# whose numbers (D, DP, DQ, InverseQ) is shorter than the modulus calls for (a leading zero byte): such a key is made again.
+until openssl req -x509 -newkey rsa:2048 -nodes -days "${CERT_DAYS:-3650}" -keyout "$d/key.pem" -out "$d/cert.pem" \
   -subj "/C=CN/O=示例公司/OU=测试部门/CN=示例公司测试章" -utf8 \
-  -addext "keyUsage=critical,digitalSignature,nonRepudiation" 2>/dev/null
+  -addext "keyUsage=critical,digitalSignature,nonRepudiation" 2>/dev/null &&
+  openssl rsa -in "$d/key.pem" -noout -text 2>/dev/null | python3 -c '
+import re, sys
+n = {k: len(bytes.fromhex(re.sub(r"[\s:]", "", v)).lstrip(b"\0")) for k, v in re.findall(r"^(\w+):\s*\n((?:\s+[0-9a-f:]+\n)+)", sys.stdin.read(), re.M)}
+sys.exit(n["privateExponent"] != n["modulus"] or any(n[k] != n["modulus"] // 2 for k in ("exponent1", "exponent2", "coefficient")))'
+do :; done
 openssl pkcs8 -topk8 -nocrypt -in "$d/key.pem" -out "$d/key.p8"
 openssl x509 -in "$d/cert.pem" -outform der -out "$d/cert.der"
 softhsm2-util --import "$d/key.p8" --token "$label" --label "$label" --id 01 --pin $pin >/dev/null
