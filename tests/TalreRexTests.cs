@@ -49,7 +49,7 @@ namespace Security.Tests
             LogOut();
             using (var form = new UTC_MainForm())
             {
-                Assert.Equal(TalreRex.Properties.Settings.Default.PRODNAME, form.Text);
+                Assert.Equal(UTC_MainForm.UTCName, form.Text);   // PRODNAME empty: the program's own name
                 Assert.True(form.Visible);
                 // The stand-in key is plugged and its driver is in the INI: the PIN page.
                 Assert.NotNull(Page(form, "UC_Hkey"));

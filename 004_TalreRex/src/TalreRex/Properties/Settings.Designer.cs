@@ -15,7 +15,7 @@ namespace TalreRex.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("优泰电子签章辅助控件")]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
         public string PRODNAME {
             get {
                 return ((string)(this["PRODNAME"]));
@@ -24,7 +24,7 @@ namespace TalreRex.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("优泰电子签章")]
+        [global::System.Configuration.DefaultSettingValueAttribute("示例公司")]
         public string PRODCOMP {
             get {
                 return ((string)(this["PRODCOMP"]));
