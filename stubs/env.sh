@@ -8,4 +8,4 @@ export PKCS11_MODULE="${PKCS11_MODULE:-/usr/lib/softhsm/libsofthsm2.so}"
 case ":$LD_LIBRARY_PATH:" in *":$UTCEKACI_DIR:"*) ;; *) export LD_LIBRARY_PATH="$UTCEKACI_DIR${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}";; esac
 export ProgramFiles="$UTCEKACI_DIR/ProgramFiles"
 export MONO_IOMAP=all
-export LC_ALL=C.UTF-8   # Mono reads arguments and writes output in the locale's encoding: the seal names are Chinese
+export LC_ALL=C.UTF-8   # Mono writes its output in the locale's encoding: the seal names are Chinese
