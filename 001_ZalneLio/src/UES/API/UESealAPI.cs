@@ -54,7 +54,7 @@ namespace UES.API
                 var x = Convert.ToSingle(parm.GetString("x"));
                 var y = Convert.ToSingle(parm.GetString("y"));
                 string sigAlg = parm.GetString("sigAlg");
-                return DoPdfStdSealByKeyAllPage(sourcefile, sealPath, keyPin, keyDn, reason, location, y, x, sigAlg);
+                return DoPdfStdSealByKeyAllPage(sourcefile, sealPath, keyPin, keyDn, reason, location, x, y, sigAlg);
             }
             catch (System.Exception e)
             {
