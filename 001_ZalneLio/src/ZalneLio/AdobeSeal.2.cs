@@ -506,7 +506,7 @@ namespace ZalneLio
                 }
                 else
                 {
-                    pks = new X509Certificate2Signature(cert, "SHA-1");
+                    pks = new X509Certificate2Signature(cert, "SHA-256");
                 }
 
                 /**以下是印章签署:**/
@@ -788,7 +788,7 @@ namespace ZalneLio
                 Org.BouncyCastle.X509.X509Certificate[] chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(cert.RawData) };
 
                 outputStream = new FileStream(temp, FileMode.Create); //文件的实际输出路径 
-                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-1");
+                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-256");
 
                 /**以下是印章签署:**/
                 reader = new PdfReader(file);
@@ -929,7 +929,7 @@ namespace ZalneLio
 
                 outputStream = new FileStream(temp, FileMode.Create); //文件的实际输出路径 
 
-                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-1");
+                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-256");
 
                 /**以下是印章签署:**/
                 PdfReader reader = new PdfReader(file);
