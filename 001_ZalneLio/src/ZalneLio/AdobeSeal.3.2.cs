@@ -718,7 +718,7 @@ namespace ZalneLio
                         }
                         else
                         {
-                            dest = fileStr.Replace(".pdf", ".sig.pdf");
+                            dest = fileStr + ".sig.pdf";
                         }
                     }
                     catch { }
