@@ -35,6 +35,12 @@ namespace ZalneLio
             if (string.IsNullOrEmpty(dnName))
             {
                 var cert = privedor.Service.GetSignerCert();
+                if (cert == null)
+                {
+                    ret = UTCENUM.codeStr(UTCENUM.DES(CODECLA.E0x05000003));
+                    Globals.logger.Error(JsonConvert.SerializeObject(ret));
+                    return JsonConvert.SerializeObject(ret);
+                }
                 dnName = cert.SubjectName.Name;
                 Globals.logger.Error("我再看看dn获取到吗："+cert);
 
@@ -126,6 +132,9 @@ namespace ZalneLio
                 TorbeRio.Return pinret = Pridevio.Cores.PRIDEVIOKey.LoginKey(pinCode);
                 if (pinret.Code != "0")
                 {
+                    os.Close();
+                    reader.Close();
+                    System.IO.File.Delete(dest);
                     return Pridevio.Utils.JsonUtil.Serialize(pinret);
                 }
 
@@ -789,7 +798,14 @@ namespace ZalneLio
                 adapt.DisposeLibrary();
                 if(stamper!=null)
                 {
-                    stamper.Dispose();
+                    try
+                    {
+                        stamper.Dispose();
+                    }
+                    catch (Exception ex2)
+                    {
+                        Globals.logger.Error(ex2.ToString());
+                    }
                 }
                 if (os != null)
                 {
@@ -811,7 +827,7 @@ namespace ZalneLio
             catch (Exception ex)
             {
 
-                return HandleException(ex, ret);
+                Globals.logger.Error(ex.ToString());
             }
             Globals.logger.Error("结果：" + JsonConvert.SerializeObject(ret));
             return JsonConvert.SerializeObject(ret); ;
