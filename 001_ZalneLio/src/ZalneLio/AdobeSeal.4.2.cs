@@ -125,7 +125,7 @@ namespace ZalneLio
                 }
                 else
                 {
-                    IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-1");
+                    IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-256");
                     UTCPdfSignatureAppearance.UTCSignDetachedKW(appearance, pks, chainPie, null, null, null, 0, sigName, sealPosList.Count, null);    // 不加pinCode参数
                 }
   
