@@ -632,8 +632,14 @@ namespace ZalneLio
                     }
                     else
                     {
-                        x = pageWidth - x;
-                        y = pageHeight - y;
+                        if (x != -1)
+                        {
+                            x = pageWidth - x;
+                        }
+                        if (y != -1)
+                        {
+                            y = pageHeight - y;
+                        }
                     }
                 }
                 //转换逻辑坐标
@@ -830,6 +836,13 @@ namespace ZalneLio
                             signPicBae64 = jToken.SelectToken("value").ToString();
                             break;
                         }
+                    }
+                    if (signPicBae64.Equals(""))
+                    {
+                        res.Code = "0x03000000";//设置印章出错
+                        res.Message = "未找到指定印章";
+                        Globals.logger.Error(JsonConvert.SerializeObject(res));
+                        return JsonConvert.SerializeObject(res);
                     }
                 }
                 catch (Exception e)
