@@ -724,8 +724,8 @@ namespace ZalneLio
                         }
                         else
                         {
-                            x = pageWidth - x;
-                            y = pageHeight - y;
+                            if (x != -1) x = pageWidth - x;
+                            if (y != -1) y = pageHeight - y;
                         }
                     }
                     //百分比，原点左上角--------0为0坐标，1为最大可能边界
