@@ -328,6 +328,7 @@ namespace ZalneLio
                 catch (Exception e)
                 {
                     Globals.logger.Error(e.ToString());
+                    throw;
                 }
                 finally
                 {
@@ -457,9 +458,9 @@ namespace ZalneLio
                 appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
                 image = Image.GetInstance(tfPic);
 
-                // Coordinates are computed against page 1's unrotated size, whichever page the
-                // seal is placed on.
-                rect = pdfReader.GetPageSize(1);
+                // Coordinates are computed against the size, with rotation applied, of the page
+                // the seal is placed on.
+                rect = pdfReader.GetPageSizeWithRotation(page);
                 pageWidth = rect.Width;
                 pageHeight = rect.Height;
                 if (x < 1 && x != -1)
