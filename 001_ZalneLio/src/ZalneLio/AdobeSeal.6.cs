@@ -26,10 +26,12 @@ namespace ZalneLio
         {
             string result = "";
             string tmpfile = Path.GetTempFileName();
+            PdfReader reader = null;
+            FileStream fos = null;
             try
             {
-                PdfReader reader = new PdfReader(filepath);
-                FileStream fos = new FileStream(tmpfile, FileMode.Create);
+                reader = new PdfReader(filepath);
+                fos = new FileStream(tmpfile, FileMode.Create);
                 // The last argument opens the stamper in append mode. Changes are written as an
                 // incremental update after the existing bytes, and earlier revisions stay
                 // byte-for-byte intact.
@@ -111,6 +113,8 @@ namespace ZalneLio
                 // Failures come back as message||source||stack text rather than as a status code.
                 // Callers must treat anything other than 200, 300 or 301 as an error.
                 result = e.Message + "||" + e.Source + "||" + e.StackTrace;
+                if (fos != null) fos.Close();
+                if (reader != null) reader.Close();
                 File.Delete(tmpfile);
             }
             return result;
@@ -244,7 +248,7 @@ namespace ZalneLio
                 List<string> sigNames = acroFields.GetSignatureNames();
                 foreach (string sigName in sigNames)
                 {
-                    if (acroFields.RemoveFieldsFromPage(2))
+                    if (acroFields.RemoveField(sigName))
                     {
                         result = "200";
                         deleteseal = "1";
@@ -306,9 +310,9 @@ namespace ZalneLio
                 {
                     if (lastSealName.Equals(sealname))
                     {
-                        if (afs.ClearSignatureField(sealname))
+                        if (acroFields.ClearSignatureField(sealname))
                         {
-                            afs.RemoveXfa();
+                            acroFields.RemoveXfa();
                         }
                         else
                         {
@@ -317,11 +321,12 @@ namespace ZalneLio
                             return JsonConvert.SerializeObject(ret);
                         }
 
-                        AcroFields.Item curr = afs.GetFieldItem(sealname);
+                        AcroFields.Item curr = acroFields.GetFieldItem(sealname);
                         ClearSignatureDictionary(curr.GetMerged(0));
                         ClearSignatureDictionary(curr.GetWidget(0));
                         ClearSignatureDictionary(curr.GetValue(0));
                     }
+                    stamper.Close();
                     fos.Close();
                     reader.Close();
 
@@ -993,7 +998,7 @@ namespace ZalneLio
                             PRIDEVIOCrypt.PRIDEVIOCrypt crypt = new PRIDEVIOCrypt.PRIDEVIOCrypt();
                             string isVerfy = crypt.VerifyMsg(strs[1]);
                             JObject result = (JObject)JsonConvert.DeserializeObject(isVerfy);
-                            if (result["Code"].ToString().Contains("0"))
+                            if (result["Code"].ToString().Equals("0"))
                             {
                                 return "0";
                             }
@@ -1074,7 +1079,7 @@ namespace ZalneLio
                                 PRIDEVIOCrypt.PRIDEVIOCrypt crypt = new PRIDEVIOCrypt.PRIDEVIOCrypt();
                                 string isVerfy = crypt.VerifyMsg(strs[1]);
                                 JObject r = (JObject)JsonConvert.DeserializeObject(isVerfy);
-                                if (r["Code"].ToString().Contains("0"))
+                                if (r["Code"].ToString().Equals("0"))
                                 {
                                     vert = true;
                                 }
