@@ -99,19 +99,19 @@ namespace ZalneLio
                     else
                         code = "301";
                 }
-                // ExtractRevision returns the bytes of the file as they stood when the field named
-                // "Signature1" was signed, which is the content before any later seal was added.
-                StreamReader sr = new StreamReader(afs.ExtractRevision("Signature1"));
-                // The extracted revision is written to the same stream the stamper was opened on,
-                // and the stamper is never closed, so the temp file holds only what this writer
-                // puts there.
-                StreamWriter sw = new StreamWriter(pdfCopy);
-                sw.Write(sr.ReadToEnd());
-                sw.Flush();
-                // Closing the StreamWriter also closes pdfCopy, so the later pdfCopy.Close has
-                // nothing left to do.
-                sw.Close();
-                sr.Close();
+                // ExtractRevision returns the bytes of the file as they stood when the earliest
+                // signed field was signed, which is the content before any later seal was added.
+                // GetSignatureNames lists the earliest revision first.
+                if (sealNames.Count > 0)
+                {
+                    Stream sr = afs.ExtractRevision(sealNames[0]);
+                    // The extracted revision replaces what the stamper already wrote to the same
+                    // stream; the stamper is never closed, so the temp file holds only the revision.
+                    pdfCopy.SetLength(0);
+                    sr.CopyTo(pdfCopy);
+                    pdfCopy.Flush();
+                    sr.Close();
+                }
                 pdfCopy.Close();
                 pdfReader.Close();
                 UTCEnDe.ChangeFile(temppath, filepath);
@@ -206,11 +206,10 @@ namespace ZalneLio
                     // To remove the latest seal, the file is rolled back to the exact bytes saved
                     // when the second latest seal was signed, which leaves out the latest seal and
                     // everything added after it.
-                    StreamReader sr = new StreamReader(afs.ExtractRevision(latSecondSealName));
-                    StreamWriter sw = new StreamWriter(pdfCopy);
-                    sw.Write(sr.ReadToEnd());
-                    sw.Flush();
-                    sw.Close();
+                    Stream sr = afs.ExtractRevision(latSecondSealName);
+                    pdfCopy.SetLength(0);
+                    sr.CopyTo(pdfCopy);
+                    pdfCopy.Flush();
                     sr.Close();
                     pdfCopy.Close();
                     pdfReader.Close();
@@ -220,6 +219,10 @@ namespace ZalneLio
                     Globals.logger.Info(JsonConvert.SerializeObject(returnClass));
                     return JsonConvert.SerializeObject(returnClass);
                 }
+                stamper.Close();
+                pdfReader.Close();
+                pdfCopy.Close();
+                File.Delete(temppath);
                 returnClass = UTCENUM.codeStr(UTCENUM.DES(CODECLA.E0x05000008));
                 Globals.logger.Error(JsonConvert.SerializeObject(returnClass));
                 return JsonConvert.SerializeObject(returnClass);
@@ -752,8 +755,9 @@ namespace ZalneLio
             string returns = "";
             if (pdfFile != null)
             {
+                PdfReader reader = null;
                 try { 
-                    PdfReader reader = new PdfReader(pdfFile);
+                    reader = new PdfReader(pdfFile);
                     AcroFields af = reader.AcroFields;
                     // af and afs refer to the same AcroFields object.
                     AcroFields afs = reader.AcroFields;
@@ -777,17 +781,21 @@ namespace ZalneLio
                         }
                         else
                         {
+                            reader.Close();
                             result = UTCENUM.codeStr(UTCENUM.DES(CODECLA.E0x05000002));
                             Globals.logger.Error(JsonConvert.SerializeObject(result));
                             return JsonConvert.SerializeObject(result);
                         }
                     }
+                    reader.Close();
                     result.Code = "0";result.Message = null;result.Result = returns;
                     Globals.logger.Info(JsonConvert.SerializeObject(result));
                     return JsonConvert.SerializeObject(result);
                 }
                 catch (Exception e)
                 {
+                    if (reader != null)
+                        reader.Close();
                     return HandleException(e, result);
                 }
             }
