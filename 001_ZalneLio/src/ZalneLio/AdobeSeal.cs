@@ -130,7 +130,7 @@ namespace ZalneLio
             FileStream pFileStream = null;
             try
             {
-                pFileStream = new FileStream(fileName, FileMode.OpenOrCreate);
+                pFileStream = new FileStream(fileName, FileMode.Create);
                 pFileStream.Write(pReadByte, 0, pReadByte.Length);
             }
             catch
@@ -216,7 +216,7 @@ namespace ZalneLio
                         }
                     }
                     else
-                        return null;
+                        continue;
                 }
                 store.Close();
                 store = null;
