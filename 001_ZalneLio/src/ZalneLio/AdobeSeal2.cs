@@ -876,6 +876,13 @@ namespace ZalneLio
 
                 Globals.logger.Error("我就看看是不是DN没获取到"+ cert1);
 
+                if (cert1 == null)
+                {
+                    retObj = UTCENUM.codeStr(UTCENUM.DES<CODECLA>(CODECLA.E0x05000003));
+                    Globals.logger.Error(JsonConvert.SerializeObject(retObj));
+                    return JsonConvert.SerializeObject(retObj);
+                }
+
                 dn = cert1.SubjectName.Name;
             }
 
@@ -1117,6 +1124,7 @@ namespace ZalneLio
 
                 // Only tempFileS replaces the original; the seal image in tempFile is not moved or
                 // deleted in this method.
+                pdfReader.Close();
                 PRIDEVIOEnDe.ChangeFile(tempFileS, filePath);
 
 
