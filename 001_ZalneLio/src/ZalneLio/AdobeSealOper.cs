@@ -381,8 +381,6 @@ namespace ZalneLio
                 //根据位置显示盖章
                 AllPagesSignatureContainer externalSignature = new AllPagesSignatureContainer(x, y, jpg, appearance, pks, chain);
 
-                MakeSignature.SignDetached(appearance, pks, chain, null, null, null, 0, CryptoStandard.CMS);
-
                 MakeSignature.SignExternalContainer(appearance, externalSignature, 8192);
 
                 UTCEnDe.ChangeFile(dest, src);
