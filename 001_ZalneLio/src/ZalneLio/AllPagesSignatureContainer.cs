@@ -50,6 +50,13 @@ namespace ZalneLio {
                     appearance.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.GRAPHIC;
 
 
+                    field.SetWidget(new iTextSharp.text.Rectangle(x, y, x + sealImg.Width, y + sealImg.Height), PdfAnnotation.HighlightInvert);
+                    field.FieldName = appearance.FieldName + "_p" + page;
+                    field.Flags = PdfAnnotation.FLAGS_PRINT;
+                    field.Put(PdfName.V, iref);
+                    field.Merge(d2);
+                    field.Page = page;
+
                     System.Console.WriteLine(field);
                     stamper.AddAnnotation(field, page);
                 }
