@@ -150,6 +150,8 @@ namespace ZalneLio.FormList
 
         public USBEvent mydetector = new USBEvent();
 
+        private USBEvent attachedDetector;
+
         private void tkx_button_Click(object sender, EventArgs e)
         {
             DefaultPag();
@@ -206,6 +208,12 @@ namespace ZalneLio.FormList
         {
             // kcou is static, so this reset makes the next dialog count devices afresh.
             kcou.KeyNum = 0;
+            if (attachedDetector != null)
+            {
+                attachedDetector.UkeyInsertEvent -= mydetector_UkeyInsert;
+                attachedDetector.UkeyPlugEvent -= mydetector_UkeyPlug;
+                attachedDetector = null;
+            }
         }
 
         #region 设备管理器
@@ -356,6 +364,7 @@ namespace ZalneLio.FormList
             mydetector.UkeyInsertEvent += mydetector_UkeyInsert;
             mydetector.UkeyPlugEvent += mydetector_UkeyPlug;
             mydetector.startmonitor();
+            attachedDetector = mydetector;
         }
 
         /// <summary>
