@@ -244,7 +244,7 @@ namespace ZalneLio.FormList
             this.pwd_textBox.Font = new System.Drawing.Font("黑体", 18F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(134)));
             this.pwd_textBox.Location = new System.Drawing.Point(20, 71);
             this.pwd_textBox.Margin = new System.Windows.Forms.Padding(20, 20, 20, 10);
-            this.pwd_textBox.Multiline = true;
+            this.pwd_textBox.Multiline = false;
             this.pwd_textBox.Name = "pwd_textBox";
             this.pwd_textBox.PasswordChar = '*';
             this.pwd_textBox.Size = new System.Drawing.Size(206, 38);
