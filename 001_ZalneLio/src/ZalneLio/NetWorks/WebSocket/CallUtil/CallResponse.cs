@@ -135,9 +135,10 @@ namespace ZalneLio.NetWorks.WebSocket.CallUtil
 
         private async void ContinousReceiveAsync(FormList.WS_Login wc, List<SortedList<string, string>> allfiles)
         {
+            var socket = ws;
             try
             {
-                while (ws.State == WebSocketState.Open)
+                while (socket == ws && socket.State == WebSocketState.Open)
                 {
                     ArraySegment<byte> buffer = new ArraySegment<byte>(new byte[1024 * 1024]);
                     WebSocketReceiveResult result = new WebSocketReceiveResult(0, WebSocketMessageType.Binary, false);
@@ -145,7 +146,7 @@ namespace ZalneLio.NetWorks.WebSocket.CallUtil
                     List<byte[]> Message = new List<byte[]>();
                     while (!result.EndOfMessage)
                     {
-                        result = await ws.ReceiveAsync(buffer, CancellationToken.None);
+                        result = await socket.ReceiveAsync(buffer, CancellationToken.None);
                         Message.Add(buffer.Take(result.Count).ToArray());
 
                     }
@@ -159,7 +160,8 @@ namespace ZalneLio.NetWorks.WebSocket.CallUtil
 
                     byte[] msg = buffer.Array;
                     string str = Encoding.UTF8.GetString(msg);
-                    GetOnMsg(wc, "WebSocket Message", str, allfiles);
+                    if (socket == ws)
+                        GetOnMsg(wc, "WebSocket Message", str, allfiles);
                 }
             }
             catch
@@ -229,7 +231,13 @@ namespace ZalneLio.NetWorks.WebSocket.CallUtil
                 ArraySegment<byte> abuffer = new ArraySegment<byte>(Encoding.UTF8.GetBytes(JsonUtil.Serialize(senData)));
                 await ws.SendAsync(abuffer, WebSocketMessageType.Text, true, CancellationToken.None);
                 WebSocketReceiveResult result = await readTask;
-                string mystr = Encoding.UTF8.GetString(buffer.Array, 0, result.Count);
+                List<byte> received = new List<byte>(buffer.Array.Take(result.Count));
+                while (!result.EndOfMessage)
+                {
+                    result = await ws.ReceiveAsync(buffer, CancellationToken.None);
+                    received.AddRange(buffer.Array.Take(result.Count));
+                }
+                string mystr = Encoding.UTF8.GetString(received.ToArray());
                 GetOnMsg(wc, "WebSocket Message", mystr, pdfstreams, pageNo, x, y);
             }
         }
