@@ -140,7 +140,10 @@ namespace ZalneLio
                         System.Type.Missing, System.Type.Missing,
                         System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
                 }
-            
+
+                result.Code = "0";
+                result.Result = targetPath;
+
                 return result;
             }
             catch (Exception ex)
@@ -184,7 +187,7 @@ namespace ZalneLio
 
             // The PDF path is the source path with its extension text replaced by "pdf", so the
             // output is written beside the source file.
-            var targetFileName = srcFileName.Replace(srcExtension, "pdf");
+            var targetFileName = srcFileName.Substring(0, srcFileName.Length - srcExtension.Length) + "pdf";
             if (CFn.IsExcel(srcExtension))
             {
                 result = ExcelToPDF(srcFileName, targetFileName, mode);
