@@ -67,6 +67,23 @@ namespace SKF_.NET
             return SAR_OK;
         }
 
+        public static uint SKF_DisConnectDev(uint hDev)
+        {
+            if (hDev != hDevice) return SAR_INVALIDHANDLEERR;
+            loggedIn = false;
+            return SAR_OK;
+        }
+
+        public static uint SKF_CloseApplication(uint hApplication)
+        {
+            return hApplication != hApp ? SAR_INVALIDHANDLEERR : SAR_OK;
+        }
+
+        public static uint SKF_CloseContainer(uint hContainer)
+        {
+            return hContainer != hCon ? SAR_INVALIDHANDLEERR : SAR_OK;
+        }
+
         public static uint SKF_EnumApplication(uint hDev, byte[] szAppName, ref uint pulSize)
         {
             return hDev != hDevice ? SAR_INVALIDHANDLEERR : Output(Encoding.UTF8.GetBytes(AppName + "\0\0"), szAppName, ref pulSize);

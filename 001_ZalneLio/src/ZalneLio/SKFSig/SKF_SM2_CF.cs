@@ -385,84 +385,94 @@ namespace ZalneLio.SKFSig
 
             certbts = null;
 
-            //枚举设备
-            Rtn = CFSKFApi.SKF_EnumDev(true, null, ref pulSize);//第一次返回szNameList的长度
-            if (Rtn != 0) throw new Exception("枚举设备失败:" + Rtn.ToString("x8"));
-            szNameList = new StringBuilder(Convert.ToInt32(pulSize));
-            Rtn = CFSKFApi.SKF_EnumDev(true, szNameList, ref pulSize);//统一每次都进行枚举设备
-            if (Rtn != 0) throw new Exception("枚举设备失败:" + Rtn.ToString("x8"));
-
-            Rtn = CFSKFApi.SKF_ConnectDev(szNameList.ToString(), ref phDev);
-            if (Rtn != 0) throw new Exception("连接设备失败:" + Rtn.ToString("x8"));
-
-            Rtn = CFSKFApi.SKF_EnumApplication(phDev, szAppName, ref pulSizeApp);
-            if (Rtn != 0) throw new Exception("枚举应用失败:" + Rtn.ToString("x8"));
-            // SKF returns a list of NUL-separated names. Only the text before the first NUL is
-            // used, so the first application is always the one opened.
-            string szAppName_str = Regex.Split(Encoding.UTF8.GetString(szAppName), @"\0", RegexOptions.IgnoreCase)[0].ToString();
-
-            Rtn = CFSKFApi.SKF_OpenApplication(phDev, szAppName_str, ref phApplication);
-            if (Rtn != 0) throw new Exception("打开应用失败:" + Rtn.ToString("x8"));
-
-            //验证PIN一般都是用户的，测试证书一样是公安部USBKey测试证书的默认用户口令;
-            //手动验证一下，测试控件的时候需要手动边界输入框内容
-            StringBuilder userPIN = new StringBuilder(keyPin);
-            // Passed by reference; the key writes back the remaining retry count.
-            uint puiRetryCount = 10;
-            Rtn = CFSKFApi.SKF_VerifyPIN(phApplication, 1, userPIN, ref puiRetryCount);//0x9841:口令错误
-            if (Rtn != 0) throw new Exception("登录Upin失败:" + Rtn.ToString("x8"));
-            //取容器
-            byte[] szContainerName = new byte[1024];
-            // Same two-call pattern. The pulSize field is reused here as the in/out length for
-            // container names.
-            Rtn = CFSKFApi.SKF_EnumContainer(phApplication, null, ref this.pulSize);
-            if (Rtn != 0) throw new Exception("枚举容器失败:" + Rtn.ToString("x8"));
-            szContainerName = new byte[Convert.ToInt32(pulSize)];
-            Rtn = CFSKFApi.SKF_EnumContainer(phApplication, szContainerName, ref this.pulSize);
-            if (Rtn != 0) throw new Exception("枚举容器失败:" + Rtn.ToString("x8"));
-            // Only the first container name before the first NUL is opened.
-            string szContainerName_str = Regex.Split(Encoding.UTF8.GetString(szContainerName), @"\0", RegexOptions.IgnoreCase)[0].ToString();
-            StringBuilder getContainerName = new StringBuilder();
-            getContainerName.Append(szContainerName_str);
-            Rtn = CFSKFApi.SKF_OpenContainer(phApplication, getContainerName, ref phContainer);
-            if (Rtn != 0) throw new Exception("打开容器失败:" + Rtn.ToString("x8"));
-
-            //导出（签名）证书，挪到signMsg方法内，需传参证书
-            //服务单号8698335:用户签名suat get cert 接口传参boolean类型
-            bool bSignFlag = true;
-            byte[] pucCert = new byte[4096];
-            uint puiCertLen = 4096;
-            Rtn = CFSKFApi.SKF_ExportCertificate(phContainer, bSignFlag, pucCert, ref puiCertLen);
-            if (Rtn != 0) throw new Exception("导出证书:" + Rtn.ToString("x8"));
-
-            //PFX证书--byte数组--UTF-8编码格式的一维数组，参数为出参
-            byte[] pucPFX = new byte[puiCertLen];
-            // Only puiCertLen bytes are real certificate data. The rest of the 4096-byte buffer is
-            // dropped.
-            Array.Copy(pucCert, 0, pucPFX, 0, puiCertLen);
-            certbts = pucPFX;
-            string sPfx = Convert.ToBase64String(pucPFX);
-
-            //byte[]--Base64--X509Certificate2 证书数据作为签名时的杂凑算法初始化参数
-            X509Certificate2 signerCert = new X509Certificate2(pucPFX);
-            System.Console.WriteLine(signerCert);
-
-            // Passed by reference. The digest call overwrites it with the real hash length, and
-            // that length is what SKF_ECCSignData signs.
-            uint pulHashLen = 64;
-            // Passing 1 makes the hash include the container's public key and the user ID. It
-            // needs phContainer, so this call must stay after SKF_OpenContainer.
-            byte[] pHashData = GetBtsSM3(hashData, ref pulHashLen, 1);
-
-            //数字签名
-            Rtn = CFSKFApi.SKF_ECCSignData(phContainer, pHashData, pulHashLen, ref signedValue);
-
-            if (Rtn != 0)
+            try
             {
-                throw new Exception("SKF_ECCSignDataex:" + Rtn.ToString("x8"));
-            }
+                //枚举设备
+                Rtn = CFSKFApi.SKF_EnumDev(true, null, ref pulSize);//第一次返回szNameList的长度
+                if (Rtn != 0) throw new Exception("枚举设备失败:" + Rtn.ToString("x8"));
+                szNameList = new StringBuilder(Convert.ToInt32(pulSize));
+                Rtn = CFSKFApi.SKF_EnumDev(true, szNameList, ref pulSize);//统一每次都进行枚举设备
+                if (Rtn != 0) throw new Exception("枚举设备失败:" + Rtn.ToString("x8"));
 
-            return signedValue;
+                Rtn = CFSKFApi.SKF_ConnectDev(szNameList.ToString(), ref phDev);
+                if (Rtn != 0) throw new Exception("连接设备失败:" + Rtn.ToString("x8"));
+
+                Rtn = CFSKFApi.SKF_EnumApplication(phDev, szAppName, ref pulSizeApp);
+                if (Rtn != 0) throw new Exception("枚举应用失败:" + Rtn.ToString("x8"));
+                // SKF returns a list of NUL-separated names. Only the text before the first NUL is
+                // used, so the first application is always the one opened.
+                string szAppName_str = Regex.Split(Encoding.UTF8.GetString(szAppName), @"\0", RegexOptions.IgnoreCase)[0].ToString();
+
+                Rtn = CFSKFApi.SKF_OpenApplication(phDev, szAppName_str, ref phApplication);
+                if (Rtn != 0) throw new Exception("打开应用失败:" + Rtn.ToString("x8"));
+
+                //验证PIN一般都是用户的，测试证书一样是公安部USBKey测试证书的默认用户口令;
+                //手动验证一下，测试控件的时候需要手动边界输入框内容
+                StringBuilder userPIN = new StringBuilder(keyPin);
+                // Passed by reference; the key writes back the remaining retry count.
+                uint puiRetryCount = 10;
+                Rtn = CFSKFApi.SKF_VerifyPIN(phApplication, 1, userPIN, ref puiRetryCount);//0x9841:口令错误
+                if (Rtn != 0) throw new Exception("登录Upin失败:" + Rtn.ToString("x8"));
+                //取容器
+                byte[] szContainerName = new byte[1024];
+                // Same two-call pattern. The pulSize field is reused here as the in/out length for
+                // container names.
+                Rtn = CFSKFApi.SKF_EnumContainer(phApplication, null, ref this.pulSize);
+                if (Rtn != 0) throw new Exception("枚举容器失败:" + Rtn.ToString("x8"));
+                szContainerName = new byte[Convert.ToInt32(pulSize)];
+                Rtn = CFSKFApi.SKF_EnumContainer(phApplication, szContainerName, ref this.pulSize);
+                if (Rtn != 0) throw new Exception("枚举容器失败:" + Rtn.ToString("x8"));
+                // Only the first container name before the first NUL is opened.
+                string szContainerName_str = Regex.Split(Encoding.UTF8.GetString(szContainerName), @"\0", RegexOptions.IgnoreCase)[0].ToString();
+                StringBuilder getContainerName = new StringBuilder();
+                getContainerName.Append(szContainerName_str);
+                Rtn = CFSKFApi.SKF_OpenContainer(phApplication, getContainerName, ref phContainer);
+                if (Rtn != 0) throw new Exception("打开容器失败:" + Rtn.ToString("x8"));
+
+                //导出（签名）证书，挪到signMsg方法内，需传参证书
+                //服务单号8698335:用户签名suat get cert 接口传参boolean类型
+                bool bSignFlag = true;
+                byte[] pucCert = new byte[4096];
+                uint puiCertLen = 4096;
+                Rtn = CFSKFApi.SKF_ExportCertificate(phContainer, bSignFlag, pucCert, ref puiCertLen);
+                if (Rtn != 0) throw new Exception("导出证书:" + Rtn.ToString("x8"));
+
+                //PFX证书--byte数组--UTF-8编码格式的一维数组，参数为出参
+                byte[] pucPFX = new byte[puiCertLen];
+                // Only puiCertLen bytes are real certificate data. The rest of the 4096-byte buffer is
+                // dropped.
+                Array.Copy(pucCert, 0, pucPFX, 0, puiCertLen);
+                certbts = pucPFX;
+                string sPfx = Convert.ToBase64String(pucPFX);
+
+                //byte[]--Base64--X509Certificate2 证书数据作为签名时的杂凑算法初始化参数
+                X509Certificate2 signerCert = new X509Certificate2(pucPFX);
+                System.Console.WriteLine(signerCert);
+
+                // Passed by reference. The digest call overwrites it with the real hash length, and
+                // that length is what SKF_ECCSignData signs.
+                uint pulHashLen = 64;
+                // Passing 1 makes the hash include the container's public key and the user ID. It
+                // needs phContainer, so this call must stay after SKF_OpenContainer.
+                byte[] pHashData = GetBtsSM3(hashData, ref pulHashLen, 1);
+
+                //数字签名
+                Rtn = CFSKFApi.SKF_ECCSignData(phContainer, pHashData, pulHashLen, ref signedValue);
+
+                if (Rtn != 0)
+                {
+                    throw new Exception("SKF_ECCSignDataex:" + Rtn.ToString("x8"));
+                }
+
+                return signedValue;
+            }
+            finally
+            {
+                //关闭本次调用打开的句柄
+                if (phContainer != 0) { CFSKFApi.SKF_CloseContainer(phContainer); phContainer = 0; }
+                if (phApplication != 0) { CFSKFApi.SKF_CloseApplication(phApplication); phApplication = 0; }
+                if (phDev != 0) { CFSKFApi.SKF_DisConnectDev(phDev); phDev = 0; }
+            }
         }
 
         /// <summary>
