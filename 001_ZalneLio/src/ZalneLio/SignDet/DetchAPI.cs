@@ -129,10 +129,10 @@ namespace ZalneLio.SignDet
                 int successDIdx = 0;
                 int lDCount = dics.Count;
                 int lPage = 0;
-                // Page, X and Y are read from keys only while they still hold their starting
-                // values (0, -1, -1). In practice the first entry sets them for the whole batch.
-                // For example, with "1|100|200|a.docx" and "3|50|60|b.docx", both files are sealed
-                // on page 1 at (100, 200).
+                // Page, X and Y are reset to their starting values (0, -1, -1) for each entry and
+                // read from that entry's key. For example, with "1|100|200|a.docx" and
+                // "3|50|60|b.docx", a.docx is sealed on page 1 at (100, 200) and b.docx on page 3
+                // at (50, 60).
                 int lX = -1;
                 int lY = -1;
                 if (dics.Count <= 0)
@@ -145,6 +145,9 @@ namespace ZalneLio.SignDet
                     foreach (var dic in dics)
                     {
                         i++;
+                        lPage = 0;
+                        lX = -1;
+                        lY = -1;
                         // Keys must look like "page|x|y|path". A bare path, which
                         // Tool_GetOfficeDigestByPos stores when no digest was produced, makes
                         // index 3 throw; the outer catch turns that into false.
@@ -289,10 +292,9 @@ namespace ZalneLio.SignDet
                 string signret = SignOfficeDetach.GetOfficeDigest(stream.PdfOrOffpath);
                 if (!string.IsNullOrEmpty(signret))
                 {
-                    // The float coordinates are formatted with the current culture and parsed back
-                    // with Convert.ToInt32. A value of 100 passes, while 100.5 throws
-                    // FormatException there.
-                    dicetss.Add(stream.PageNo + "|" + stream.XPos + "|" + stream.YPos + "|" + stream.PdfOrOffpath, "||" + signret);
+                    // The float coordinates are rounded to whole numbers before they go into the
+                    // key, so Convert.ToInt32 can parse them back in any culture.
+                    dicetss.Add(stream.PageNo + "|" + Convert.ToInt32(stream.XPos) + "|" + Convert.ToInt32(stream.YPos) + "|" + stream.PdfOrOffpath, "||" + signret);
                 }
                 else
                 {
