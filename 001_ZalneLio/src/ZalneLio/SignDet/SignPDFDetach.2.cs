@@ -147,12 +147,12 @@ namespace ZalneLio.SignDet
                     map.Add(-5, "图片为空，无法继续操作");
                     return map;
                 }
-                if (devX < 0)
+                if (devX < 0 && devX != -1)
                 {
                     map.Add(-6, "X坐标不允许小于0");
                     return map;
                 }
-                if (devY < 0)
+                if (devY < 0 && devY != -1)
                 {
                     map.Add(-7, "Y坐标不允许小于0");
                     return map;
@@ -636,6 +636,7 @@ namespace ZalneLio.SignDet
             }
             PdfReader reader = null;
             System.IO.FileStream fout = null;
+            PdfStamper stamper = null;
             try
             {
                 AdobeSeal ad = new AdobeSeal();
@@ -643,7 +644,7 @@ namespace ZalneLio.SignDet
                 reader = new PdfReader(pdfstream);
                 fout = new FileStream(srcTmpPath, FileMode.Create);
                 UTCPdfSignatureAppearance appearance = null;
-                PdfStamper stamper = new AdobeSeal().CreateSignatureKW(reader, fout, '\0', null, true, out appearance);
+                stamper = new AdobeSeal().CreateSignatureKW(reader, fout, '\0', null, true, out appearance);
                 //设置地理位置，原因
                 AdobeSeal.utcappearance.Location = strLocation;
                 AdobeSeal.utcappearance.Reason = strReason;
@@ -756,6 +757,13 @@ namespace ZalneLio.SignDet
                 Pridevio.Entities.Globals.logger.Error("ep1:" + e);
                 return "-5";
             }
+            finally
+            {
+                try { stamper.Close(); } catch { }
+                try { fout.Close(); } catch { }
+                try { reader.Close(); } catch { }
+                try { SignPdfUtils.DeleteFile(srcTmpPath); } catch { }
+            }
         }
         /// <summary>
         /// 通过位置提取待签名数据
@@ -813,11 +821,12 @@ namespace ZalneLio.SignDet
             }
             PdfReader reader = null;
             System.IO.FileStream fout = null;
+            PdfStamper stamper = null;
             try
             {
                 reader = new PdfReader(pdfstream);
                 fout = new FileStream(srcTmpPath, FileMode.Create);
-                PdfStamper stamper = PdfStamper.CreateSignature(reader, fout, '\0', null, true);
+                stamper = PdfStamper.CreateSignature(reader, fout, '\0', null, true);
 
                 PdfSignatureAppearance appearance = stamper.SignatureAppearance;
                 //设置地理位置，原因
@@ -925,6 +934,13 @@ namespace ZalneLio.SignDet
             {
                 Pridevio.Entities.Globals.logger.Error("ep1:" + e);
                 return "-5";
+            }
+            finally
+            {
+                try { stamper.Close(); } catch { }
+                try { fout.Close(); } catch { }
+                try { reader.Close(); } catch { }
+                try { SignPdfUtils.DeleteFile(srcTmpPath); } catch { }
             }
         }
         #endregion
