@@ -841,6 +841,24 @@ namespace ZalneLio.SignDet
                 Globals.logger.Error("ep1:" + e);
                 return "-5";
             }
+            finally
+            {
+                try
+                {
+                    os.Close();
+                }
+                catch { }
+                try
+                {
+                    reader.Close();
+                }
+                catch { }
+                try
+                {
+                    SignPdfUtils.DeleteFile(tempsrcfile);
+                }
+                catch { }
+            }
         }
 
         /// <summary>
@@ -865,6 +883,7 @@ namespace ZalneLio.SignDet
                 imagestream = Convert.FromBase64String(UTCEnDe.RSADecrypt(Convert.ToBase64String(imagestream), PriveDor.Properties.Resources.test, "<password>", false));
             }
             FileStream os = null;
+            PdfReader reader = null;
             try
             {
                 tempfile = UTCFn.GetTempFileName("", ".utcling");
@@ -885,7 +904,7 @@ namespace ZalneLio.SignDet
             try
             {
                 /**读取PDF**/
-                PdfReader reader = new PdfReader(pdfstream);
+                reader = new PdfReader(pdfstream);
                 os = new FileStream(tempsrcfile, FileMode.Create);
                 PdfStamper stamper = new AdobeSeal().CreateSignatureKW(reader, os, '\0', null, true, out UTCPdfSignatureAppearance appearance);
 
@@ -1001,6 +1020,24 @@ namespace ZalneLio.SignDet
             {
                 Globals.logger.Error("ep1:" + e);
                 return "-5";
+            }
+            finally
+            {
+                try
+                {
+                    os.Close();
+                }
+                catch { }
+                try
+                {
+                    reader.Close();
+                }
+                catch { }
+                try
+                {
+                    SignPdfUtils.DeleteFile(tempsrcfile);
+                }
+                catch { }
             }
         }
         public SignPDFDetach(GetDigestFromDoc doc)
