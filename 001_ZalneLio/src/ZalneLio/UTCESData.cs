@@ -524,17 +524,17 @@ namespace ZalneLio
             // Print passwords, user ID, images and certificates are left out of the log.
             String keyLog="";
 			String tempChar="";
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_lSealFunction);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_lSealFunction);
 			keyLog +=tempChar;
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_lOption);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_lOption);
 			keyLog +=tempChar;
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_lEntityShow);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_lEntityShow);
 			keyLog +=tempChar;
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_lAllowViewMode);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_lAllowViewMode);
 			keyLog +=tempChar;
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_bLockInfo);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_bLockInfo);
 			keyLog +=tempChar;
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_bLockFile);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_bLockFile);
 			keyLog +=tempChar;
 
 			tempChar=m_sCodingString;
@@ -545,11 +545,11 @@ namespace ZalneLio
 			keyLog +=tempChar;
 			keyLog+="\r\n--LOG--\r\n";
 
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_bSealInvalidated?1:0);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_bSealInvalidated?1:0);
 			keyLog +=tempChar;
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_bInitSealInvalidated?1:0);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_bInitSealInvalidated?1:0);
 			keyLog +=tempChar;
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_bResealChanged?1:0);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_bResealChanged?1:0);
 			keyLog +=tempChar;
 				
 			keyLog +=m_sServer;
@@ -571,7 +571,7 @@ namespace ZalneLio
 			keyLog +=m_sLocation;
 			keyLog+="\r\n--LOG--\r\n";
 
-			tempChar=String.Format("%d\r\n--LOG--\r\n",m_dtUserTime);
+			tempChar=String.Format("{0}\r\n--LOG--\r\n",m_dtUserTime);
 			keyLog +=tempChar;
 			keyLog +="\r\n--LOGLINE--\r\n";
 
