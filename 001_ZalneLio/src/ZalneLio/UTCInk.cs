@@ -69,6 +69,7 @@ namespace ZalneLio
             }
 
             int maxX = 0, minY = 0, minX = 0, maxY = 0;
+            bool bFirstPoint = true;
             UTCInk.POINT tmpPoint = new POINT();
             for (int i = 0; i < nNumStrokes; i++)
             {
@@ -90,7 +91,7 @@ namespace ZalneLio
                     tmpPoint.y = ((UTCInk.POINT)(pStroke.m_pPoints[j])).y;
                     tmpPoint.x = tmpPoint.x * pStroke.m_nXExtent / 1000;
                     tmpPoint.y = tmpPoint.y * pStroke.m_nYExtent / 1000;
-                    if (maxX == 0)
+                    if (bFirstPoint)
                     {
                         maxX = tmpPoint.x;
                         minX = tmpPoint.x;
@@ -106,10 +107,11 @@ namespace ZalneLio
                             minX = tmpPoint.x;
                         }
                     }
-                    if (minY == 0)
+                    if (bFirstPoint)
                     {
                         minY = tmpPoint.y;
                         maxY = tmpPoint.y;
+                        bFirstPoint = false;
                     }
                     else
                     {
