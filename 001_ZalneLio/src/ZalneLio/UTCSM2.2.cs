@@ -605,6 +605,7 @@ namespace ZalneLio
         /// <returns></returns>
         internal byte[] SignMsgBySM2KeyCF(byte[] hashData, string keyPin)
         {
+            uint hDevCF = 0, hAppCF = 0, hConCF = 0;
             try
             {
                 #region 初始化设备
@@ -627,6 +628,7 @@ namespace ZalneLio
                 {
                     Globals.logger.Error("连接设备失败:" + Rtn.ToString("x8")); return null;
                 }
+                hDevCF = phDev;
                 #endregion
 
                 #region 初始化应用程序
@@ -644,6 +646,7 @@ namespace ZalneLio
                 {
                     Globals.logger.Error("打开应用失败:" + Rtn.ToString("x8")); return null;
                 }
+                hAppCF = phApplication;
 
                 //进行验证。
                 StringBuilder STR_USERPIN = new StringBuilder(keyPin);
@@ -685,6 +688,7 @@ namespace ZalneLio
                 {
                     Globals.logger.Error("打开容器失败:" + Rtn.ToString("x8")); return null;
                 }
+                hConCF = phContainer;
                 #endregion
 
                 #region 导出证书
@@ -784,6 +788,12 @@ namespace ZalneLio
             {
                 Globals.logger.Error(ex);
                 return null;
+            }
+            finally
+            {
+                if (hConCF != 0) SKF_.NET.CFSKFApi.SKF_CloseContainer(hConCF);
+                if (hAppCF != 0) SKF_.NET.CFSKFApi.SKF_CloseApplication(hAppCF);
+                if (hDevCF != 0) SKF_.NET.CFSKFApi.SKF_DisConnectDev(hDevCF);
             }
         }
 
