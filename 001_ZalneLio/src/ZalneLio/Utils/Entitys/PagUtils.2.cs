@@ -80,6 +80,10 @@ namespace ZalneLio.Utils.Entitys
                                         _result = EntityPackage("", tity.msgFrom, "digest");
                                     }
                                 }
+                                else
+                                {
+                                    _result = EntityPackage("sign fail", tity.msgFrom, "fail");
+                                }
                             }
                             else
                             {
@@ -233,8 +237,9 @@ namespace ZalneLio.Utils.Entitys
                         result = EntityPackage("no files to be sign", tity.msgFrom, "fail");
                     }
 
-                    // When both kinds are present, the Office result overwrites the PDF result, so
-                    // a PDF failure is hidden by an Office success.
+                    // When both kinds are present, the Office result is reported only if the PDF
+                    // merge succeeded, so a PDF failure is not hidden by an Office success.
+                    bool pdfSigned = true;
                     if (PDFDictionary.Count > 0)
                     {
                         if (det.Tool_GeneralFile(PDFDictionary))
@@ -243,12 +248,13 @@ namespace ZalneLio.Utils.Entitys
                         }
                         else
                         {
+                            pdfSigned = false;
                             result = EntityPackage("sign fail", tity.msgFrom, "fail");
                         }
                     }
                     if (OFFICEDictionary.Count > 0)
                     {
-                        if (det.Tool_GeneralOfficeFile(OFFICEDictionary))
+                        if (det.Tool_GeneralOfficeFile(OFFICEDictionary) && pdfSigned)
                         {
                             result = EntityPackage("sign success", tity.msgFrom, "success");
                         }
