@@ -198,9 +198,11 @@ namespace ZalneLio.Utils.Entitys
                     {
                         result = EntityPackage("no files to be sign", tity.msgFrom, UTPEConst.Fail);
                     }
+                    bool pdfok = true;
                     if (pdfs.Count > 0)
                     {
-                        if (dea.Tool_GeneralFile(pdfs))
+                        pdfok = dea.Tool_GeneralFile(pdfs);
+                        if (pdfok)
                         {
                             result = EntityPackage("sign success", tity.msgFrom, UTPEConst.Success);
                         }
@@ -209,10 +211,10 @@ namespace ZalneLio.Utils.Entitys
                             result = EntityPackage("sign fail", tity.msgFrom, UTPEConst.Fail);
                         }
                     }
-                    // When both groups exist, the office result replaces the PDF result.
+                    // When both groups exist, success is reported only if both succeed.
                     if (offices.Count > 0)
                     {
-                        if (dea.Tool_GeneralOfficeFile(offices))
+                        if (dea.Tool_GeneralOfficeFile(offices) && pdfok)
                         {
                             result = EntityPackage("sign success", tity.msgFrom, UTPEConst.Success);
                         }
