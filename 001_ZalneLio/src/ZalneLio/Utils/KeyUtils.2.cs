@@ -63,6 +63,10 @@ namespace ZalneLio.Utils
                 }
             }
             List<privedor.SealValue> sealValues = JsonUtil.Deserialize<List<privedor.SealValue>>(JsonUtil.Serialize(result.Result));
+            if (sealValues == null)
+            {
+                return string.Empty;
+            }
             string sealImage = string.Empty;
             foreach (privedor.SealValue sealValue in sealValues)
             {
