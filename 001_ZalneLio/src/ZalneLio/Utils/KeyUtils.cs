@@ -53,6 +53,10 @@ namespace ZalneLio.Utils
             {
                 r = new Pridevio.Cores.ZalneLio((Pridevio.Entities.UtcEnums.SealSignType)2).GetSealImageNoLogOut(keypin, slot);
             }
+            if (r == null)
+            {
+                return string.Empty;
+            }
 
             if (r.Code == "0")
             {
