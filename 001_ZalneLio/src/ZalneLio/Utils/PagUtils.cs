@@ -197,6 +197,7 @@ namespace ZalneLio.Utils
                     UTCFn.SplitDictionaryTo(new Dictionary<string, string>(finallist), out dicpdf, out dicofc);
 
                     DetchAPI det = new DetchAPI(FormList.QR_Sign.wc_DownloadProgressChanged);
+                    bool pdfOk = true;
                     if (dicpdf.Count <= 0 && dicofc.Count <= 0)
                     {
                         msg = PagUtils.EntityPackage("no files to be sign", tity.msgFrom, "fail");
@@ -209,12 +210,13 @@ namespace ZalneLio.Utils
                         }
                         else
                         {
+                            pdfOk = false;
                             msg = PagUtils.EntityPackage("sign fail", tity.msgFrom, "fail");
                         }
                     }
                     if (dicofc.Count > 0)
                     {
-                        if (det.Tool_GeneralOfficeFile(dicofc))
+                        if (det.Tool_GeneralOfficeFile(dicofc) && pdfOk)
                         {
                             msg = PagUtils.EntityPackage("sign success", tity.msgFrom, "getsealdatasuccess");
                         }
@@ -289,7 +291,7 @@ namespace ZalneLio.Utils
 
                     if (pdfStdFiles.Count <= 0 && officeFiles.Count <= 0)
                     {
-                        outstr = PagUtils.EntityPackage("no files to be sign", tity.msgFrom, "fail");
+                        return PagUtils.EntityPackage("no files to be sign", tity.msgFrom, "fail");
                     }
                     Dictionary<string, string> response = new Dictionary<string, string>();
                     SortedList<string, SortedList<string, string>> hash = new SortedList<string, SortedList<string, string>>();
@@ -308,7 +310,7 @@ namespace ZalneLio.Utils
                         }
                         else
                         {
-                            outstr = PagUtils.EntityPackage("", tity.msgFrom, "getsealdata");
+                            return PagUtils.EntityPackage("", tity.msgFrom, "getsealdata");
                         }
                     }
                     if (officeFiles.Count > 0)
@@ -323,7 +325,7 @@ namespace ZalneLio.Utils
                         }
                         else
                         {
-                            outstr = PagUtils.EntityPackage("", tity.msgFrom, "odigest");
+                            return PagUtils.EntityPackage("", tity.msgFrom, "odigest");
                         }
                     }
                     hash.Add("dig", split);
@@ -408,7 +410,7 @@ namespace ZalneLio.Utils
             {
                 EveryToSigEntity objs = UTCFn.ConvertToSig(new SortedList<string, string>(list));
                 FileInfo fileinfo = new FileInfo(objs.PdfOrOffpath);
-                if (fileinfo.Length <= 0)
+                if (!fileinfo.Exists || fileinfo.Length <= 0)
                 {
                     return false;
                 }
