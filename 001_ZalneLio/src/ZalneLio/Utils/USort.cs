@@ -17,7 +17,7 @@ namespace ZalneLio.Utils
 
         /// <summary>
         /// Collects the digits from the end of the string backwards. A string with no trailing
-        /// digits makes Convert.ToInt32("") throw, and so does a number too large for int.
+        /// digits counts as 0, and a number too large for int counts as int.MaxValue.
         /// </summary>
         private int Getnum(string s)
         {
@@ -34,7 +34,12 @@ namespace ZalneLio.Utils
                     break;
                 }
             }
-            return Convert.ToInt32(str);
+            int num;
+            if (!int.TryParse(str, out num))
+            {
+                num = str.Length == 0 ? 0 : int.MaxValue;
+            }
+            return num;
         }
     }
 }
