@@ -70,6 +70,7 @@ namespace ZalneLio
             if (comboBox1.Text.Contains("默认"))
             {
                 sealID = "11";
+                sealbase64Str = "";
                 return;
             }
             if (string.IsNullOrEmpty(textBox1.Text))
