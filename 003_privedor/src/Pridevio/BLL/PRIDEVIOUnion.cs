@@ -225,7 +225,7 @@ namespace Pridevio.BLL
                     // success.
                     if(!bSameSN)
                     {
-                        pridevioResult = uTCert.SetCert(certInfo, cspName, keyAlgorithm, keyLength, containerName, certType,keyPin).ToFormatRet();
+                        pridevioResult = uTCert.SetCert(certInfo, cspName, keyAlgorithm, keyLength, containerName, certType, isSetPin == 1 ? newPin : keyPin).ToFormatRet();
                         if (pridevioResult.Code != "0")
                         {
                             return pridevioResult;
