@@ -807,9 +807,12 @@ namespace Pridevio.BLL
             }
             finally
             {
-                // Nothing here logs out or disposes the library. If _slot was null and the method
-                // left before the fallback above, the shared field is set to null.
-                privedor.Service._selectedSlot = _slot;
+                // Nothing here logs out or disposes the library. If _slot is still null, the shared
+                // field keeps its current slot.
+                if (_slot != null)
+                {
+                    privedor.Service._selectedSlot = _slot;
+                }
             }
 
         }
