@@ -69,7 +69,7 @@ namespace Pridevio.Cores
                 #region CSP接口方式
                 PriveDor.Utils.CSP.CryptAcquireContext(ref phProv, pszContainer, pszProvider, (uint)dwProvType, dwFlags);
                 StringBuilder pszPin = new StringBuilder(pin);
-                if (!PriveDor.Utils.CSP.CryptSetProvParam(phProv, (uint)CSP_PROV.PP_KEYEXCHANGE_PIN, pszPin, dwFlags))
+                if (!PriveDor.Utils.CSP.CryptSetProvParam(phProv, (uint)CSP_PROV.PP_KEYEXCHANGE_PIN, pszPin, 0))
                 {
                     string msg = PriveDor.Utils.CSP.GetSysErrMsg();
                     return UTConvert.ToErrRet(Entities.UtcErrs.ErrCode.E0x03000031, msg).ToFormatRet();
