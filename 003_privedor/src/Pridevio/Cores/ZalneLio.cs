@@ -1086,6 +1086,7 @@ namespace Pridevio.Cores
                             continue;
                         }
 
+                        objectContent = null;
                         try
                         {
                             // Export goes through Service._selectedSlot while the object list came
@@ -1280,6 +1281,7 @@ namespace Pridevio.Cores
                             continue;
                         }
 
+                        objectContent = null;
                         try
                         {
                             Service._selectedSlot.ExportDataObject(item, out objectName, out objectContent);
