@@ -1281,14 +1281,14 @@ namespace PriveDor.BLL
                         logger.Error("无此参数" + ex);
                         sealSignType = Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr.ToString();
                     }
-                    // Here sealSignType is compared with the enum member names, not with their
-                    // integer values as in SetLicCertSeal. The text "NoEncSealStr" matches, while
-                    // a digit string matches neither branch and leaves resultStr empty.
-                    if (sealSignType == Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr.ToString())
+                    // Here sealSignType is compared with the enum member names and also with their
+                    // integer values as in SetLicCertSeal. Text that matches neither branch leaves
+                    // resultStr empty.
+                    if (sealSignType == Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr.ToString() || sealSignType == ((int)Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr).ToString())
                     {
                         resultStr = alterLicCert.AlterLicSealCert(certInfo, cspName, keyAlgorithm, keyLength, containerName, certType, recordMap, dn, pin, startTime, endTime, sealInfos, Pridevio.Entities.UtcEnums.SealSignType.NoEncSealStr);
                     }
-                    else if (sealSignType == Pridevio.Entities.UtcEnums.SealSignType.EncSealStr.ToString())
+                    else if (sealSignType == Pridevio.Entities.UtcEnums.SealSignType.EncSealStr.ToString() || sealSignType == ((int)Pridevio.Entities.UtcEnums.SealSignType.EncSealStr).ToString())
                     {
                         resultStr = alterLicCert.AlterLicSealCert(certInfo, cspName, keyAlgorithm, keyLength, containerName, certType, recordMap, dn, pin, startTime, endTime, sealInfos, Pridevio.Entities.UtcEnums.SealSignType.EncSealStr);
                     }
