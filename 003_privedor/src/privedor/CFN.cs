@@ -40,7 +40,7 @@ namespace PriveDor
                 Type type = assembly.GetType(className);
 
                 //获取方法
-                MethodInfo methodInfo = type.GetMethod(method,types);
+                MethodInfo methodInfo = types == null ? type.GetMethod(method) : type.GetMethod(method, types);
 
                 //实例化对象
                 object obj = Activator.CreateInstance(type);
