@@ -167,7 +167,7 @@ namespace PriveDor.Cores
                     string itemCKALabel = "";
                     itemCKALabel = item.CkaLabel;
                     logger.Info("CkaApplication:" + item.CkaApplication + "，CkaLabel：" + itemCKALabel);
-                    if (item == null || itemCKALabel == null || itemCKALabel.Equals("0\0") || itemCKALabel.Equals("0"))
+                    if (item == null || (itemCKALabel != null && (itemCKALabel.Equals("0\0") || itemCKALabel.Equals("0"))))
                     {
                         try
                         {
@@ -244,7 +244,7 @@ namespace PriveDor.Cores
                     // untouched.
                     if (!isExitSealParm)
                     {
-                        if (item == null || itemCKALabel == null || itemCKALabel.Equals("0\0") || itemCKALabel.Equals("0"))
+                        if (item == null || (itemCKALabel != null && (itemCKALabel.Equals("0\0") || itemCKALabel.Equals("0"))))
                         {
                             isExitSealParm = true;
                             try
@@ -276,7 +276,7 @@ namespace PriveDor.Cores
                                         // the call fails. Only the first matching row is removed
                                         // and the new entry is appended at the end, so an updated
                                         // seal moves to the last position.
-                                        if (row.SelectToken(pSealId).ToString().Contains(sealID))
+                                        if (row.SelectToken(pSealId).ToString().Equals(sealID))
                                         {
                                             rtn = UTCENUM.codeStr(UTCENUM.DES(ErrCode.E0x03000029));
                                             logger.Error(JsonConvert.SerializeObject(rtn));
