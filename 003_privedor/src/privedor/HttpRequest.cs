@@ -89,7 +89,11 @@ namespace PriveDor
             
             Stream stream = response.GetResponseStream();
 
-            Image img = Image.FromStream(stream);
+            MemoryStream memory = new MemoryStream();
+            stream.CopyTo(memory);
+            memory.Position = 0;
+
+            Image img = Image.FromStream(memory);
 
             stream.Close();
 
@@ -210,7 +214,10 @@ namespace PriveDor
                 {
                     using (Stream stream = response.GetResponseStream())
                     {
-                        return Image.FromStream(stream);
+                        MemoryStream memory = new MemoryStream();
+                        stream.CopyTo(memory);
+                        memory.Position = 0;
+                        return Image.FromStream(memory);
                     }
                     
                 }
