@@ -292,6 +292,7 @@ namespace privedor
                         catch (Exception ex1)
                         {
                             logger.Error(result + ",登录失败1" + ex1.ToString());
+                            throw new Exception(rt.Code + "UTCError" + rt.Message);
                         }
                     }
                 }
@@ -402,6 +403,14 @@ namespace privedor
             {
                 logger.Error("制作证书：" + ex.ToString());
                 return uTCServices.HandleException(ex, out rt);
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    LogOutFromSlot();
+                    DisposeLibrary();
+                }
             }
             try
             {
@@ -527,8 +536,8 @@ namespace privedor
                         {
                             DateTime dateT = new DateTime();
                             DateTime dateS = new DateTime();
-                            // dateT keeps the NotAfter of the first certificate whose subject
-                            // equals dn. Each later match sets dateS to the earlier of dateT and
+                            // dateT keeps the earliest NotAfter seen so far among certificates
+                            // whose subject equals dn. Each later match sets dateS to the earlier of dateT and
                             // its own NotAfter; an equal NotAfter leaves dateS unchanged. Example:
                             // first match expires at X and a later one at an earlier Y, so dateS
                             // becomes Y and the certificate expiring at Y is the one deleted.
@@ -559,6 +568,7 @@ namespace privedor
                                             else if (flagCert == 1)
                                             {
                                                 dateS = end;
+                                                dateT = end;
                                             }
                                         }
                                     }
