@@ -592,12 +592,11 @@ namespace privedor
                                 {
                                     foreach (JToken jo in sealParmArray.Children())
                                     {
-                                        // Matching is by substring, not equality: adding sealID
-                                        // "12" removes a stored entry whose sealID is "123". Every
+                                        // Matching is by equality of sealID. Every
                                         // stored entry must have a sealID field. Otherwise
                                         // SelectToken returns null, ToString throws and the call
                                         // ends in HandleException.
-                                        if (jo.SelectToken(strSealID).ToString().Contains(sealID))
+                                        if (jo.SelectToken(strSealID).ToString().Equals(sealID))
                                         {
                                             rs = TorbeRio.UTCENUM.codeStr(TorbeRio.UTCENUM.DES(TorbeRio.CODECLA.E0x03000029));
                                             logger.Error(JsonConvert.SerializeObject(rs));
@@ -704,7 +703,7 @@ namespace privedor
             Pridevio.Utils.PRIDEVIOServices u = new Pridevio.Utils.PRIDEVIOServices();
             try
             {
-                return SetSealParmWithOutLogOut(pin, sealID, sealType, sealName);
+                return UpdateSealParmWithOutLogOut(pin, sealID, sealType, sealName);
             }
             catch (Exception e)
             {
@@ -776,10 +775,9 @@ namespace privedor
                             {
                                 foreach (JToken jo in sealParmArray.Children())
                                 {
-                                    // Same substring rule as in AddSealParmWithOutLogOut: updating
-                                    // "12" replaces the first entry whose sealID contains "12",
-                                    // such as "123".
-                                    if (jo.SelectToken(strSealID).ToString().Contains(sealID))
+                                    // Same equality rule as in AddSealParmWithOutLogOut: updating
+                                    // "12" replaces the first entry whose sealID is "12".
+                                    if (jo.SelectToken(strSealID).ToString().Equals(sealID))
                                     {
                                         count++;
                                         sealParmArray.Remove(jo);
