@@ -107,13 +107,12 @@ namespace privedor
                             {
                                 foreach (JToken item in ((JToken)convertRst).Children())
                                 {
-                                    // The match uses Contains, not equality, so an entry whose
-                                    // sealID merely includes the given text is taken. For example,
-                                    // sealID "12" matches a stored "4123". Only the first such
+                                    // The match requires the stored sealID to equal the given
+                                    // text. Only the first such
                                     // entry is handled. An entry with no sealID key makes
                                     // SelectToken return null and ToString throw, and the catch
                                     // below reports that.
-                                    if (item.SelectToken(keyname).ToString().Contains(sealID))
+                                    if (item.SelectToken(keyname).ToString().Equals(sealID))
                                     {
 
                                         // When this is the only entry, the whole data object is
