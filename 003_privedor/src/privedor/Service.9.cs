@@ -551,7 +551,7 @@ namespace privedor{
           string str = pkcs11DataObjectInfo.CkaLabel;
           logger.Info("CkaApplication:" + pkcs11DataObjectInfo.CkaApplication + "，CkaLabel：" + str);
           flag1 = false;
-          if (str.Equals(sealID) || str.Equals(sealID + "\0"))
+          if (str != null && (str.Equals(sealID) || str.Equals(sealID + "\0")))
           {
             Service._selectedSlot.ExportDataObject(pkcs11DataObjectInfo, out s, out objectToArray);
             if (objectToArray == null)
@@ -648,7 +648,7 @@ namespace privedor{
           string s = "";
           string str = pkcs11DataObjectInfo.CkaLabel;
           logger.Info("CkaApplication:" + pkcs11DataObjectInfo.CkaApplication + "，CkaLabel：" + str);
-          if (str.Equals(sealID) || str.Equals(sealID + "\0"))
+          if (str != null && (str.Equals(sealID) || str.Equals(sealID + "\0")))
           {
             Service._selectedSlot.ExportDataObject(pkcs11DataObjectInfo, out s, out objectToArray);
             if (objectToArray == null)
