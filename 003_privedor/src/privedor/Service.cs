@@ -326,6 +326,7 @@ namespace privedor
                 }
                 try
                 {
+                    _selectedSlot = null;
                     List<Pkcs11Slot> sl = _selectedLibrary.Slots;
                     // A slot whose ReadTokenInfo throws or returns null is skipped. The loop stops
                     // at the first slot that yields token info, so later slots are never tried.
@@ -483,10 +484,9 @@ namespace privedor
                     JArray sealvaluelistarray = (JArray)JsonConvert.DeserializeObject(s["Result"].ToString());
                     foreach (var item in sealvaluelistarray.Children())
                     {
-                        // Contains makes this a substring match, and the loop does not break. With
-                        // ids "12" and "123" present, looking up "12" matches both, and the later
-                        // item's name is returned.
-                        if (item.SelectToken(sealIdJsonName).ToString().Contains(sealID))
+                        // Only an exact id match is taken, and the loop does not break, so with
+                        // duplicate ids the later item's name is returned.
+                        if (item.SelectToken(sealIdJsonName).ToString().Equals(sealID))
                         {
                             sealName = item.SelectToken(sealNameJsonName).ToString();
                         }
