@@ -171,7 +171,7 @@ namespace PriveDor.Skf.API
             {
                 case OID_RSA:
                     
-                    Console.WriteLine(cert.PrivateKey.ToString());
+                    Console.WriteLine(cert.HasPrivateKey ? cert.PrivateKey.ToString() : string.Empty);
                     Lm_SApi.Struct_RSAPRIVATEKEYBLOB priKey_RSA = GetRsaPrivateKey(cert, str);
                     rtn = Lm_SApi.SKF_ImportExtRSAKeyPair(peContainer, true, ref priKey_RSA);
                     break;
@@ -206,13 +206,14 @@ namespace PriveDor.Skf.API
                 using (var rsaCsp = (RSACryptoServiceProvider)cert.PrivateKey)
                 {
                     priKey.AlgID = 65536; //密钥算法标识（对称密码：SGD_SSF33，RSA：SGD_RSA）固定
-                    priKey.BitLen = 1024;//密钥的模数的实际位长度 RSA 亦为1024
+                    priKey.BitLen = (uint)rsaCsp.KeySize;//密钥的模数的实际位长度
 
                     RSAParameters privParam = rsaCsp.ExportParameters(true);
                     // RSAParameters fields are big-endian byte arrays and are passed into the blob
                     // as they come.
                     priKey.Modulus = privParam.Modulus; //公开密钥对的模数n
-                    byte[] publicExpponent = BitConverter.GetBytes(65537);
+                    byte[] publicExpponent = new byte[4];
+                    Array.Copy(privParam.Exponent, 0, publicExpponent, 4 - privParam.Exponent.Length, privParam.Exponent.Length);
                     priKey.PublicExponent = publicExpponent;//公开密钥对的公开指数e
                     priKey.PrivateExponent = privParam.D; //大整数
                     priKey.Prime1 = privParam.P; //大整数  素数p
@@ -597,7 +598,7 @@ namespace PriveDor.Skf.API
             uint ui32Offset = 0;
             byte[] texts = Utils.GetBytes(data);
             uint ui32Len = Convert.ToUInt32(texts.Length);
-            rtn = Lm_SApi.SKF_WriteFile(pDev, fiename, ui32Offset, texts, ui32Len);
+            rtn = Lm_SApi.SKF_WriteFile(pApp, fiename, ui32Offset, texts, ui32Len);
 
             return rtn;
         }
@@ -613,7 +614,7 @@ namespace PriveDor.Skf.API
             uint filelen = uint.Parse(fileLen.ToString());
             uint readrights = 16;
             uint writerights = 16;
-            rtn = Lm_SApi.SKF_CreateFile(pDev, fiename, filelen, readrights, writerights);
+            rtn = Lm_SApi.SKF_CreateFile(pApp, fiename, filelen, readrights, writerights);
 
             return rtn;
         }
@@ -682,6 +683,13 @@ namespace PriveDor.Skf.API
                 throw new Exception("电子钥匙未准备好，请稍后在试");
             }
         }
+        private uint ResetDev(uint status)
+        {
+            Lm_SApi.SKF_DisConnectDev(pDev);
+            pDev = 0;
+            SEntity.SKF_APP.phdev = 0;
+            return status;
+        }
         /// <summary>
         /// Connects to the first present device and opens its first application, publishing both
         /// handles to SEntity.SKF_APP.
@@ -712,19 +720,19 @@ namespace PriveDor.Skf.API
                     return rtn;
                 }
 
-                // The device handle is published before the application is opened, so it stays set
-                // even if a later step fails.
+                // The device handle is published before the application is opened; it is cleared
+                // again if enumerating or opening the application fails.
                 SEntity.SKF_APP.phdev = pDev;
 
                 //枚举应用
                 sDevNameSize = 512;
-                byte[] szAppName = new byte[32];
+                byte[] szAppName = new byte[512];
 
                 rtn = Lm_SApi.SKF_EnumApplication(pDev, szAppName, ref sDevNameSize);
 
                 if (rtn != MagicName.SAR_OK)
                 {
-                    return rtn;
+                    return ResetDev(rtn);
                 }
                 var enumnames = Utils.GetStringName(szAppName);
                 // A second entry longer than one character means more than one application name
@@ -745,7 +753,7 @@ namespace PriveDor.Skf.API
                 rtn = Lm_SApi.SKF_OpenApplication(pDev, apName, ref pApp);
                 if (rtn!=MagicName.SAR_OK)
                 {
-                    return rtn;
+                    return ResetDev(rtn);
                 }
                 SEntity.SKF_APP.ppapp = pApp;
 
@@ -805,9 +813,9 @@ namespace PriveDor.Skf.API
 
                 if (rtn != MagicName.SAR_OK)
                 {
-                    // As in the two-argument overload, pwframes is returned on failure, but this
-                    // overload never caches the PIN.
-                    return pwframes;
+                    // As in the two-argument overload, pwframes is returned on failure (rtn when it is
+                    // zero), but this overload never caches the PIN.
+                    return pwframes != 0 ? pwframes : rtn;
                 }
                 return rtn;
             }
@@ -846,8 +854,8 @@ namespace PriveDor.Skf.API
             if (rtn != MagicName.SAR_OK)
             {
                 // On a failed verification this returns the value SKF_VerifyPIN left in pwframes,
-                // not rtn; the status itself stays in rtn.
-                return pwframes;
+                // or rtn when that is zero; the status itself stays in rtn.
+                return pwframes != 0 ? pwframes : rtn;
             }
             // The PIN is cached in both shared places only after a successful verification; the
             // three-argument constructor reads UtcEUkey.KeyPin back when no PIN is passed.
