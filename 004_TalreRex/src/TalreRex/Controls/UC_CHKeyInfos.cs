@@ -141,7 +141,7 @@ namespace TalreRex.Controls
                         PridevioEUkey.KeyPin = keypin;
                         PridevioEUkey.p11slot = ks;
                         UC_KeyInfo.slot = ks;
-                        if (PridevioEUkey.Ware == null || PridevioEUkey.Ware.LibraryName == "")
+                        if (PridevioEUkey.Ware != null && PridevioEUkey.Ware.LibraryName == "")
                             PridevioEUkey.Ware.LibraryName = listLibrarys[0];
                         UC_LogInter ul = new UC_LogInter();
                         panel1.Controls.Clear();
