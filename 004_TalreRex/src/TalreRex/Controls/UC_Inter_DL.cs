@@ -460,7 +460,7 @@ namespace TalreRex.Controls
                     {
                         StartInfo =
                         {
-                            UseShellExecute = false,
+                            UseShellExecute = true,
                             FileName = fileName,
                             Arguments = " /wait /S /VERYSILENT /NORESTART",
                             CreateNoWindow = true,
@@ -480,9 +480,11 @@ namespace TalreRex.Controls
                 this.isInstalled = true;
                 this.DLPdf_label.Text = this.launchTxt;// "打开";
             }
-            catch
+            catch (Exception ex)
             {
-            	// do nothing.
+                Globals.logger.Error(ex);
+                this.isInstalling = false;
+                this.DLPdf_label.Text = this.installTxt;
             }
           
         }
