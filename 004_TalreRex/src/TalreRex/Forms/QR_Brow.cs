@@ -19,8 +19,8 @@ namespace TalreRex.Forms
     public class QR_Brow : Form
     {
         /// <summary>
-        /// Holds every navigated URL in order. It is only ever appended to, so earlier URLs are
-        /// scanned again on each load.
+        /// Holds the navigated URLs in order. It is cleared after each load's scan, so each URL is
+        /// scanned only once.
         /// </summary>
         List<string> addressList = new List<string>();
         private Login_APP app = null;
@@ -58,7 +58,7 @@ namespace TalreRex.Forms
 
 
         /// <summary>
-        /// Runs after every page load and rescans the whole address list from the start.
+        /// Runs after every page load and scans the addresses recorded since the previous load.
         /// </summary>
         private void wb_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
@@ -101,6 +101,7 @@ namespace TalreRex.Forms
                         }
                     }
                 }
+                addressList.Clear();
             }
         }
 
