@@ -154,18 +154,20 @@ namespace TalreRex.UEnvironment.Controls
                         {
                             // The button stays disabled during the last step, so the restart click
                             // does nothing until the run ends.
-                            cancle_button.Enabled = false;
+                            Invoke(new MethodInvoker(delegate() { cancle_button.Enabled = false; }));
                             off = new UC_CheckIng_Office();
                             MethodInvoker mi = new MethodInvoker(delegate() {
                                 Tool_ChangeCheckNum(off);
                             });
                             Invoke(mi);
                         }
-                        cancle_button.Text = "重新检测";
-                        checking_label.Text = "检测结束";
-                        pm_label.Text = "已发现" + PrNO + "项问题";
+                        Invoke(new MethodInvoker(delegate() {
+                            cancle_button.Text = "重新检测";
+                            checking_label.Text = "检测结束";
+                            pm_label.Text = "已发现" + PrNO + "项问题";
+                        }));
                         Thread.Sleep(500);//准备绑定事件时候时间太短结束会导致绑定不上，要缓一下
-                        cancle_button.Enabled = true;
+                        Invoke(new MethodInvoker(delegate() { cancle_button.Enabled = true; }));
 
                         break;
                     default:
@@ -174,10 +176,12 @@ namespace TalreRex.UEnvironment.Controls
             }
 
             //显示结果窗口
-            uf_end = new UF_End(PrNO);
             // ShowDialog blocks the worker thread until the dialog closes, so RunWorkerCompleted
             // fires only after that.
-            uf_end.ShowDialog();
+            Invoke(new MethodInvoker(delegate() {
+                uf_end = new UF_End(PrNO);
+                uf_end.ShowDialog(FindForm());
+            }));
         }
 
         /// <summary>
