@@ -407,7 +407,7 @@ namespace TalreRex.Utils
                         }
                         else
                         {
-                            return null;
+                            continue;
                         }
                     }
                 }
@@ -483,7 +483,7 @@ namespace TalreRex.Utils
             CKR ckr = (CKR)1000;
             List<string> certListEncodeBase64;
             slot = services.GetSelectedSlot(UC_KeyInfo.KeyPin, out ckr, out certListEncodeBase64);
-            Pridevio.Entities.Globals.logger.Error("已经获取到slot"+ slot.ToString());
+            Pridevio.Entities.Globals.logger.Error("已经获取到slot"+ slot);
             UC_KeyInfo.slot = slot;
             return slot;
         }
@@ -780,7 +780,7 @@ namespace TalreRex.Utils
                         UTCServices.LogoutSlot();
                         UTCServices.DisposeLibrary();
                         UTCServices utcser = new UTCServices();
-                        _selectedSlot = utcser.GetSelectedSlot(UC_KeyInfo.KeyPin);
+                        _selectedSlot = utcser.GetSelectedSlot(decryptMsg);
                         privedor.Service._selectedSlot = _selectedSlot;
                         _result = eutcse.GetSealImageNoLogOut(decryptMsg, _selectedSlot, false);
                     }
