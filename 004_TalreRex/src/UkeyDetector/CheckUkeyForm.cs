@@ -351,16 +351,17 @@ namespace ukeydetector
             {
                 PictureBox pic = new PictureBox();
 
-                indexkey = -1;
+                bool isselected = false;
                 if (selectedkey.Value != null && selectedkey.Key == item.Key && selectedkey.Value[0] == item.Value[0] && selectedkey.Value[1] == item.Value[1] && selectedkey.Value[2] == item.Value[2]
                     && selectedkey.Value[3] == item.Value[3] && selectedkey.Value[4] == item.Value[4] && selectedkey.Value[5] == item.Value[5] && selectedkey.Value[6] == item.Value[6]
                     && selectedkey.Value[7] == item.Value[7])
                 {
+                    isselected = true;
                     indexkey = index;
                 }
                 pic.Image = TalreRex.Properties.Resources.组_71_拷贝;
 
-                if (indexkey >= 0)
+                if (isselected)
                 {
                     pic.BackColor = Color.FromArgb(0, 200, 83);
                 }
