@@ -294,7 +294,10 @@ namespace UtcSelfVarious
                     return;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                tip_textBox.Text = ex.Message;
+            }
         }
 
         /// <summary>
