@@ -186,6 +186,7 @@ namespace NordaRio
 				}
 				//开始升级
 				Stream myStream=null;
+				xNodeMain = null; //每次检测都重新读取服务器列表
 
 				if (xNodeMain == null)
 				{
@@ -193,6 +194,7 @@ namespace NordaRio
 
 					XmlDocument update = new XmlDocument();
 					update.Load(myStream);
+					myStream.Close();
 				
 					xNodeMain = update.SelectSingleNode("Update");	//查找文件头
 				}
