@@ -47,6 +47,7 @@ namespace ZalneLio
         internal byte[] SignMsgBySM2KeyCF(byte[] hashData, string keyPin)
         {
             byte[] signResult = null;
+            uint hDevCF = 0, hAppCF = 0, hConCF = 0;
             try
             {               
                 Rtn = SKF_.NET.CFSKFApi.SKF_EnumDev(true, null, ref pulSize);
@@ -80,6 +81,7 @@ namespace ZalneLio
                     Globals.logger.Error("连接设备失败:" + Rtn.ToString("x8"));
                     return null;
                 }
+                hDevCF = phDev;
 
                 /*---------------------获取应用------------------------*/
 
@@ -100,6 +102,7 @@ namespace ZalneLio
                     Globals.logger.Error("打开应用失败:" + Rtn.ToString("x8"));
                     return null;
                 }
+                hAppCF = phApplication;
                 StringBuilder pin = new StringBuilder(keyPin);
                 // Passed by ref so the device may write to it; the value after the call is not
                 // read.
@@ -145,6 +148,7 @@ namespace ZalneLio
                     Globals.logger.Error("打开容器失败:" + Rtn.ToString("x8"));
                     return null;
                 }
+                hConCF = phContainer;
 
                 /*---------------------导出数字证------------------------*/
                 bool bSignFlag = true;
@@ -252,6 +256,12 @@ namespace ZalneLio
             {
                 Globals.logger.Error(ex);
                 signResult = null;
+            }
+            finally
+            {
+                if (hConCF != 0) SKF_.NET.CFSKFApi.SKF_CloseContainer(hConCF);
+                if (hAppCF != 0) SKF_.NET.CFSKFApi.SKF_CloseApplication(hAppCF);
+                if (hDevCF != 0) SKF_.NET.CFSKFApi.SKF_DisConnectDev(hDevCF);
             }
 
             return signResult;

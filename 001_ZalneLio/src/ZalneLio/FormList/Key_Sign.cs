@@ -301,7 +301,7 @@ namespace ZalneLio.FormList
             pwd_textBox.Font = new Font("黑体", 18F, FontStyle.Regular, GraphicsUnit.Pixel, ((byte)(134)));
             pwd_textBox.Location = new Point(60, 40);
             pwd_textBox.Margin = new Padding(60, 0, 60, 0);
-            pwd_textBox.Multiline = true;
+            pwd_textBox.Multiline = false;
             pwd_textBox.Name = "pwd_textBox";
             pwd_textBox.PasswordChar = '*';
             pwd_textBox.Size = new Size(200, 30);

@@ -131,12 +131,15 @@ namespace ZalneLio.SignDet
                 foreach (KeyValuePair<string, string> item in dics)
                 {
                     index++;
+                    nPage = 0;
+                    fx = -1;
+                    fy = -1;
                     // Keys are built as "page|x|y|path" by Tool_GetOfficeDigestByPos, so field 3
                     // is the file path; a key without three '|' throws here and the outer catch
                     // turns it into false.
                     string sSourceFile = item.Key.Split('|')[3];
-                    // Page and offsets are read from the first entry only; every later file is
-                    // sealed at that same page and position.
+                    // Page and offsets are reset above and read from each entry's own key, so
+                    // every file is sealed at its own page and position.
                     if (nPage == 0)
                     {
                         nPage = Convert.ToInt32(item.Key.Split('|')[0]);
@@ -344,8 +347,9 @@ namespace ZalneLio.SignDet
                 if (!string.IsNullOrEmpty(md))
                 {
                     // Same "page|x|y|path" key and "||" prefix as the static overload, with
-                    // placement taken from each file's own entry.
-                    retFilesAndMds.Add(enty.PageNo.ToString() + '|' + enty.XPos.ToString() + '|' + enty.YPos.ToString() + '|' + enty.PdfOrOffpath, ("||" + md));
+                    // placement taken from each file's own entry. The float coordinates are
+                    // rounded to whole numbers so Convert.ToInt32 can parse them back.
+                    retFilesAndMds.Add(enty.PageNo.ToString() + '|' + Convert.ToInt32(enty.XPos).ToString() + '|' + Convert.ToInt32(enty.YPos).ToString() + '|' + enty.PdfOrOffpath, ("||" + md));
                 }
                 else
                 {

@@ -181,12 +181,12 @@ namespace ZalneLio.SignDet
                 }
                 // devX, devY and pageNo are set only in position mode. Keyword mode leaves them at
                 // 0 and 1, so these checks pass for it.
-                if (devX < 0)
+                if (devX < 0 && devX != -1)
                 {
                     dict.Add(-6, "X坐标不允许小于0");
                     return dict;
                 }
-                if (devY < 0)
+                if (devY < 0 && devY != -1)
                 {
                     dict.Add(-7, "Y坐标不允许小于0");
                     return dict;

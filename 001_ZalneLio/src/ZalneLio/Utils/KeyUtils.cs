@@ -64,6 +64,10 @@ namespace ZalneLio.Utils
                     CacheUtil.Set(StaticKey.S_KeyID, keypin, 2);
             }
             List<SealValue> valueData = JsonUtil.Deserialize<List<SealValue>>(JsonUtil.Serialize(r.Result));
+            if (valueData == null)
+            {
+                return string.Empty;
+            }
 
             string sealstr = string.Empty;
             foreach (SealValue item in valueData)

@@ -302,7 +302,7 @@ namespace ZalneLio.Utils.Entitys
 
                     if (PDFAndOFFICE_PDF.Count <= 0 && PDFAndOFFICE_OFFICE.Count <= 0)
                     {
-                        result = EntityPackage("no files to be sign", tity.msgFrom, "fail");
+                        return EntityPackage("no files to be sign", tity.msgFrom, "fail");
                     }
                     //PDF
                     Dictionary<string, string> pdfDigestData = new Dictionary<string, string>();
@@ -425,8 +425,7 @@ namespace ZalneLio.Utils.Entitys
         }
 
         /// <summary>
-        /// Returns false on the first empty file. FileInfo.Length throws if the path does not
-        /// exist.
+        /// Returns false on the first missing or empty file.
         /// </summary>
         public static bool CheckFilesIsCorrect(List<SortedList<string, string>> lists)
         {
@@ -434,7 +433,7 @@ namespace ZalneLio.Utils.Entitys
             {
                 EveryToSigEntity etose = PRIDEVIOFn.ConvertToSig(new SortedList<string, string>(sConver));
                 FileInfo file = new FileInfo(etose.PdfOrOffpath);
-                if (file.Length <= 0)
+                if (!file.Exists || file.Length <= 0)
                 {
                     return false;
                 }

@@ -259,7 +259,7 @@ namespace ZalneLio.Utils.Entitys
                     UTCFn.SplitListTo(AllFiles, out pdfs, out offices);
                     if (pdfs.Count <= 0 && offices.Count <= 0)
                     {
-                        result = EntityPackage("no files to be sign", tity.msgFrom, UTPEConst.Fail);
+                        return EntityPackage("no files to be sign", tity.msgFrom, UTPEConst.Fail);
                     }
                     Dictionary<string, string> digs = new Dictionary<string, string>();
                     SortedList<string, string> pdfdigsort = new SortedList<string, string>();
@@ -384,14 +384,13 @@ namespace ZalneLio.Utils.Entitys
         //检测文件，看流在本地是否存在
         public static bool CheckFilesIsCorrect(List<SortedList<string, string>> lists)
         {
-            // Only the length is tested. FileInfo.Length throws for a missing file, so that case
-            // surfaces as an exception, not false. An empty list gives true.
+            // A missing or empty file gives false. An empty list gives true.
             foreach (SortedList<string, string> list in lists)
             {
                 EveryToSigEntity every = UTCFn.ConvertToSig(new SortedList<string, string>(list));
                 string path = every.PdfOrOffpath;
                 FileInfo file = new FileInfo(path);
-                if (file.Length <= 0)
+                if (!file.Exists || file.Length <= 0)
                 {
                     return false;
                 }

@@ -273,9 +273,10 @@ namespace ZalneLio.NetWorks.WebSocket.CallUtil
 
         private async void ContinousReceiveAsync(FormList.WS_Login wc, List<string> pdfstreams, string endex, string cerbase64)
         {
+            var socket = ws;
             try
             {
-                while (ws.State == WebSocketState.Open)
+                while (socket == ws && socket.State == WebSocketState.Open)
                 {
                     ArraySegment<byte> buffer = new ArraySegment<byte>(new byte[1024 * 1024]);
                     WebSocketReceiveResult result = new WebSocketReceiveResult(0, WebSocketMessageType.Binary, false);
@@ -284,7 +285,7 @@ namespace ZalneLio.NetWorks.WebSocket.CallUtil
                     List<byte[]> Message = new List<byte[]>();
                     while (!result.EndOfMessage)
                     {
-                        result = await ws.ReceiveAsync(buffer, CancellationToken.None);
+                        result = await socket.ReceiveAsync(buffer, CancellationToken.None);
                         Message.Add(buffer.Take(result.Count).ToArray());
 
                     }
@@ -298,7 +299,8 @@ namespace ZalneLio.NetWorks.WebSocket.CallUtil
 
                     byte[] msg = buffer.Array;
                     string str = Encoding.UTF8.GetString(msg);
-                    GetOnMsg(wc, "WebSocket Message", str, pdfstreams, endex, cerbase64);
+                    if (socket == ws)
+                        GetOnMsg(wc, "WebSocket Message", str, pdfstreams, endex, cerbase64);
                 }
             }
             catch
