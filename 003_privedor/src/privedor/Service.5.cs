@@ -782,7 +782,7 @@ namespace privedor
                         ckaLabel = x.CkaLabel;
                         // NULs are stripped before filtering, so "12\0" and "12" are treated
                         // alike.
-                        if (ckaLabel.Contains("\0"))
+                        if (ckaLabel != null && ckaLabel.Contains("\0"))
                         {
                             ckaLabel = ckaLabel.Replace("\0", "");
                         }
@@ -792,6 +792,7 @@ namespace privedor
                         if (x != null && ckaLabel != null && !ckaLabel.Equals("10\0") && !ckaLabel.Equals("10") &&  !ckaLabel.Equals("0\0") && !ckaLabel.Equals("0")  && ckaLabel.Length < 5)
                         {
                            
+                            xcontent = null;
                             try
                             {
 
@@ -1045,7 +1046,7 @@ namespace privedor
                         string ckaLabel = "";
 
                         ckaLabel = x.CkaLabel;
-                        if (ckaLabel.Contains("\0"))
+                        if (ckaLabel != null && ckaLabel.Contains("\0"))
                         {
                             ckaLabel = ckaLabel.Replace("\0", "");
                         }
@@ -1053,6 +1054,7 @@ namespace privedor
                         if (x != null && ckaLabel != null &&  !ckaLabel.Equals("10\0") && !ckaLabel.Equals("10") && !ckaLabel.Equals("0\0") && !ckaLabel.Equals("0") && ckaLabel.Length < 5)
                         {
                             
+                            xcontent = null;
                             try
                             {
                                 _selectedSlot.ExportDataObject(x, out name, out xcontent);

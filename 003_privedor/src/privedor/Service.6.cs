@@ -318,7 +318,7 @@ namespace privedor
                     logger.Info("CkaApplication:" + p11d.CkaApplication + "，CkaLabel：" + str);
                     // There is no break here: every object labelled "0" or "0\0" is deleted, so a
                     // reset also clears duplicates before the single new entry is written.
-                    if (p11d == null || str == null || str.Equals("0\0") || str.Equals("0"))
+                    if (p11d == null || (str != null && (str.Equals("0\0") || str.Equals("0"))))
                     {
                         try
                         {
@@ -410,7 +410,7 @@ namespace privedor
                     string str = "";
                     str = p11d.CkaLabel;
                     logger.Info("CkaApplication:" + p11d.CkaApplication + "，CkaLabel：" + str);
-                    if (p11d == null || str == null || str.Equals("0\0") || str.Equals("0"))
+                    if (p11d == null || (str != null && (str.Equals("0\0") || str.Equals("0"))))
                     {
                         string utcValue = null;
                         byte[] utcValueB = null;
@@ -467,7 +467,7 @@ namespace privedor
                     string str = "";
                     str = p11d.CkaLabel;
                     logger.Info("CkaApplication:" + p11d.CkaApplication + "，CkaLabel：" + str);
-                    if (p11d == null || str == null || str.Equals("0\0") || str.Equals("0"))
+                    if (p11d == null || (str != null && (str.Equals("0\0") || str.Equals("0"))))
                     {
                         string utcValue = null;
                         byte[] utcValueB = null;
@@ -569,7 +569,7 @@ namespace privedor
                     // && binds tighter than ||, so any object labelled "0" or "0\0" matches
                     // regardless of isSealParmCon. Both the plain label and the form with a
                     // trailing NUL are accepted.
-                    if (isSealParmCon && p11d == null || (str == null || str.Equals("0\0") || str.Equals("0")))
+                    if (isSealParmCon && p11d == null || (str != null && (str.Equals("0\0") || str.Equals("0"))))
                     {
                         isSealParmCon = true;
                         try
@@ -758,7 +758,7 @@ namespace privedor
                     string str = "";
                     str = p11d.CkaLabel;
                     logger.Info("CkaApplication:" + p11d.CkaApplication + "，CkaLabel：" + str);
-                    if (isSealParmCon && p11d == null || (str == null || str.Equals("0\0") || str.Equals("0")))
+                    if (isSealParmCon && p11d == null || (str != null && (str.Equals("0\0") || str.Equals("0"))))
                     {
                         isSealParmCon = true;
                         try

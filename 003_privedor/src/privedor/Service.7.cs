@@ -80,9 +80,9 @@ namespace privedor
                     label = obj.CkaLabel;
                     logger.Info("CkaApplication:" + obj.CkaApplication + "，CkaLabel：" + label);
                     // Because && binds tighter than ||, this reads as (isCreate && obj == null) ||
-                    // label == null || label is "0" with or without a trailing NUL. Every path
+                    // label is "0" with or without a trailing NUL. Every path
                     // inside returns, so only the first object that matches is ever processed.
-                    if (isCreate && obj == null || (label == null) || (label.Equals("0\0")) || (label.Equals("0")))
+                    if (isCreate && obj == null || (label != null && ((label.Equals("0\0")) || (label.Equals("0")))))
                     {
                         isCreate = true;
                         try

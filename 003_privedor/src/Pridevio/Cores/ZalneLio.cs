@@ -968,7 +968,7 @@ namespace Pridevio.Cores
         {
             // Returns Result true as soon as any data object is labelled "11" or "12" after NULs
             // are removed. Returns false when none is, including when the key has no data objects.
-            // A null label throws and comes back as E0x03000030.
+            // A data object without a label is skipped.
             List<Pkcs11DataObjectInfo> p11doi = null;
             Pkcs11TokenInfo p11ti = null;
             PridevioResult ur = new PridevioResult();
@@ -994,6 +994,7 @@ namespace Pridevio.Cores
                 {
                     string cka = "";
                     cka = single.CkaLabel;
+                    if (cka == null) continue;
                     if (cka.Contains("\0"))
                     {
                         cka = cka.Replace("\0", "");
@@ -1375,13 +1376,14 @@ namespace Pridevio.Cores
                 {
                     string cka = "";
                     cka = item.CkaLabel;
-                    if (cka.Contains("\0"))
+                    if (cka != null && cka.Contains("\0"))
                     {
                         cka = cka.Replace("\0", "");
                     }
                     logger.Error("CkaApplication:" + item.CkaApplication + "，CkaLabel：" + cka);
                     if (null != item && null != cka && !cka.Equals("10\0") && !cka.Equals("10") && !cka.Equals("0\0") && !cka.Equals("0") && cka.Length < 5)
                     {
+                        objectContent = null;
                         try
                         {
                             Service._selectedSlot.ExportDataObject(item, out objectName, out objectContent);
@@ -1458,7 +1460,7 @@ namespace Pridevio.Cores
                     string cka = "";
                     cka = myp11doi.CkaLabel;
                     logger.Info("CkaApplication:" + myp11doi.CkaApplication + "，CkaLabel：" + cka);
-                    if (myp11doi == null || cka == null || cka.Equals("0\0") || cka.Equals("0"))
+                    if (myp11doi == null || (cka != null && (cka.Equals("0\0") || cka.Equals("0"))))
                     {
                         string objectName = null;
                         byte[] objectContent = null;
