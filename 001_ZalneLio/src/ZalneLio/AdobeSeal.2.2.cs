@@ -94,7 +94,7 @@ namespace ZalneLio
                 X509Certificate[] chain = new X509Certificate[] { paser.ReadCertificate(_x509Certificate.RawData) };
 
                 fout = new FileStream(tempFile, FileMode.Create);
-                IExternalSignature signature = new X509Certificate2Signature(_x509Certificate, "SHA-1");
+                IExternalSignature signature = new X509Certificate2Signature(_x509Certificate, "SHA-256");
                 UTCPdfSignatureAppearance utcPdfSignatureAppearance
                  = UTCPdfStamper.CreateSignature(pdfReader, fout, '\0', null, true).SignatureAppearance;
                 utcPdfSignatureAppearance.Reason = reason;
@@ -155,7 +155,7 @@ namespace ZalneLio
             }
             catch (Exception ex)
             {
-                return HandleException(ex, re);
+                Globals.logger.Error(ex.ToString());
             }
 
             return Newtonsoft.Json.JsonConvert.SerializeObject(re);
@@ -249,7 +249,7 @@ namespace ZalneLio
 
                 fout = new FileStream(tempFile, FileMode.Create);
 
-                IExternalSignature signature = new X509Certificate2Signature(_x509Certificate, "SHA-1");
+                IExternalSignature signature = new X509Certificate2Signature(_x509Certificate, "SHA-256");
                 UTCPdfSignatureAppearance utcPdfSignatureAppearance
                  = UTCPdfStamper.CreateSignature(pdfReader, fout, '\0', null, true).SignatureAppearance;
                 utcPdfSignatureAppearance.Reason = reason;
@@ -309,7 +309,7 @@ namespace ZalneLio
             }
             catch (Exception ex)
             {
-                return HandleException(ex, re);
+                Globals.logger.Error(ex.ToString());
             }
 
             return Newtonsoft.Json.JsonConvert.SerializeObject(re);
@@ -358,7 +358,7 @@ namespace ZalneLio
 
                 fout = new FileStream(tempFile, FileMode.OpenOrCreate);
 
-                IExternalSignature signature = new X509Certificate2Signature(_x509Certificate, "SHA-1");
+                IExternalSignature signature = new X509Certificate2Signature(_x509Certificate, "SHA-256");
                 UTCPdfSignatureAppearance utcPdfSignatureAppearance
                  = UTCPdfStamper.CreateSignature(pdfReader, fout, '\0', null, true).SignatureAppearance;
                 utcPdfSignatureAppearance.Reason = reason;
@@ -548,8 +548,8 @@ namespace ZalneLio
                             }
                             else
                             {
-                                //sha1
-                                IExternalSignature signature = new X509Certificate2Signature(cert, "SHA-1");
+                                //sha256
+                                IExternalSignature signature = new X509Certificate2Signature(cert, "SHA-256");
                                 UTCPdfSignatureAppearance.UTCSignDetached(utcPdfSignatureAppearance, signature, chain, null, null, null, 0, pdfReader, png, x, y, "");
                             }
                         }
@@ -639,7 +639,7 @@ namespace ZalneLio
                 IExternalSignature signature = null;
                 if (!isSmCert)
                 {
-                    signature = new X509Certificate2Signature(cert, "SHA-1");
+                    signature = new X509Certificate2Signature(cert, "SHA-256");
                 }
                 using (PdfReader pdfReader = new PdfReader(sourceFile))
                 {

@@ -63,7 +63,7 @@ namespace ZalneLio
                         }
                         else
                         {
-                            desName = f.Replace(".pdf", ".sig.pdf");
+                            desName = f + ".sig.pdf";
                         }
 
                     }
@@ -148,7 +148,7 @@ namespace ZalneLio
                 for (int i = 0; i < files.Count; i++)
                 {
                     string f = files[i];
-                    string desName = f.Replace(".pdf", ".sig.pdf");
+                    string desName = f.Contains(".pdf") ? f.Replace(".pdf", ".sig.pdf") : f + ".sig.pdf";
                     Return retmax = new Return();
                     try
                     {
@@ -536,8 +536,8 @@ namespace ZalneLio
                         }
                         else
                         {
-                            x = PageWidth - x;
-                            y = pageHeight - y;
+                            if (x != -1) x = PageWidth - x;
+                            if (y != -1) y = pageHeight - y;
                         }
                         
                     }

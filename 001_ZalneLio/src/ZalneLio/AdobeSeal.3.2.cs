@@ -392,7 +392,7 @@ namespace ZalneLio
             }
             catch (Exception e)
             {
-                return HandleException(e, ret);
+                Globals.logger.Error(e.ToString());
             }
             
             return JsonConvert.SerializeObject(ret);
@@ -639,6 +639,7 @@ namespace ZalneLio
 
                 // Unlike the file-path overload, the stamper and stream are not closed before the
                 // swap here.
+                pdfreader.Close();
                 UTCEnDe.ChangeFile(tmpPath, dest_file);
                 ret.Code = "0";
                 ret.Message = null;
@@ -682,7 +683,7 @@ namespace ZalneLio
             }
             catch (Exception e)
             {
-                return HandleException(e, ret);
+                Globals.logger.Error(e.ToString());
             }
 
             return JsonConvert.SerializeObject(ret);
@@ -785,9 +786,9 @@ namespace ZalneLio
                 for (int i = 0; i < files.Count; i++)
                 {
                     string item = files[i];
-                    // "x.pdf" becomes "x.sig.pdf" here. Names without a lowercase ".pdf" keep the
-                    // same path.
-                    string dest = item.Replace(".pdf", ".sig.pdf");
+                    // "x.pdf" becomes "x.sig.pdf" here. Names without a lowercase ".pdf" get
+                    // ".sig.pdf" appended.
+                    string dest = item.Contains(".pdf") ? item.Replace(".pdf", ".sig.pdf") : item + ".sig.pdf";
                     Return ret1 = new Return();
                     try
                     {

@@ -263,7 +263,7 @@ namespace ZalneLio
             catch (Exception ex)
             {
 
-                return HandleException(ex, ret);
+                Globals.logger.Error(ex.ToString());
             }
 
             Globals.logger.Error("结果：" + JsonConvert.SerializeObject(ret));

@@ -302,7 +302,7 @@ namespace ZalneLio
                 var chainPie = new X509Certificate[] { parser.ReadCertificate(cert.RawData) };
                 doFileStream = new FileStream(destFile, FileMode.Create);
 
-                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-1");
+                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-256");
                 doReader = new PdfReader(reSourceFile); // 目标文件是pdf的时候就执行pdf的盖章文件
 
                 UTCPdfSignatureAppearance appearance = null;
@@ -432,7 +432,7 @@ namespace ZalneLio
 
                 fout = new FileStream(destFile, FileMode.Create);
 
-                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-1");
+                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-256");
                 PdfReader reader = new PdfReader(reSourceFile);
                 PdfStamper stamper = PdfStamper.CreateSignature(reader, fout, '\0', null, true);
                 PdfSignatureAppearance appearance = stamper.SignatureAppearance;
@@ -782,7 +782,7 @@ namespace ZalneLio
                 }
                 else
                 {
-                    IExternalSignature pks = new X509Certificate2Signature(cert, DigestAlgorithms.Sha1);
+                    IExternalSignature pks = new X509Certificate2Signature(cert, DigestAlgorithms.Sha256);
                     MakeSignature.SignDetached(appearance, pks, chainPie, null, null, null, 0, CryptoStandard.Cms);
                 }
 

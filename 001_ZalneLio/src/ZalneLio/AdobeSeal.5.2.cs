@@ -950,6 +950,13 @@ namespace ZalneLio
                         }
 
                     }
+                    if (signPicBase64str.Equals(""))
+                    {
+                        returnValue.Code = "0x03000000";//设置印章出错
+                        returnValue.Message = "未找到指定印章";
+                        Globals.logger.Error(JsonConvert.SerializeObject(returnValue));
+                        return JsonConvert.SerializeObject(returnValue);
+                    }
                 }
                 catch (Exception e)
                 {

@@ -581,7 +581,7 @@ namespace ZalneLio
                 appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.DESCRIPTION;
                 image = Image.GetInstance(tfPic);
 
-                rect = pdfReader.GetPageSize(1);
+                rect = pdfReader.GetPageSizeWithRotation(page);
                 pageWidth = rect.Width;
                 pageHeight = rect.Height;
                 if (x < 1 && x != -1)
@@ -729,7 +729,7 @@ namespace ZalneLio
                 UTCEnDe.AndStrToPic(cert, image2, tempFileImageOut, tempPicFileName);//两张图片结合生成拼接后的公章图片
                 image = Image.GetInstance(tempPicFileName);
 
-                rect = pdfReader.GetPageSize(1);
+                rect = pdfReader.GetPageSizeWithRotation(page);
                 pageWidth = rect.Width;
                 pageHeight = rect.Height;
                 if (x < 1 && x != -1)

@@ -302,8 +302,8 @@ namespace ZalneLio
                 {
                 try
                 {
-                    // Failures from SignDetached are only logged here and never rethrown. The code
-                    // then goes on to replace the source file and returns "200".
+                    // Failures from SignDetached are logged and rethrown, so the outer catch
+                    // deletes the temporary file and returns the error.
                     MakeSignature.SignDetached(sap, pks, chain, null, null, null, 0, iTextSharp.text.pdf.security.CryptoStandard.Cms);
                     Globals.logger.Error("文件临时签署成功");
 
@@ -311,6 +311,7 @@ namespace ZalneLio
                 catch (Exception ex)
                 {
                     Globals.logger.Error(ex.ToString());
+                    throw;
                 }
                 }
                 finally
@@ -373,7 +374,7 @@ namespace ZalneLio
             {
 
                 // The cast requires a CSP-backed RSA key. Any other key type throws here, and that
-                // is reported as an error even though signing has already finished.
+                // is only logged, as signing has already finished.
                 RSACryptoServiceProvider cspParam = (RSACryptoServiceProvider)cert.PrivateKey;
                 if (cspParam != null)
                 {
@@ -383,7 +384,6 @@ namespace ZalneLio
             catch (Exception e)
             {
                 Globals.logger.Error(e.ToString());
-                return HandleException(e, r);
             }
 
 
@@ -463,7 +463,7 @@ namespace ZalneLio
                 sap.Location = "";
                 sap.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
                 image = iTextSharp.text.Image.GetInstance(imgpath);
-                pageSize = pdfReader.GetPageSize(1);
+                pageSize = pdfReader.GetPageSizeWithRotation(page);
                 page_width = pageSize.Width;
                 page_height = pageSize.Height;
                 if (x < 1 && x != -1)
@@ -533,7 +533,7 @@ namespace ZalneLio
             }
             catch (Exception e)
             {
-                return HandleException(e, r);
+                Globals.logger.Error(e.ToString());
             }
             return "200";
         }
@@ -610,7 +610,7 @@ namespace ZalneLio
                 sap.Location = "";
                 sap.SignatureRenderingMode = UTCPdfSignatureAppearance.RenderingMode.DESCRIPTION;
                 image = iTextSharp.text.Image.GetInstance(imgpath);
-                pageSize = pdfReader.GetPageSize(1);
+                pageSize = pdfReader.GetPageSizeWithRotation(page);
                 page_width = pageSize.Width;
                 page_height = pageSize.Height;
                 if (x < 1 && x != -1)
@@ -706,7 +706,7 @@ namespace ZalneLio
             }
             catch (Exception e)
             {
-                return HandleException(e, r);
+                Globals.logger.Error(e.ToString());
             }
             return "200";
         }
@@ -807,7 +807,7 @@ namespace ZalneLio
                 UTCEnDe.AndStrToPic(cert, imageOriginal, tempFileNameOut, tempFileNameStr);
 
                 image = iTextSharp.text.Image.GetInstance(tempFileNameStr);
-                pageSize = pdfReader.GetPageSize(1);
+                pageSize = pdfReader.GetPageSizeWithRotation(page);
                 page_width = pageSize.Width;
                 page_height = pageSize.Height;
 
@@ -1104,13 +1104,15 @@ namespace ZalneLio
  
 
             String tempFileName = Path.GetTempFileName();
+            PdfReader reader = null;
+            FileStream fs2 = null;
 
             try
             {
 
-                PdfReader reader = new PdfReader(filepath);
+                reader = new PdfReader(filepath);
 
-                FileStream fs2 = new FileStream(tempFileName, FileMode.Create);
+                fs2 = new FileStream(tempFileName, FileMode.Create);
 
 
                 // The stamper is opened in append mode (last argument true). Existing revisions
@@ -1216,6 +1218,8 @@ namespace ZalneLio
             catch (Exception ex)
             {
                 result = ex.Message + "||" + ex.Source + "||" + ex.StackTrace;
+                if (fs2 != null) fs2.Close();
+                if (reader != null) reader.Close();
 
                 File.Delete(tempFileName);
 

@@ -259,11 +259,11 @@ namespace ZalneLio
                     }
                 }
 
-                StreamReader processreader = new StreamReader(acroFields.ExtractRevision("Signature1"));
-                StreamWriter processwriter = new StreamWriter(fos);
-                processwriter.Write(processreader.ReadToEnd());
-                processwriter.Flush();
-                processwriter.Close();
+                Stream processreader = acroFields.ExtractRevision("Signature1");
+                fos.SetLength(0);
+                byte[] buf = new byte[8192]; int n;
+                while ((n = processreader.Read(buf, 0, buf.Length)) > 0) fos.Write(buf, 0, n);
+                fos.Flush();
                 processreader.Close();
                 fos.Close();
                 reader.Close();

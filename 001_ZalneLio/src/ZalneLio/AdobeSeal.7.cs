@@ -89,9 +89,9 @@ namespace ZalneLio
                 List<string> sealNames = new List<string>(afs.GetSignatureNames());
                 foreach (string name in sealNames)
                 {
-                    // The page argument is fixed at 2 and does not depend on name, so every pass
-                    // of the loop makes the same call and only the last result is kept in code.
-                    if (afs.RemoveFieldsFromPage(2))
+                    // Each pass removes the signature field with this name, and only the last
+                    // result is kept in code.
+                    if (afs.RemoveField(name))
                     {
                         code = "200";
                         deleteseal = "1";
@@ -108,7 +108,8 @@ namespace ZalneLio
                     // The extracted revision replaces what the stamper already wrote to the same
                     // stream; the stamper is never closed, so the temp file holds only the revision.
                     pdfCopy.SetLength(0);
-                    sr.CopyTo(pdfCopy);
+                    byte[] buf = new byte[8192]; int n;
+                    while ((n = sr.Read(buf, 0, buf.Length)) > 0) pdfCopy.Write(buf, 0, n);
                     pdfCopy.Flush();
                     sr.Close();
                 }
@@ -208,7 +209,8 @@ namespace ZalneLio
                     // everything added after it.
                     Stream sr = afs.ExtractRevision(latSecondSealName);
                     pdfCopy.SetLength(0);
-                    sr.CopyTo(pdfCopy);
+                    byte[] buf = new byte[8192]; int n;
+                    while ((n = sr.Read(buf, 0, buf.Length)) > 0) pdfCopy.Write(buf, 0, n);
                     pdfCopy.Flush();
                     sr.Close();
                     pdfCopy.Close();

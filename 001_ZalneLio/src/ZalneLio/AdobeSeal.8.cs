@@ -76,7 +76,7 @@ namespace ZalneLio
                             {
                                 string[] sss = PRIDEVIOEnDe.split(contents.ToString(), "UTCSIG", true);
                                 string verifyResult = new UTCCrypt.UTCCrypt().VerifyMsg(sss[1]);
-                                if (((Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(verifyResult))["Code"].ToString().Contains("0"))
+                                if (((Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(verifyResult))["Code"].ToString().Equals("0"))
                                 {
                                     valid = true;
                                 }
@@ -513,8 +513,8 @@ namespace ZalneLio
                 }
                 else
                 {
-                    x = pgwidth - x;
-                    y = pgheight - y;
+                    if (x != -1) x = pgwidth - x;
+                    if (y != -1) y = pgheight - y;
                 }
             }
 

@@ -536,7 +536,7 @@ namespace ZalneLio
             }
             catch (Exception ex)
             {
-                return HandleException(ex, _return);
+                Globals.logger.Error(ex.ToString());
             }
 
             return Newtonsoft.Json.JsonConvert.SerializeObject(_return);
@@ -666,7 +666,7 @@ namespace ZalneLio
             }
             catch (Exception ex)
             {
-                return HandleException(ex, _return);
+                Globals.logger.Error(ex.ToString());
             }
 
             return Newtonsoft.Json.JsonConvert.SerializeObject(_return);
@@ -699,7 +699,7 @@ namespace ZalneLio
                 Org.BouncyCastle.X509.X509Certificate[] chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(cert.RawData) };
                 output = new FileStream(outPath, FileMode.Create);
 
-                iTextSharp.text.pdf.security.IExternalSignature external = new iTextSharp.text.pdf.security.X509Certificate2Signature(cert, "SHA-1");
+                iTextSharp.text.pdf.security.IExternalSignature external = new iTextSharp.text.pdf.security.X509Certificate2Signature(cert, "SHA-256");
                 iTextSharp.text.pdf.PdfReader reader = new iTextSharp.text.pdf.PdfReader(inputPath);
 
                 iTextSharp.text.pdf.PdfSignatureAppearance p7signatureAppearance = iTextSharp.text.pdf.PdfStamper.CreateSignature(reader, output, '\0', null, true).SignatureAppearance;
@@ -793,7 +793,7 @@ namespace ZalneLio
                 Org.BouncyCastle.X509.X509Certificate[] chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(cert.RawData) };
                 output = new FileStream(temppath, FileMode.Create);
 
-                iTextSharp.text.pdf.security.IExternalSignature external = new iTextSharp.text.pdf.security.X509Certificate2Signature(cert, "SHA-1");
+                iTextSharp.text.pdf.security.IExternalSignature external = new iTextSharp.text.pdf.security.X509Certificate2Signature(cert, "SHA-256");
                 reader = new iTextSharp.text.pdf.PdfReader(inputPath);
 
 
@@ -835,8 +835,6 @@ namespace ZalneLio
                 
 
                
-                iTextSharp.text.pdf.security.MakeSignature.SignDetached(p7signatureAppearance, external, chain, null, null, null, 0,
-                    iTextSharp.text.pdf.security.CryptoStandard.Cms);
 
                 //自定义签名容器
                 iTextSharp.text.pdf.security.MakeSignature.SignExternalContainer(p7signatureAppearance, p, 8192);

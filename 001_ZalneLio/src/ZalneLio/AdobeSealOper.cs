@@ -215,8 +215,8 @@ namespace ZalneLio
                 //2. Sign the PDF
                 fs = new FileStream(dest, FileMode.Create);
 
-                //c#默认SHA256摘要算法，Java默认SHA1，复杂度增加，此处要指定摘要算法为SHA1
-                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-1");
+                //c#默认SHA256摘要算法，Java默认SHA1，此处指定摘要算法为SHA256
+                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-256");
 
                 PdfReader reader = new PdfReader(src);
                 PdfStamper stamper = PdfStamper.CreateSignature(reader, fs, '\0', null, true);
@@ -330,8 +330,8 @@ namespace ZalneLio
                 //2. Sign the PDF
                 fs = new FileStream(dest, FileMode.Create);
 
-                //c#默认SHA256摘要算法，Java默认SHA1，复杂度增加，此处要指定摘要算法为SHA1
-                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-1");
+                //c#默认SHA256摘要算法，Java默认SHA1，此处指定摘要算法为SHA256
+                IExternalSignature pks = new X509Certificate2Signature(cert, "SHA-256");
 
                 reader = new PdfReader(src);
                 stamper = PdfStamper.CreateSignature(reader, fs, '\0', null, true);
@@ -532,7 +532,7 @@ namespace ZalneLio
                 Org.BouncyCastle.X509.X509Certificate[] chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(signer.RawData) };
 
                 fs = new FileStream(tmpFilePath, FileMode.Create);
-                IExternalSignature pks = new X509Certificate2Signature(signer, "SHA-1");
+                IExternalSignature pks = new X509Certificate2Signature(signer, "SHA-256");
 
                 //打开签章的PDF文件
                 pdfReader = new PdfReader(sourcefile);
@@ -810,7 +810,7 @@ namespace ZalneLio
                 {
                     IExternalSignature pks = null;
                     if (!isGM)
-                        pks = new X509Certificate2Signature(cert, "SHA-1");
+                        pks = new X509Certificate2Signature(cert, "SHA-256");
 
                     using (pdfReader = new PdfReader(sourcefile))
                     {
@@ -1027,7 +1027,7 @@ namespace ZalneLio
                 Org.BouncyCastle.X509.X509Certificate[] chain = new Org.BouncyCastle.X509.X509Certificate[] { cp.ReadCertificate(signer.RawData) };
 
                 fs = new FileStream(tmpFilePath, FileMode.Create);
-                IExternalSignature pks = new X509Certificate2Signature(signer, "SHA-1");
+                IExternalSignature pks = new X509Certificate2Signature(signer, "SHA-256");
 
                 UTCPdfStamper stamper = UTCPdfStamper.CreateSignature(pdfReader, fs, '\0', null, true);
                 UTCPdfSignatureAppearance appearance = stamper.SignatureAppearance;
