@@ -106,6 +106,11 @@ namespace Security.Tests
             File.WriteAllBytes(tampered, Encoding.GetEncoding("ISO-8859-1").GetBytes(text));
             Assert.Equal("E0x05000006", (string)Json(seal.VerifySeal(tampered))["Code"]);
 
+            string rolledBack = NewPdf();
+            File.Copy(pdf, rolledBack, true);
+            Assert.Equal("0", (string)Json(seal.DeleteSigBySealID(rolledBack, "Signature2"))["Code"]);
+            Assert.Equal(new[] { "True" }, Valid(seal.VerifySeal(rolledBack)));
+
             Assert.False(seal.CheckSealNameIsLast(pdf, "Signature1"));
             Assert.Equal("300", seal.RemoveSealDetails(pdf, "Signature1"));
             Assert.Equal("200", seal.RemoveSealDetails(pdf, "Signature2"));
@@ -191,6 +196,10 @@ namespace Security.Tests
             Assert.Equal("0", (string)Json(seal.DoPdfStdSealByPfxAtPosFromServer(pdf, "http://127.0.0.1:18080", "test", "123456", 1, 1, 300, 300))["Code"]);
             Assert.Equal("E0x05000000", (string)Json(seal.DoPdfStdSealByPfxAtPosFromServer(pdf, "http://127.0.0.1:18080", "test", "wrong", 1, 1, 300, 300))["Code"]);
             Assert.Equal(new[] { "True" }, Valid(seal.VerifySeal(pdf)));
+            string byDefault = NewPdf();   // -1, -1: the default place, 300 from the right and 100 up
+            Assert.Equal("0", (string)Json(seal.DoPdfStdSealByPfxAtPosFromServer(byDefault, "http://127.0.0.1:18080", "test", "123456", 1, 1, -1, -1))["Code"]);
+            Assert.InRange(Widgets(byDefault, "Signature1")[1], 0, 595);
+            Assert.InRange(Widgets(byDefault, "Signature1")[2], 0, 842);
             Assert.Equal("Liceness is Invalid or Expired", (string)Json(seal.DoPdfStdSealByKeyAllPage(pdf, sealPng, Pin, Dn, "r", "l", 300, 300))["Message"]);
         }
     }
