@@ -1,6 +1,6 @@
 // Stand-in for the CFCA CryptoKit certificate-enrolment control (vendor COM interop assembly
 // Interop.CryptoKitLib.dll, class CryptoKitLib.CryptoAgentClass), written from its callers
-// (Pridevio/Utils/UTCWinApiAndComR.cs, privedor/Service.11.cs): only the members they call, doing the
+// (Pridevio/Utils/UTCWinApiAndComR.cs, privedor/Service.CFCA.cs): only the members they call, doing the
 // enrolment on the stand-in key, a PKCS#11 token. Mono's CurrentUser\My store stands in for the key's CSP.
 using System;
 using System.Collections.Generic;

@@ -438,7 +438,7 @@ namespace ZalneLio
             return JsonConvert.SerializeObject(new Return() { Code = "0", Result = results });
         }
 
-#if AdobeSeal_9_HOLDS_THESE // copy A of the members that AdobeSeal.9.cs holds
+#if AdobeSeal_HashSigning_HOLDS_THESE // copy A of the members that AdobeSeal.HashSigning.cs holds
         public string GetPdfStdSealDataByKey(string fileAbs, string pwd, string keyDn)
         {
             Globals.logger.Error("签章数据：" + fileAbs + "||dn:" + keyDn);

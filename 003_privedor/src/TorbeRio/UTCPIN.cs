@@ -1,7 +1,7 @@
 namespace TorbeRio
 {
 	/// <summary>
-	/// Empty: Service.2.cs imports it with "using static" and uses none of its members.
+	/// Empty: Service.CertRenewal.cs imports it with "using static" and uses none of its members.
 	/// </summary>
 	internal static class UTCPIN
 	{
