@@ -22,7 +22,7 @@ namespace Security.Tests
         {
             // The program's setting (its App.config): the tests run its code in this process.
             var config = new System.Xml.XmlDocument();
-            config.Load(Path.Combine(StandInKey.RepoRoot, "004_TalreRex", "src", "UtcSelfVarious", "App.config"));
+            config.Load(Path.Combine(StandInKey.RepoRoot, "UtcSelfVarious", "App.config"));
             UtcSelfVarious.Properties.Settings.Default.url = config.SelectSingleNode("//setting[@name='url']/value").InnerText;
             // NordaRio's update check, run earlier in this process, leaves its responses from the
             // same server open; the self-service calls must not wait for those connections.

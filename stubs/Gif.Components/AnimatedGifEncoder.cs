@@ -1,5 +1,5 @@
 // Stand-in for the outside library Gif.Components (AnimatedGifEncoder), written from its callers
-// (001 UTCInk): they add one frame and want it written as a GIF file with a transparent colour.
+// (ZalneLio.UTCInk): they add one frame and want it written as a GIF file with a transparent colour.
 // Only the members they call; the frame is encoded by System.Drawing's GIF encoder, and the transparent
 // colour is marked as GIF89a does it (a graphic control extension naming its palette entry): libgdiplus
 // writes the pixels of a MakeTransparent bitmap black.

@@ -1,6 +1,6 @@
 // Stand-in for Microsoft Excel's automation interface (Microsoft.Office.Interop.Excel): Excel is a host program these
 // machines lack, and Mono has no COM (CFn.GetUsableProgType("Excel") gives ApplicationClass). The members that
-// UTCOffice and PRIDEVIOPdfConvert call beyond those that 001_ZalneLio/src/Microsoft/Office/Core/mso.cs declares,
+// UTCOffice and PRIDEVIOPdfConvert call beyond those that Security/Microsoft/Office/Core/mso.cs declares,
 // and the classes behind both, over the .xlsx file itself (DocumentFormat.OpenXml): a sheet's cell texts (its used
 // range counted from A1); its pictures, written as absolute anchors with their alternative text and name and read
 // back; its protection (sheetProtection; the password is neither kept nor checked). A PDF page is a sheet.

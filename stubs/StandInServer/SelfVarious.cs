@@ -1,5 +1,5 @@
 // Stand-in for the vendor's key self-service ("bpc") endpoints that UtcSelfVarious calls. Not the
-// vendor's code: written from the client (004 UtcSelfVarious CHttpUtil). Encrypted calls carry
+// vendor's code: written from the client (UtcSelfVarious CHttpUtil). Encrypted calls carry
 // {ver, tsp, sig = MD5(ver + tsp + fields), body = RC4(JSON, MD5(secret + tsp))}; the secret is
 // the setting "SelfVariousSecret". Pending updates of a key are the file
 // <DataFolder>/selfvarious/<keyId>.json (a list of updates; "sealImg"/"signImg" name image files

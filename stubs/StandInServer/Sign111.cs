@@ -1,9 +1,9 @@
 // Stand-in for the vendor's "111" certificate server and its mobile getCert endpoint. Not the
-// vendor's code: written from the client (001 UTCFn.GetInfoFrom111Server, PRIDEVIO_InterFace's
+// vendor's code: written from the client (UTCFn.GetInfoFrom111Server, PRIDEVIO_InterFace's
 // getCert call). Both check the user and password against <DataFolder>/111/users.json
 // ({"user": "password"}) and hand out one PFX (password "<PFX_PASSWORD>", the client's literal)
 // that this server makes at start. The 111 call's Value and the secrets of its answer use the
-// client's cipher (003 PRIDEVIOEnDe.UTCEncryptString): 3DES-CBC/PKCS7, key = first 24 bytes of
+// client's cipher (PRIDEVIOEnDe.UTCEncryptString): 3DES-CBC/PKCS7, key = first 24 bytes of
 // SHA-256(UTCKEYTAG.utckey), a random 8-byte IV before the ciphertext, Base64. The seal and the
 // signature are 111/seal.png and 111/sign.png.
 using System.Security.Cryptography;

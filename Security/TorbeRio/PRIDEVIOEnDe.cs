@@ -14,7 +14,7 @@ namespace TorbeRio
 	/// The project's own data cipher plus the file, image and profile helpers around it. Callers
 	/// also name it UTCEnDe (a using alias in their files): the UTC* and PRIDEVIO* members are the
 	/// same operations under both halves of the rename. Every member is static but StitchImages,
-	/// which is why the class itself is not static (001 writes new UTCEnDe()).
+	/// which is why the class itself is not static (ZalneLio writes new UTCEnDe()).
 	///
 	/// Cipher: Triple DES in CBC mode with PKCS7 padding. The 24-byte key is the first 24 bytes of
 	/// the SHA-256 of the key string's UTF-8 bytes; a fresh 8-byte IV is put in front of the
