@@ -368,7 +368,7 @@ namespace ZalneLio
                 // This prevents the PIN session from staying open.
                 privedor.Service.LogOutFromSlot();
                 service.DisposeLibrary();
-                    sealScale = (float)0.75;
+                    sealScale = 0.75f;
                 }
             try
             {

@@ -303,8 +303,8 @@ namespace ZalneLio
 
                 // These two lines move the seal so the point lands at its horizontal center. For
                 // the 200x200, 0.75 example this gives x=222.5 and y=682.8.
-                x = x - (image.Width * sealScale / (float)2);
-                y = y + (image.Height * sealScale / (float)2);
+                x = x - (image.Width * sealScale / 2);
+                y = y + (image.Height * sealScale / 2);
                 // A page box need not start at 0,0, so its lower-left corner is added last.
                 x = x + rect.Left;
                 y = y + rect.Bottom;
@@ -485,8 +485,8 @@ namespace ZalneLio
                     }
                 }
 
-                x = x - (image.Width * sealScale / (float)2);
-                y = y + (image.Height * sealScale / (float)2);
+                x = x - (image.Width * sealScale / 2);
+                y = y + (image.Height * sealScale / 2);
                 x = x + rect.Left;
                 y = y + rect.Bottom;
 
@@ -606,15 +606,15 @@ namespace ZalneLio
                     }
                 }
 
-                x = x - (image.Width * sealScale / (float)2);
-                y = y + (image.Height * sealScale / (float)2);
+                x = x - (image.Width * sealScale / 2);
+                y = y + (image.Height * sealScale / 2);
                 x = x + rect.Left;
                 y = y + rect.Bottom;
 
                 // The box starts a tenth of the image size in and spans 80% of the unscaled image.
                 // For a 200x200 image that is x+20 to x+180, 160 points square, while the
                 // centering above used sealScale.
-                appearance.SetVisibleSignature(new Rectangle(x + (image.Width * 1 / (float)10), y + (image.Height * 1 / (float)10), x + (image.Width * 1 / (float)10) + (image.Width * 80 / (float)100), y + (image.Height * 1 / (float)10) + (image.Height * 80 / (float)100)), page, appearance.GetNewSigName());
+                appearance.SetVisibleSignature(new Rectangle(x + (image.Width * 1 / 10), y + (image.Height * 1 / 10), x + (image.Width * 1 / 10) + (image.Width * 80 / 100), y + (image.Height * 1 / 10) + (image.Height * 80 / 100)), page, appearance.GetNewSigName());
                 appearance.SignatureGraphic = image;
                 appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
                 appearance.SignDate = System.DateTime.Now;
@@ -754,14 +754,14 @@ namespace ZalneLio
                     }
                 }
 
-                x = x - (image.Width * sealScale / (float)2);
-                y = y + (image.Height * sealScale / (float)2);
+                x = x - (image.Width * sealScale / 2);
+                y = y + (image.Height * sealScale / 2);
                 x = x + rect.Left;
                 y = y + rect.Bottom;
 
                 // The box runs from a fortieth of the image size in to 95% of it. For a 200x200
                 // image that is x+5 to x+190, 185 points wide.
-                appearance.SetVisibleSignature(new Rectangle(x + (image.Width * 1 / (float)40), y + (image.Height * 1 / (float)40), x + (image.Width * 95 / (float)100), y + (image.Height * 95 / (float)100)), page, appearance.GetNewSigName());
+                appearance.SetVisibleSignature(new Rectangle(x + (image.Width * 1 / 40), y + (image.Height * 1 / 40), x + (image.Width * 95 / 100), y + (image.Height * 95 / 100)), page, appearance.GetNewSigName());
                 appearance.SignatureGraphic = image;
                 appearance.SignatureRenderingMode = PdfSignatureAppearance.RenderingMode.GRAPHIC;
                 appearance.SignDate = System.DateTime.Now;
@@ -927,8 +927,8 @@ namespace ZalneLio
                     }
                 }
 
-                x = x - (image.Width * sealScale / (float)2);
-                y = y + (image.Height * sealScale / (float)2);
+                x = x - (image.Width * sealScale / 2);
+                y = y + (image.Height * sealScale / 2);
                 x = x + rect.Left;
                 y = y + rect.Bottom;
 

@@ -51,7 +51,7 @@ namespace ZalneLio.Utils
             }
             if (slot != null)
             {
-                r = new Pridevio.Cores.ZalneLio((Pridevio.Entities.UtcEnums.SealSignType)2).GetSealImageNoLogOut(keypin, slot);
+                r = new Pridevio.Cores.ZalneLio(Pridevio.Entities.UtcEnums.SealSignType.UKey).GetSealImageNoLogOut(keypin, slot);
             }
             if (r == null)
             {
