@@ -731,19 +731,19 @@ namespace privedor
                 string keyType = lls[0];
                 if (keyType.Equals("ngp11v211.dll"))
                 {
-                    soPin = "rockey";
+                    soPin = global::PriveDor.Properties.Settings.Default.Ngp11v211SoPin;
                 }
                 else if (keyType.Equals("gm3000_pkcs11.dll"))
                 {
-                    soPin = "admin";
+                    soPin = global::PriveDor.Properties.Settings.Default.Gm3000SoPin;
                 }
                 else if (keyType.Equals("CFCA_UKEY_P11.dll"))
                 {
-                    soPin = "12345678";
+                    soPin = global::PriveDor.Properties.Settings.Default.CfcaUkeySoPin;
                 }
                 else if (keyType.Equals("GM3000NJYT_P11.dll"))
                 {
-                    soPin = "SO_PIN_PLACEHOLDER";
+                    soPin = global::PriveDor.Properties.Settings.Default.Gm3000NjytSoPin;
                 }
                 _selectedSlot = GetSlotWithoutLogin();
                 ret = _selectedSlot.Login(_soType, soPin);

@@ -66,16 +66,16 @@ namespace PriveDor.BLL
                 switch (warecode)
                 {
                     case "096E_0401":
-                        soPin = "rockey";
+                        soPin = global::PriveDor.Properties.Settings.Default.Ngp11v211SoPin;
                         break;
                     case "055C_E618":
-                        soPin = "admin";
+                        soPin = global::PriveDor.Properties.Settings.Default.Gm3000SoPin;
                         break;
                     case "287F_0084":
-                        soPin = "12345678";
+                        soPin = global::PriveDor.Properties.Settings.Default.CfcaUkeySoPin;
                         break;
                     case "055C_3430":
-                        soPin = "SO_PIN_PLACEHOLDER";
+                        soPin = global::PriveDor.Properties.Settings.Default.Gm3000NjytSoPin;
                         break;
                 }
 
