@@ -483,7 +483,13 @@ namespace ZalneLio.API
                 if ((iOnline == 1) && (Api.CheckPin() == false)) return UReturn.ToErrCode(CODECLA.E0x05100000);
                 //不进行pin验证
                 GBSign ses = new GBSign();
-                bool bres = ses.OES_Verify(GBUtil.Base64ToByte(puchSignValue));
+                // The signed value must be the one made for this document property, seal, method and time.
+                var seSign = Pridevio.GBS.Ses.V4.SeSign.GetInstance(GBUtil.Base64ToByte(puchSignValue));
+                var tbsSign = Pridevio.GBS.Ses.V4.TbsSign.GetInstance(seSign.ToSign);
+                bool bres = tbsSign.PropertyInfo.GetString() == puchDocProperty && tbsSign.TimeInfo.TimeString == puchSignDateTime
+                    && Org.BouncyCastle.Utilities.Arrays.AreEqual(tbsSign.Eseal.GetEncoded(), GBUtil.Base64ToByte(puchSealData))
+                    && GBUtil.ToCertAlgorithm(puchSignMethod) == GBUtil.ToCertAlgorithm(seSign.SignatureAlgId.Id)
+                    && ses.OES_Verify(GBUtil.Base64ToByte(puchSignValue));
                 return bres ? 0 : UReturn.ToErrCode(CODECLA.E0x05100006);
             }
             catch (Exception ex)
