@@ -176,7 +176,7 @@ namespace PriveDor.Skf.API
                     rtn = Lm_SApi.SKF_ImportExtRSAKeyPair(peContainer, true, ref priKey_RSA);
                     break;
                 case OID_ECC:
-                    Lm_SApi.Struct_ECCPRIVATEKEYBLOB priKey_ECC = GetECCPrivateKey();
+                    Lm_SApi.Struct_ECCPRIVATEKEYBLOB priKey_ECC = GetECCPrivateKey(certbase, pwd);
                     rtn = Lm_SApi.SKF_ImportExtECCKeyPair(peContainer, true, ref priKey_ECC);
                     break;
                 // For any other algorithm no key is imported, and rtn still holds the successful
@@ -226,20 +226,24 @@ namespace PriveDor.Skf.API
             return priKey;
         }
 
-        private static Lm_SApi.Struct_ECCPRIVATEKEYBLOB GetECCPrivateKey()
+        private static Lm_SApi.Struct_ECCPRIVATEKEYBLOB GetECCPrivateKey(string pfxFile, string pwd)
         {
             Lm_SApi.Struct_ECCPRIVATEKEYBLOB priKey = new Lm_SApi.Struct_ECCPRIVATEKEYBLOB();
             priKey.BitLen = 256;
-            byte[] priKeyData = new byte[] {
-                0x01,0x01,0x01,0x01,0x01,0x01,0x01,0x01,
-                0x01,0x01,0x01,0x01,0x01,0x01,0x01,0x01,
-                0x01,0x01,0x01,0x01,0x01,0x01,0x01,0x01,
-                0x01,0x01,0x01,0x01,0x01,0x01,0x01,0x01,
-                0x01,0x01,0x01,0x01,0x01,0x01,0x01,0x01,
-                0x01,0x01,0x01,0x01,0x01,0x01,0x01,0x01,
-                0x01,0x01,0x01,0x01,0x01,0x01,0x01,0x01,
-                0x01,0x01,0x01,0x01,0x01,0x01,0x01,0x01
-            };
+            // The certificate's own private key d, read from its PFX file and right-aligned in the
+            // 64-byte buffer. A certificate given as Base64 data has no key, and the buffer stays zero.
+            byte[] priKeyData = new byte[64];
+            if (System.IO.File.Exists(pfxFile))
+            {
+                var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+                using (var pfx = System.IO.File.OpenRead(pfxFile))
+                {
+                    store.Load(pfx, pwd.ToCharArray());
+                }
+                string alias = store.Aliases.Cast<string>().First(store.IsKeyEntry);
+                byte[] d = ((Org.BouncyCastle.Crypto.Parameters.ECPrivateKeyParameters)store.GetKey(alias).Key).D.ToByteArrayUnsigned();
+                Array.Copy(d, 0, priKeyData, priKeyData.Length - d.Length, d.Length);
+            }
             priKey.PrivateKey = priKeyData;
             return priKey;
         }
