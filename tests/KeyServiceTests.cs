@@ -91,6 +91,10 @@ namespace Security.Tests
             string cert = Convert.ToBase64String(Issue(request).GetEncoded());
             JObject set = key.Call("SetCertInfo", new { certInfo = cert, cspName = "FT3000 CSP", keyAlgorithm = "RSA", keyLength = "2048", containerName = parts[1], certType = "1", recordData = "{}" });
             Assert.Equal("0", (string)set["Code"]);
+            // With two certificates on the key, GetAllCertDNs lists each once.
+            var all = ((JArray)JObject.Parse(new privedor.Service().GetAllCertDNs())["Result"]).Select(c => (string)c["SerialNumber"]).ToList();
+            Assert.True(all.Count > 1);
+            Assert.Equal(all.Count, all.Distinct().Count());
 
             Assert.Equal("0", (string)key.Call("DelCertInfo", new { dn = testDn, pin = Pin })["Code"]);
             var left = ((JArray)key.Call("GetCertDn", "{}")["Result"]).Select(c => (string)c["SubjectName"]).ToList();

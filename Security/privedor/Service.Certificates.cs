@@ -558,7 +558,7 @@ namespace privedor
                 {
                     if (!CertUtil.AreX509CertRevoked(cert))
                     {
-                        dic.Clear();
+                        dic = new Dictionary<string, string>();
                         dic.Add("SerialNumber", cert.SerialNumber ?? "");
                         dic.Add("IssuerName", cert.IssuerName.Name ?? "");
                         dic.Add("SubjectName", cert.SubjectName.Name ?? "");
