@@ -152,6 +152,10 @@ namespace Security.Tests
             typeof(PDFViewer).GetField("isPlace", Private).SetValue(viewer, true);
             Point at = viewer.Renderer.PointFromPdf(new PdfPoint(0, new PointF(200, 300)));
             Call(viewer, "_AddPlacePicture", at, 90);
+            // While a run is busy, DoSealSign returns early (without the lock) and throws nothing.
+            PDFViewer.isSignBtnClick = true;
+            Call(viewer, "DoSealSign");
+            PDFViewer.isSignBtnClick = false;
             Call(viewer, "DoSealSign");
             Assert.Equal(1, added);
             Assert.Single(new AdobeSeal().GetSealNamesBySealPosition(pdf, 1, 200f / 595, 1 - 300f / 842));

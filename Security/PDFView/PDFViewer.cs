@@ -359,8 +359,9 @@ namespace PDFView
                     {
                         // The objloc lock is taken only while placements exist. The matching Exit
                         // calls are in the catch below and in DoSealSign's finally, and each is
-                        // guarded by a picPlaces count test. Monitor lets the same thread enter
-                        // again.
+                        // guarded by a picPlaces count test (DoSealSign's also by Monitor.IsEntered,
+                        // as its early returns come without the lock). Monitor lets the same thread
+                        // enter again.
                         System.Threading.Monitor.Enter(objloc);
                     } 
                     // A null or empty value is ignored and the current file stays open.
@@ -2313,7 +2314,7 @@ namespace PDFView
             {
                 DisposeVisibe();
                 _toolStrip.Enabled = true;
-                if (picPlaces.Count > 0)
+                if (picPlaces.Count > 0 && System.Threading.Monitor.IsEntered(objloc))
                 {
                     System.Threading.Monitor.Exit(objloc);
                 } 
