@@ -48,6 +48,11 @@ namespace Security.Tests
                 Assert.Equal(Org.BouncyCastle.Utilities.Encoders.Hex.ToHexString(Org.BouncyCastle.Security.DigestUtilities.CalculateDigest("SM3", signedBytes)), (string)envelope["Result"]);
                 Assert.Equal(SM2Cert.RawData, new X509Certificate2(dict.GetAsString(iTextSharp.text.pdf.PdfName.Contents).GetOriginalBytes()).RawData);
             }
+
+            // The straddle seal signs SM2 too, and a seal without a reason or location verifies.
+            string straddle = PdfSealTests.NewPdf();
+            Assert.Equal("0", (string)Json(seal.DoPdfStdSealByKeyQifengBase64(straddle, b64, Pin, SM2Cert, null, null, 300))["Code"]);
+            Assert.Equal(1, (int)Json(seal.VerifySM2Seal(straddle))["valid"]);
         }
     }
 

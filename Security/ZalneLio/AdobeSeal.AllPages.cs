@@ -655,6 +655,8 @@ namespace ZalneLio
 
                         if (!isSmCert)
                             UTCPdfSignatureAppearance.UTCSignDetachedQifeng(utcPdfSignatureAppearance, signature, chain, null, null, null, 0, CryptoStandard.Cms, null, pdfReader, sealsList, y);
+                        else
+                            UTCPdfSignatureAppearance.UTCSignDetachedQifeng(utcPdfSignatureAppearance, null, chain, null, null, null, 0, CryptoStandard.Cms, null, pdfReader, sealsList, y, keyPin);
                     }
                 }
                 pdfBytes = fout.ToArray();

@@ -91,9 +91,9 @@ namespace ZalneLio
                                 n++;
                                 continue;
                             }
-                            string location = sigDict.GetAsString(PdfName.Location).ToString();
-                            string reason = sigDict.GetAsString(PdfName.Reason).ToString();
-                            string signDate = sigDict.GetAsString(PdfName.M).ToString();
+                            string location = sigDict.GetAsString(PdfName.Location)?.ToString();
+                            string reason = sigDict.GetAsString(PdfName.Reason)?.ToString();
+                            string signDate = sigDict.GetAsString(PdfName.M)?.ToString();
                             dictionary = new Dictionary<string, string>();
                             dictionary.Add("result", valid.ToString());
                             dictionary.Add("location", location);

@@ -240,10 +240,11 @@ namespace iTextSharp.text.pdf
             Sign(sap, externalSignature, chain, crlList, ocspClient, tsaClient, estimatedSize, pin);
         }
 
-        /// <summary>Straddle seal: slice N of the image (Base64 PNG, keyed 1..N) at the right edge of page N, y from the page bottom.</summary>
+        /// <summary>Straddle seal: slice N of the image (Base64 PNG, keyed 1..N) at the right edge of page N, y from the page bottom;
+        /// without an external signature the key's SM2 signs with the pin.</summary>
         public static void UTCSignDetachedQifeng(UTCPdfSignatureAppearance sap, IExternalSignature externalSignature, ICollection<X509Certificate> chain,
             ICollection<ICrlClient> crlList, IOcspClient ocspClient, ITsaClient tsaClient, int estimatedSize, CryptoStandard sigtype,
-            object signaturePolicy, PdfReader reader, SortedList<int, string> slices, float y)
+            object signaturePolicy, PdfReader reader, SortedList<int, string> slices, float y, string pin = null)
         {
             sap.fieldName = sap.GetNewSigName();
             foreach (KeyValuePair<int, string> slice in slices)
@@ -254,7 +255,7 @@ namespace iTextSharp.text.pdf
                 sap.AddWidget(new Rectangle(page.Right - width, page.Bottom + y, page.Right, page.Bottom + y + height), slice.Key, image);
             }
             sap.SignatureRenderingMode = RenderingMode.GRAPHIC;
-            Sign(sap, externalSignature, chain, crlList, ocspClient, tsaClient, estimatedSize, null);
+            Sign(sap, externalSignature, chain, crlList, ocspClient, tsaClient, estimatedSize, pin);
         }
 
         /// <summary>Signs the field of SetVisibleSignatureKW, whose widgets all show the seal.</summary>
