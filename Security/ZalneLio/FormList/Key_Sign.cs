@@ -121,7 +121,8 @@ namespace ZalneLio.FormList
             if (string.IsNullOrEmpty(pwd_textBox.Text))
             {
                 tip_textBox.Text = "密码为空";
-                // Returning here still raises RunWorkerCompleted, which disposes the host window.
+                // Cancelled, so RunWorkerCompleted keeps the window open for the PIN to be entered.
+                e.Cancel = true;
                 return;
             }
 
@@ -168,8 +169,11 @@ namespace ZalneLio.FormList
                     Thread.Sleep(1000);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Globals.logger.Error(ex);
+                WS_Login.AllResult = string.Empty;
+                tip_textBox.Text = "操作失败";
             }
         }
 
@@ -181,6 +185,8 @@ namespace ZalneLio.FormList
 
         private void key_backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Cancelled)
+                return;
             try
             {
             }
@@ -193,7 +199,7 @@ namespace ZalneLio.FormList
                 // 停止线程
                 key_backgroundWorker.CancelAsync();
                 key_backgroundWorker.Dispose();
-                // The completed handler always closes the hosting window, even after an empty-PIN
+                // The completed handler closes the hosting window, except after an empty-PIN
                 // early return.
                 this.TopLevelControl.Dispose();
                 Thread.Sleep(1000);
