@@ -57,16 +57,18 @@ namespace Security.Tests
             return pair;
         }
 
-        // Opens file + endname with the recipient's key: its signed content must be the file and verify.
-        static void AssertEnveloped(string file, string endname, AsymmetricCipherKeyPair recipient)
+        // Opens file + endname (AES-128) with the recipient's key: its signed content must be the file and verify.
+        static CmsSignedData AssertEnveloped(string file, string endname, AsymmetricCipherKeyPair recipient)
         {
             var enveloped = new CmsEnvelopedData(File.ReadAllBytes(file + endname));
+            Assert.Equal(CmsEnvelopedGenerator.Aes128Cbc, enveloped.EncryptionAlgOid);
             var signed = new CmsSignedData(enveloped.GetRecipientInfos().GetRecipients().Cast<RecipientInformation>().Single().GetContent(recipient.Private));
             var content = new MemoryStream();
             signed.SignedContent.Write(content);
             Assert.Equal(File.ReadAllBytes(file), content.ToArray());
             foreach (SignerInformation signer in signed.GetSignerInfos().GetSigners())
                 Assert.True(signer.Verify(signed.GetCertificates().EnumerateMatches(signer.SignerID).First()));
+            return signed;
         }
 
         [Fact]
@@ -91,7 +93,7 @@ namespace Security.Tests
             AsymmetricCipherKeyPair recipient = Recipient(out string envCert);
             string toEnvelope = Pdf();
             Assert.Equal("0", (string)JObject.Parse(DetchAPI.SigEncSigFileByTerminal(new List<string> { toEnvelope }, "cert", ".p7e", envCert))["Code"]);
-            AssertEnveloped(toEnvelope, ".p7e", recipient);
+            Assert.Equal(CmsSignedGenerator.DigestSha256, AssertEnveloped(toEnvelope, ".p7e", recipient).GetSignerInfos().GetSigners().Cast<SignerInformation>().Single().DigestAlgOid);
         }
 
         // One round of the phone protocol: the PC's reply to a message of the given type and body.

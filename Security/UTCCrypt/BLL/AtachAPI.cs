@@ -20,13 +20,13 @@ namespace UTCCrypt.BLL
     }
 
     /// <summary>
-    /// Signed and enveloped files: each file's content in a CMS SignedData (SHA-1), that SignedData in
+    /// Signed and enveloped files: each file's content in a CMS SignedData, that SignedData in
     /// a CMS EnvelopedData to the given certificate, written (DER) to the file's name plus an ending.
     /// </summary>
     public static class AtachAPI
     {
-        /// <summary>The content-encryption algorithm of the envelope (RC4).</summary>
-        private const string EncOid = "1.2.840.113549.3.4";
+        /// <summary>The content-encryption algorithm of the envelope (AES-128-CBC).</summary>
+        private const string EncOid = "2.16.840.1.101.3.4.1.2";
 
         /// <summary>Files whose signature of the last GeneralFiles did not verify: path to its hash, to be signed again.</summary>
         public static Dictionary<string, string> dicSignOneStatic = new Dictionary<string, string>();

@@ -313,7 +313,7 @@ namespace ZalneLio.Utils
                 catch { }
                 foreach (string file in files)
                 {
-                    if (AtachAPI.GeneralFiles(file, file + endex, signer, base64, "1.3.14.3.2.26", "1.2.840.113549.3.4").Code == "0")
+                    if (AtachAPI.GeneralFiles(file, file + endex, signer, base64, "2.16.840.1.101.3.4.2.1", "2.16.840.1.101.3.4.1.2").Code == "0")
                         success++;
                 }
                 if (success + skip == files.Count)

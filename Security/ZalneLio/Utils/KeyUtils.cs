@@ -334,7 +334,7 @@ namespace ZalneLio.Utils
                 }
                 foreach (var item in files)
                 {
-                    var reinfo = AtachAPI.GeneralFiles(item, item + endex, user, base64, "1.3.14.3.2.26", "1.2.840.113549.3.4");
+                    var reinfo = AtachAPI.GeneralFiles(item, item + endex, user, base64, "2.16.840.1.101.3.4.2.1", "2.16.840.1.101.3.4.1.2");
 
                     if (reinfo.Code == "0") {
                         sealcount = sealcount + 1;
