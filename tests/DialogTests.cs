@@ -90,6 +90,15 @@ namespace Security.Tests
             Assert.Equal("0", (string)JObject.Parse(sealed2)["Code"]);
             Assert.True(Verifies(byPosition));
 
+            // WS_SIG's OK with the PIN seals its files at the page and position it was made with.
+            string bySigDialog = Pdf();
+            using (var dialog = new WS_SIG(new List<string> { bySigDialog }, 1, 300, 300, "r", "l"))
+            {
+                ((TextBox)typeof(WS_SIG).GetField("pwd_textBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = Pin;
+                typeof(WS_SIG).GetMethod("ok_button_Click", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { null, EventArgs.Empty });
+            }
+            Assert.True(Verifies(bySigDialog));
+
             AsymmetricCipherKeyPair recipient = Recipient(out string envCert);
             string toEnvelope = Pdf();
             Assert.Equal("0", (string)JObject.Parse(DetchAPI.SigEncSigFileByTerminal(new List<string> { toEnvelope }, "cert", ".p7e", envCert))["Code"]);

@@ -224,9 +224,11 @@ namespace ZalneLio.FormList
                 if (pagenumber > 0)
                 {
                     tip_textBox.Text = "签署中...";
+                    // Each file is sealed with the key's seal at the page, position, reason and location given.
+                    result = KeyUtils.SealByKey(pwd_textBox.Text, KeyUtils.GetSeal(pwd_textBox.Text), KeyUtils.GetCertDn(), pdfbytes.ConvertAll(f => new SortedList<string, string> {
+                        { "PdfOrOffpath", f }, { "PageNo", pagenumber.ToString() }, { "XPos", xpos.ToString() }, { "YPos", ypos.ToString() }, { "SignReason", strr }, { "SignLocation", strl } }));
                 }
-                // Only the encryption constructor sets both fields. Otherwise no key call is made
-                // and result stays false.
+                // Only the encryption constructor sets both fields.
                 if(!string.IsNullOrEmpty(encStrbase64)&&!string.IsNullOrEmpty(endex))
                 {
                     tip_textBox.Text = "加密提交中";
