@@ -191,6 +191,20 @@ namespace Security.Tests
             }
         }
 
+        // Another USB device pulled while the key stays: the key is still marked inserted, so pulling it later warns.
+        [Fact]
+        public void AnotherDevicesRemovalKeepsTheKeyMarkedInserted()
+        {
+            WS_Login.kcou.KeyNum = new ZalneLio.Utils.UTCDriver().GetUsbDevices().Count;
+            WS_Login.UC_KeyInfo.IsInsertKey = true;
+            var removal = Activator.CreateInstance(typeof(System.Management.EventArrivedEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new[] {
+                Activator.CreateInstance(typeof(System.Management.ManagementBaseObject), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { "__InstanceDeletionEvent", new Dictionary<string, object>() }, null) }, null);
+            var usb = new ZalneLio.Utils.USBEvent();
+            usb.UkeyPlugEvent += () => { };
+            typeof(ZalneLio.Utils.USBEvent).GetMethod("USBEventHandler", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(usb, new[] { null, removal });
+            Assert.True(WS_Login.UC_KeyInfo.IsInsertKey);
+        }
+
         // 码上签 then UKey签, as a user clicks them: the type and texts of the panel shown.
         static string Panel(WS_Login form)
         {

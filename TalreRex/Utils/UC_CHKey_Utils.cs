@@ -1253,6 +1253,9 @@ namespace TalreRex.Utils
                                 // differs from the count stored for the inserted key.
                                 if (_listKeys.Count != UC_KeyInfo.InsertCount)
                                 {
+                                    // Cleared only when the key itself went, so another device's
+                                    // removal leaves it marked and pulling the key later still warns.
+                                    UC_KeyInfo.IsInsertKey = false;
                                     System.Threading.Thread _thread = new System.Threading.Thread(new System.Threading.ThreadStart(PopKeyPlug));
                                     _thread.IsBackground = true;
                                     _thread.Start();
@@ -1265,8 +1268,6 @@ namespace TalreRex.Utils
 
                         }
                         #endregion
-                        // This is cleared whether or not the notice thread was started.
-                        UC_KeyInfo.IsInsertKey = false;
                     }
                     else
                     {

@@ -480,6 +480,7 @@ namespace ZalneLio.Utils
                                 List<KeyValuePair<String, Pkcs11Slot>> lis = driver.GetUsbDevices();
                                 if (lis.Count != ZalneLio.FormList.WS_Login.kcou.KeyNum)
                                 {
+                                    ZalneLio.FormList.WS_Login.UC_KeyInfo.IsInsertKey = false;
                                     Thread thrPopup = new Thread(new ThreadStart(PopKeyPlug));
                                     thrPopup.IsBackground = true;
                                     thrPopup.Start();
@@ -491,7 +492,6 @@ namespace ZalneLio.Utils
                                 Globals.logger.Error(ex);
                             }
                         }
-                        ZalneLio.FormList.WS_Login.UC_KeyInfo.IsInsertKey = false;
                     }
                     else
                     {

@@ -122,6 +122,9 @@ namespace ZalneLio.Utils
                                 // warning is shown.
                                 if (utcDriver.GetUsbDevices().Count != FormList.WS_Login.kcou.KeyNum)
                                 {
+                                    // Cleared only when the key itself went: another device's
+                                    // removal leaves it marked, so pulling the key later still warns.
+                                    FormList.WS_Login.UC_KeyInfo.IsInsertKey = false;
                                     // Shows the balloon tip on a background thread so the WMI
                                     // callback is not held inside the lock.
                                     Thread thread = new Thread(new ThreadStart(PopKeyPlug));
@@ -134,8 +137,6 @@ namespace ZalneLio.Utils
                                 Globals.logger.Error(ex);
                             }
                         }
-                        // Cleared on every removal event, whether or not a warning was shown.
-                        FormList.WS_Login.UC_KeyInfo.IsInsertKey = false;
                     }
                     else
                     {
