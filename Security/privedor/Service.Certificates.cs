@@ -626,6 +626,8 @@ namespace privedor
             if (xCerts.Count == 1)
                 return xCerts[0];
             xCerts = X509Certificate2UI.SelectFromCollection(xCerts, "选择数字证书", "", X509SelectionFlag.SingleSelection);
+            if (xCerts.Count <= 0)
+                return null;
             return xCerts[0];
         }
         public X509Certificate2Collection GetCertificateByp11s(List<string> keys =null)
