@@ -155,6 +155,7 @@ namespace Security.Tests
             // While a run is busy, DoSealSign returns early (without the lock) and throws nothing.
             PDFViewer.isSignBtnClick = true;
             Call(viewer, "DoSealSign");
+            Assert.True(viewer.Renderer.Enabled);   // the early return leaves the page usable
             PDFViewer.isSignBtnClick = false;
             Call(viewer, "DoSealSign");
             Assert.Equal(1, added);

@@ -2172,8 +2172,8 @@ namespace PDFView
         {
             #region 在线签署
 
-            // The toolbar stays disabled for the whole run. The outer finally re-enables it, also
-            // after the early returns inside the try.
+            // The toolbar and the page stay disabled for the whole run. The outer finally re-enables
+            // them, also after the early returns inside the try.
             _toolStrip.Enabled = false;
             sealSuccess = false;
             pdfRenderer1.Enabled = false;
@@ -2269,7 +2269,19 @@ namespace PDFView
                     }
                     catch (Exception ex)
                     {
+                        // A throw or an unreadable reply is a failure too, handled as above.
                         logger.Error(ex);
+                        SetToolStripStatusMsg(CFn.ConvertToVernacular(ex.Message));
+                        _RemoveAllPlacePicture();
+                        ResetForm();
+                        this.currentPageNubmer = Renderer.Page;
+                        using (FileStream stream = File.OpenRead(LocalFileName))
+                        {
+                            PdfDocument document1 = new PdfDocument(stream, null);
+                            Document = document1.Load(LocalFileName);
+                        }
+                        Renderer.Page = this.currentPageNubmer;
+                        return;
                     }
                 }
                 finally
@@ -2314,6 +2326,7 @@ namespace PDFView
             {
                 DisposeVisibe();
                 _toolStrip.Enabled = true;
+                pdfRenderer1.Enabled = true;
                 if (picPlaces.Count > 0 && System.Threading.Monitor.IsEntered(objloc))
                 {
                     System.Threading.Monitor.Exit(objloc);
