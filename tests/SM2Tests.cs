@@ -21,6 +21,21 @@ namespace Security.Tests
 
         static JObject Json(string s) => JObject.Parse(s);
 
+        // The CF driver's route (CFCA keys): a message shorter than a digest signs, is left as given, and verifies
+        // with the standard SM2 user ID.
+        [Fact]
+        public void TheCFDriverSignsAShortMessageWithTheStandardUserID()
+        {
+            byte[] message = System.Text.Encoding.UTF8.GetBytes("short message"), given = (byte[])message.Clone();
+            byte[] rs = new UTCSM2().SignMsgBySM2KeyCF(message, Pin);
+            Assert.Equal(given, message);
+            var sm2 = Org.BouncyCastle.Security.SignerUtilities.GetSigner("SM3withSM2");
+            sm2.Init(false, Org.BouncyCastle.Security.DotNetUtilities.FromX509Certificate(SM2Cert).GetPublicKey());
+            sm2.BlockUpdate(message, 0, message.Length);
+            Assert.True(sm2.VerifySignature(new Org.BouncyCastle.Asn1.DerSequence(new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, rs, 0, 64)),
+                new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, rs, 64, 64))).GetEncoded()));
+        }
+
         [Fact]
         public void AnSM2PdfSealVerifiesItsEnvelopeSigningTheByteRanges()
         {

@@ -215,6 +215,14 @@ namespace ZalneLio
                 // Rethrowing with "throw ex" resets the stack trace to this method.
                 throw ex;
             }
+            finally
+            {
+                // Each call opens its own session, so it closes it here, as the CF route does.
+                if (phContainer != 0) SKF_.NET.LMSKFApi.SKF_CloseContainer(phContainer);
+                if (phApplication != 0) SKF_.NET.LMSKFApi.SKF_CloseApplication(phApplication);
+                if (phDev != 0) SKF_.NET.LMSKFApi.SKF_DisConnectDev(phDev);
+                phContainer = phApplication = phDev = 0;
+            }
         }
 
         /// <summary>
@@ -456,9 +464,13 @@ namespace ZalneLio
             finally
             {
                 // Clearing the locals here only drops references; the arrays are left to the
-                // garbage collector.
+                // garbage collector. The session this call opened is closed.
                 blobpublickey = null;
                 certbytes = null;
+                if (phContainer != 0) SKF_.NET.LMSKFApi.SKF_CloseContainer(phContainer);
+                if (phApplication != 0) SKF_.NET.LMSKFApi.SKF_CloseApplication(phApplication);
+                if (phDev != 0) SKF_.NET.LMSKFApi.SKF_DisConnectDev(phDev);
+                phContainer = phApplication = phDev = 0;
             }
         }
 
@@ -734,9 +746,9 @@ namespace ZalneLio
 
                 #region 计算哈希
 
-                // This path uses an 8-byte user ID, unlike the 16-byte one in the LM paths. A
-                // verifier has to hash with the same ID for the signature to check.
-                byte[] sm2IDName = Encoding.Default.GetBytes("12345678");
+                // The standard 16-byte user ID, as in the LM paths. A verifier has to hash with the
+                // same ID for the signature to check.
+                byte[] sm2IDName = Encoding.Default.GetBytes("1234567812345678");
                 uint pulHashLen = 256;
 
                 //CF容器签名不预处理，对证书S没有影响
@@ -760,8 +772,10 @@ namespace ZalneLio
                     Globals.logger.Error("SKF_DigestUpdate:" + Rtn.ToString("x8")); return null;
                 }
 
-                // Overwrites the first bytes of hashData with the 32-byte digest and sets
-                // ulDataLen to its length for the signing call.
+                // The 32-byte digest goes to a buffer of its own, so hashData stays as given, and
+                // ulDataLen carries its length to the signing call.
+                szHashData = new byte[32];
+                ulDataLen = 32;
                 Rtn = SKF_.NET.CFSKFApi.SKF_DigestFinal(pulHashLen, szHashData, ref ulDataLen);
                 if (Rtn != SKF_.NET.CFSKFApi.SAR_OK)
                 {

@@ -195,14 +195,14 @@ namespace ZalneLio
 
                 #endregion
 
-                byte[] szUserID = Encoding.Default.GetBytes("12345678");
+                byte[] szUserID = Encoding.Default.GetBytes("1234567812345678");
 
                 #region 构造符合要求的hash
 
                 UInt32 phHash = 0x100;
                 // Initialising with the public key and a user ID makes the device hash the data
-                // for SM2 signing. A verifier must use the same key and the same ID bytes, here 8
-                // bytes in the system default encoding.
+                // for SM2 signing. A verifier must use the same key and the same ID bytes, here the
+                // standard 16-byte default ID that the LM and US routes use too.
                 Rtn = SKF_.NET.CFSKFApi.SKF_DigestInit(phDev, 1, ref eccPublickeyCFCA, szUserID, Convert.ToUInt32(szUserID.Length), ref phHash);
                 if (Rtn != 0)
                 {
@@ -222,9 +222,11 @@ namespace ZalneLio
                     return null;
                 }
 
-                // pbData refers to the caller's hashData array, so the digest is written over the
-                // start of that array. ulDataLen goes in as the input length and is passed by ref,
-                // so it can carry the digest length into SKF_ECCSignData.
+                // The digest goes to a buffer of its own, so the caller's array stays as given and a
+                // message shorter than the digest still fits. ulDataLen is passed by ref, so it
+                // carries the digest length into SKF_ECCSignData.
+                pbData = new byte[32];
+                ulDataLen = 32;
                 Rtn = SKF_.NET.CFSKFApi.SKF_DigestFinal(phHash, pbData, ref ulDataLen);
                 if (Rtn != 0)
                 {
@@ -413,6 +415,14 @@ namespace ZalneLio
             {
                 Globals.logger.Error(ex);
                 signResult = null;
+            }
+            finally
+            {
+                // The session this call opened is closed, as the CF route does.
+                if (phContainer != 0) SKF_.NET.LMSKFApi.SKF_CloseContainer(phContainer);
+                if (phApplication != 0) SKF_.NET.LMSKFApi.SKF_CloseApplication(phApplication);
+                if (phDev != 0) SKF_.NET.LMSKFApi.SKF_DisConnectDev(phDev);
+                phContainer = phApplication = phDev = 0;
             }
 
             return signResult;
