@@ -259,12 +259,16 @@ namespace ZalneLio
                     }
                 }
 
-                Stream processreader = acroFields.ExtractRevision("Signature1");
-                fos.SetLength(0);
-                byte[] buf = new byte[8192]; int n;
-                while ((n = processreader.Read(buf, 0, buf.Length)) > 0) fos.Write(buf, 0, n);
-                fos.Flush();
-                processreader.Close();
+                // The earliest seal's revision, whatever its name, is the content before any seal.
+                if (sigNames.Count > 0)
+                {
+                    Stream processreader = acroFields.ExtractRevision(sigNames[0]);
+                    fos.SetLength(0);
+                    byte[] buf = new byte[8192]; int n;
+                    while ((n = processreader.Read(buf, 0, buf.Length)) > 0) fos.Write(buf, 0, n);
+                    fos.Flush();
+                    processreader.Close();
+                }
                 fos.Close();
                 reader.Close();
 
