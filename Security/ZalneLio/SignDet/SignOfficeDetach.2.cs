@@ -37,9 +37,9 @@ namespace ZalneLio.SignDet
 				case "docx":
 					#region Word
 					{
-						// Running Word and WPS processes are ended first so the automation
-						// instance opens the file cleanly; this also closes any documents the user
-						// has open.
+						// Word and WPS processes without a window title (left-over automation
+						// instances) are ended first so the automation instance opens the file
+						// cleanly; a user's open document windows are left alone.
 						officeHelper.killWinWordProcess();
 						officeHelper.killWpsWordProcess();
                     
